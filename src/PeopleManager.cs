@@ -272,7 +272,7 @@ public class PeopleManager : MonoBehaviour
 					// gives 2.5 days, so the fractional part 0.5 places them halfway through the
 					// current day.
 					float continuousFractionalDaysWoke = totalTimeSecondsWoke / totalPossibleRoutineDuration;
-					float normalisedFractionalDaySinceWoke = continuousFractionalDaysWoke - Mathf.Truncate(continuousFractionalDaysWoke);
+					float normalisedFractionalDaySinceWoke = continuousFractionalDaysWoke - Mathf.Floor(continuousFractionalDaysWoke);
 					// Pregnant or with-baby colonists and those without a job earn no experience
 					// or idle output for the time away.
 					if (person.AssignedJob != PersonBehaviour.CrewJob.UNSPECIFIED
@@ -366,7 +366,7 @@ public class PeopleManager : MonoBehaviour
 					float totalTimeSecondsSaved = (float) deltaTimeSinceSaved.TotalSeconds;
 
 					float continuousFractionalDaysWoke = totalTimeSecondsWoke / dailyDurationSecs;
-					float normalisedFractionalDaySinceWoke = continuousFractionalDaysWoke - Mathf.Truncate(continuousFractionalDaysWoke);
+					float normalisedFractionalDaySinceWoke = continuousFractionalDaysWoke - Mathf.Floor(continuousFractionalDaysWoke);
 					
 
 					// let's see of any teachers are leeching in on their mojo (in a good way)

@@ -33,6 +33,15 @@ public class PersonBehaviour : MonoBehaviour
 		NUM_JOBS
 	}
 
+	public enum CrewAptitude
+	{
+		ENGINEERING,
+		NAVIGATION,
+		MINING,
+		RESEARCH,
+		DIPLOMACY
+	}
+
 	public enum Relationship
 	{
 		SINGLE,

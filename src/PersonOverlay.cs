@@ -409,7 +409,7 @@ public class PersonOverlay : MonoBehaviour
 			{
 				// The aptitudes are listed in enum order, one line each. A value from 6 to 10 adds
 				// no line, so the label can end up empty.
-				for(int i = 0; i < (int)CharacterData.Aptitude.TOTAL_NUM; ++i)
+				for(int i = 0; i < (int)CharacterData.Aptitude.NUM_APTITUDES; ++i)
 				{
 					switch((CharacterData.Aptitude)i)
 					{
@@ -707,7 +707,7 @@ public class PersonOverlay : MonoBehaviour
 	{
 		PersonBehaviour.CrewJob bestJob = PersonBehaviour.CrewJob.UNSPECIFIED;
 		float bestCompatibility = 0.0f;
-		for(int i = ((int)PersonBehaviour.CrewJob.UNSPECIFIED) + 1; i < ((int)PersonBehaviour.CrewJob.TOTAL_NUM); ++i)
+		for(int i = ((int)PersonBehaviour.CrewJob.UNSPECIFIED) + 1; i < ((int)PersonBehaviour.CrewJob.NUM_JOBS); ++i)
 		{
 			PersonBehaviour.CrewJob job = (PersonBehaviour.CrewJob)i;
 
@@ -732,7 +732,7 @@ public class PersonOverlay : MonoBehaviour
 	{
 		PersonBehaviour.CrewJob bestJob = PersonBehaviour.CrewJob.UNSPECIFIED;
 		float bestCompatibility = 0.0f;
-		for(int i = ((int)PersonBehaviour.CrewJob.UNSPECIFIED) + 1; i < ((int)PersonBehaviour.CrewJob.TOTAL_NUM); ++i)
+		for(int i = ((int)PersonBehaviour.CrewJob.UNSPECIFIED) + 1; i < ((int)PersonBehaviour.CrewJob.NUM_JOBS); ++i)
 		{
 			PersonBehaviour.CrewJob job = (PersonBehaviour.CrewJob)i;
 
@@ -768,7 +768,7 @@ public class PersonOverlay : MonoBehaviour
 		{
 			PersonBehaviour.CrewJob bestJob = PersonBehaviour.CrewJob.UNSPECIFIED;
 			float bestCompatibility = 0.0f;
-			for(int j = ((int)PersonBehaviour.CrewJob.UNSPECIFIED) + 1; j < ((int)PersonBehaviour.CrewJob.TOTAL_NUM); ++j)
+			for(int j = ((int)PersonBehaviour.CrewJob.UNSPECIFIED) + 1; j < ((int)PersonBehaviour.CrewJob.NUM_JOBS); ++j)
 			{
 				PersonBehaviour.CrewJob job = (PersonBehaviour.CrewJob)j;
 

@@ -287,7 +287,7 @@ public class ShipManager : MonoBehaviour
 					}
 					if(GetPathFromTileToTile(quartersTile, workRoomTile).Count > 0)
 					{
-						workRoom.SetConnectedToQuarters();
+						workRoom.SetConnectedToQuarters(true);
 					}
 				}
 			}
@@ -1022,7 +1022,7 @@ public class ShipManager : MonoBehaviour
 			}
 			else
 			{
-				if(!SaveManager.ProfileData.tutorialsSeen[(int)ProfileData.TutorialIndex.PLACING_ROOMS])
+				if(!SaveManager.ProfileData.tutorialsSeen[(int)TutorialOverlay.TutorialType.PLACING_ROOMS])
 				{
 					m_uiManager.tutorialOverlay.Show(TutorialOverlay.TutorialType.PLACING_ROOMS);
 				}
@@ -2159,7 +2159,7 @@ public class ShipManager : MonoBehaviour
 					}
 					if(GetPathFromTileToTile(quartersTile, workRoomTile).Count > 0)
 					{
-						workRoom.SetConnectedToQuarters();
+						workRoom.SetConnectedToQuarters(true);
 					}
 				}
 			}
@@ -2403,7 +2403,7 @@ public class ShipManager : MonoBehaviour
 		{
 			// Recreational means finished, with a non-idle work activity and a non-job other
 			// activity.
-			if(!room.GetUnderConstruction() && room.workActivity != PersonBehaviour.Activity.IDLE 
+			if(!room.GetUnderConstruction() && room.workActivity != PersonBehaviour.CrewActivity.IDLE 
 			   && !PersonBehaviour.IsActivityAJob(room.otherActivity))
 			{
 				retVal.Add(room);

@@ -80,7 +80,7 @@ public class ShopItemButton : MonoBehaviour {
 		// Upgrade items get no placement mode here; only buildable items enter it.
 		if(cat != ShopManager.Category.UPGRADE) {
 			// The structural tiles tutorial shows once, the first time flooring is bought.
-			if(m_itemID == ShopManager.ShopID.FLOORING && SaveManager.ProfileData.tutorialsSeen[(int)TutorialOverlay.TutorialType.STRUCTURAL_TILES] == false) {
+			if(m_itemID == ShopManager.ShopID.TILE_STRUCTURE && SaveManager.ProfileData.tutorialsSeen[(int)TutorialOverlay.TutorialType.STRUCTURAL_TILES] == false) {
 				m_uiManager.tutorialOverlay.Show(TutorialOverlay.TutorialType.STRUCTURAL_TILES);
 			}
 			
