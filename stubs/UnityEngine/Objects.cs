@@ -204,6 +204,7 @@ namespace UnityEngine
 			set
 			{
 				// the engine keeps the world position when an object is re-parented this way
+				if (value == m_parent) return;
 				Vector3 pos = position; Quaternion rot = rotation;
 				bool wasActive = m_gameObject.activeInHierarchy;
 				if (m_parent != null) m_parent.m_children.Remove(this);
