@@ -51,6 +51,7 @@ namespace Host
 			Common.Screens(ui, root);
 
 			GameObject blocker = Scene.Obj("BlockerPanel", root);
+			Scene.Button(root, "BlockerPanel", null, null); // a full-screen collider that swallows clicks while it shows
 			Scene.Add<BlockerPanel>(blocker);
 			ui.blockerPanel = blocker;
 		}

@@ -1,6 +1,7 @@
 // Stands in for the Soomla store (StoreController, StoreInventory, StoreEvents). It answers
-// unpaid: buying a market item starts the market purchase and then cancels it, so no purchase
-// event is ever raised, and an item is owned only after a test's own SetOwnedForTest call.
+// unpaid: buying a market item starts the market purchase and then cancels it, and an item is
+// owned only after a test's own SetOwnedForTest call; only then does buying it complete the
+// purchase (OnItemPurchased).
 using System;
 using System.Collections.Generic;
 
@@ -25,7 +26,8 @@ namespace Soomla
 	{
 		private static readonly HashSet<string> s_owned = new HashSet<string>();
 
-		/// Market items are never paid for here: the purchase starts and is then cancelled.
+		/// Market items are never paid for here: the purchase starts and is then cancelled, unless
+		/// SetOwnedForTest marked the item, when the market hands it over.
 		public static void BuyItem(string itemId)
 		{
 			PurchasableVirtualItem item;
@@ -35,7 +37,8 @@ namespace Soomla
 				return;
 			}
 			StoreEvents.RaiseMarketPurchaseStarted(item);
-			StoreEvents.RaiseMarketPurchaseCancelled(item);
+			if (s_owned.Contains(itemId)) StoreEvents.RaiseItemPurchased(item);
+			else StoreEvents.RaiseMarketPurchaseCancelled(item);
 		}
 
 		/// Safe before StoreController.Initialize; false unless SetOwnedForTest marked the item.
@@ -53,10 +56,9 @@ namespace Soomla
 
 	public static class StoreEvents
 	{
-#pragma warning disable 0067 // the purchase, refund and goods events are never raised: the stand-in sells nothing
+#pragma warning disable 0067 // the market purchase, refund and goods events are never raised: the stand-in sells nothing
 		public static event Action<PurchasableVirtualItem, string> OnMarketPurchase;
 		public static event Action<PurchasableVirtualItem> OnMarketRefund;
-		public static event Action<PurchasableVirtualItem> OnItemPurchased;
 		public static event Action<EquippableVG> OnGoodEquipped;
 		public static event Action<EquippableVG> OnGoodUnEquipped;
 		public static event Action<VirtualGood, UpgradeVG> OnGoodUpgrade;
@@ -72,11 +74,13 @@ namespace Soomla
 #pragma warning restore 0067
 		public static event Action<PurchasableVirtualItem> OnMarketPurchaseStarted;
 		public static event Action<PurchasableVirtualItem> OnMarketPurchaseCancelled;
+		public static event Action<PurchasableVirtualItem> OnItemPurchased;
 		public static event Action<string> OnUnexpectedErrorInStore;
 		public static event Action OnStoreControllerInitialized;
 
 		internal static void RaiseMarketPurchaseStarted(PurchasableVirtualItem item) { OnMarketPurchaseStarted?.Invoke(item); }
 		internal static void RaiseMarketPurchaseCancelled(PurchasableVirtualItem item) { OnMarketPurchaseCancelled?.Invoke(item); }
+		internal static void RaiseItemPurchased(PurchasableVirtualItem item) { OnItemPurchased?.Invoke(item); }
 		internal static void RaiseUnexpectedError(string message) { OnUnexpectedErrorInStore?.Invoke(message); }
 		internal static void RaiseInitialized() { OnStoreControllerInitialized?.Invoke(); }
 	}
