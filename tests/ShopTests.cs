@@ -28,13 +28,15 @@ namespace Tests
 			return shown;
 		}
 
-		static string LastAdSeen(Play play) { return Between(File.ReadAllText(Path.Combine(play.Data, "profile.xml")), "lastAdSeen"); }
-
-		static string Between(string xml, string tag)
+		/// <summary>A value in the saved profile.</summary>
+		static string Saved(Play play, string tag)
 		{
+			string xml = File.ReadAllText(Path.Combine(play.Data, "profile.xml"));
 			int start = xml.IndexOf("<" + tag + ">") + tag.Length + 2;
 			return xml.Substring(start, xml.IndexOf("</" + tag + ">") - start);
 		}
+
+		static DateTime LastAdSeen(Play play) { return DateTime.Parse(Saved(play, "lastAdSeen")); }
 
 		/// <summary>The shop lists its categories and coins; ROOMS holds eight rooms, TILES two tiles; back and close.</summary>
 		[Fact]
@@ -71,6 +73,78 @@ namespace Tests
 			Assert.DoesNotContain(Shop, play.Do("click " + Shop + "CloseButton", "wait 1", "show"));
 			// the closed screen is hidden, so its list can only be looked up
 			Assert.Throws<System.Reflection.TargetInvocationException>(() => play.Static("Host.Session", "Find", Shop + "ScrollMenuPanel/ItemButton(Clone)"));
+		}
+
+		/// <summary>Opens the shop's UPGRADE category.</summary>
+		static void OpenUpgrade(Play play)
+		{
+			string box = play.Do("click UI Root/OSD/ShopButton", "wait 0.5", "click " + Categories + "CategoryButton3", "show");
+			Assert.Contains("button " + Shop + "UpgradeBox/UpgradeButton\n", box);
+			Assert.DoesNotContain(Shop + "CoinsLabel", box);
+		}
+
+		/// <summary>The store stand-in answers unpaid: no popup, the upgrade stays on offer, ads are still checked, the cloud save
+		/// says not premium. Once a test marks the upgrade paid for, buying it shows "Upgrade Complete", hides the offer, stops ads.</summary>
+		[Fact]
+		public void UpgradeStaysUnpaidUntilATestMarksItPaid()
+		{
+			Play play = new Play(Profile(1));
+			Board(play);
+			foreach (bool paid in new[] { false, true })
+			{
+				OpenUpgrade(play);
+				if (paid) play.Static("Soomla.StoreInventory", "SetOwnedForTest", "premium_upgrade", true);
+				Assert.Equal(paid, play.Do("click " + Shop + "UpgradeBox/UpgradeButton", "wait 1", "show").Contains("label UI Root/GenericPopup/HeaderLabel: Upgrade Complete\n"));
+				string shop = play.Do("click UI Root/GenericPopup/OKButton", "wait 1", "click " + Shop + "BackButton", "show");
+				Assert.Contains(Categories + "CategoryButton1", shop);
+				Assert.Equal(paid, !shop.Contains(Categories + "CategoryButton3"));
+				play.Do("pause", "resume", "wait 12");
+				Assert.Contains("\"premium\":" + (paid ? "true" : "false"), File.ReadAllText(Directory.GetFiles(play.Cloud)[0]));
+				Assert.Equal(paid, play.Log.Contains("CHARTBOOST: do NOT show interstitial to Premium user"));
+			}
+		}
+
+		/// <summary>A cached video shows its button; watching it raises the blocker, then pays 20 coins and saves when it was seen.</summary>
+		[Fact]
+		public void RewardedVideoPaysCoins()
+		{
+			Play play = new Play(Profile(1));
+			Board(play);
+			string seen = Saved(play, "lastVideoSeen");
+			Assert.Contains("button " + Categories + "VideoAdButton\n", play.Do("click UI Root/OSD/ShopButton", "wait 6", "show"));
+			Assert.Contains(Blocker, play.Do("click " + Categories + "VideoAdButton", "show"));
+			Assert.DoesNotContain(Blocker, play.Do("wait 0.5", "show"));
+			Assert.Contains("OSD/CurrencyPanel/CoinsLabel: 520\n", play.Do("wait 3", "show"));
+			Assert.Equal("520", Saved(play, "totalCoins"));
+			Assert.NotEqual(seen, Saved(play, "lastVideoSeen"));
+		}
+
+		/// <summary>Loading the ship two minutes or more after the last interstitial shows one under the blocker and saves when.</summary>
+		[Fact]
+		public void InterstitialShowsOnBoardingUnderTheBlocker()
+		{
+			Play play = new Play(Profile(3));
+			Assert.Contains(Blocker, Board(play));
+			Assert.DoesNotContain(Blocker, play.Do("wait 0.5", "show"));
+			play.Do("wait 6"); // the profile saves at most every 5 s
+			Assert.Contains("CHARTBOOST: show interstitial", play.Log);
+			Assert.True(LastAdSeen(play) > DateTime.Now.AddMinutes(-1));
+		}
+
+		/// <summary>No interstitial on the loading screen, nor within two minutes of the last (premium: see the upgrade test).</summary>
+		[Fact]
+		public void InterstitialSkipsLoadingScreenAndRecentAd()
+		{
+			Play loading = new Play(Profile(3));
+			loading.WaitFor("Connection successful");
+			loading.Do("pause", "resume");
+			Assert.DoesNotContain("show interstitial", loading.Log);
+
+			Play recent = new Play(Profile(1));
+			Assert.DoesNotContain(Blocker, Board(recent));
+			recent.Do("wait 6");
+			Assert.DoesNotContain("CHARTBOOST: show interstitial", recent.Log);
+			Assert.True(LastAdSeen(recent) < DateTime.Now.AddSeconds(-50));
 		}
 	}
 }
