@@ -73,7 +73,9 @@ namespace Host
 						break;
 					case "pinch": Pinch(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 					case "set":
-						string[] pv = arg.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+						// the path may hold spaces ("UI Root/..."): the value starts at the first space after its last '/'
+						int cut = arg.IndexOf(' ', arg.LastIndexOf('/') + 1);
+						string[] pv = cut < 0 ? new[] { arg } : new[] { arg.Substring(0, cut), arg.Substring(cut + 1) };
 						if (pv.Length != 2) throw new ArgumentException("set takes a path and a value");
 						Set(Find(pv[0]), pv[1]);
 						Frames(1);

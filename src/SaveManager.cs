@@ -87,6 +87,7 @@ public class SaveManager : MonoBehaviour
             LoadSettingsData();
 
             m_initialising = true;
+            m_parseSaveTask = null;
             InitialiseParseData();
         }
         else
@@ -207,6 +208,7 @@ public class SaveManager : MonoBehaviour
                             {
                                 Debug.Log("Store parse obj ID in profile - " + s_parseSaveObj.ObjectId);
                                 s_profileData.parseObjectID = s_parseSaveObj.ObjectId;
+                                RequestSaveProfile();
                             }
 
                             // update time offset

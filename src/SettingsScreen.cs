@@ -99,6 +99,7 @@ public class SettingsScreen : MonoBehaviour {
             m_musicVolSlider.value = (float)m_musicManager.GetVolume();
         else m_musicVolSlider.value = SaveManager.SettingsDataVal.musicVolume;
 
+        m_sfxVolSlider.value = SaveManager.SettingsDataVal.sfxVolume;
         m_tutorialToggle.value = SaveManager.SettingsDataVal.tutorialsEnabled;
 
         //animate the screen open
