@@ -62,9 +62,9 @@ namespace Host
 					case "click": Click(arg); break;
 					case "tap": Tap(arg); break;
 					case "hold":
-						string[] hs = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-						if (hs.Length != 2) throw new ArgumentException("hold takes a path and seconds");
-						Hold(Find(hs[0]), float.Parse(hs[1], System.Globalization.CultureInfo.InvariantCulture));
+						int cut = arg.LastIndexOf(' '); // a path may hold spaces ("UI Root/...")
+						if (cut < 0) throw new ArgumentException("hold takes a path and seconds");
+						Hold(Find(arg.Substring(0, cut).TrimEnd()), float.Parse(arg.Substring(cut + 1), System.Globalization.CultureInfo.InvariantCulture));
 						break;
 					case "drag":
 						string[] ends = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -127,6 +127,7 @@ namespace Host
 			go.SendMessage("OnPress", true);
 			Frames((int)Math.Round(seconds / Time.FrameLength));
 			go.SendMessage("OnPress", false);
+			if (go.activeInHierarchy) go.SendMessage("OnClick"); // released over the object: NGUI's click
 			Frames(1);
 		}
 

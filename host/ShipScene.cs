@@ -21,7 +21,7 @@ namespace Host
 			ShipScreensA.Build(ui, root); // the OSD starts before the managers below
 			PeopleManager people = Scene.Add<PeopleManager>(cam);
 			SpaceObjectsManager space = Scene.Add<SpaceObjectsManager>(cam);
-			space.baseShipSpeed = 1f;
+			space.baseShipSpeed = 0.05f; // well below the probes' 0.25 a second, so a returning probe catches the ship up
 			Scene.Add<CurrencyManager>(cam);
 			Scene.Add<ProgressionManager>(cam);
 			Scene.Add<ObjectivesManager>(cam).objectivesXML = Scene.Data("objectives.xml");

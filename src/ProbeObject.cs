@@ -56,13 +56,12 @@ public class ProbeObject {
 		if (isReturning) {
 			//if we've arrived back home or we've OVERtravelled
 			Vector2 newVecToDest = (shipPos-galaxyPosition);
-			// Arrival on the way home is tested against the target's position, not shipPos.
-			if (Vector2.Distance(galaxyPosition, targetObject.galaxyPosition) < 0.01f) {
+			if (Vector2.Distance(galaxyPosition, shipPos) < 0.01f) {
 				//turning around at the destination etc is handled by the outbound check
 				isReturning = false;
 				removeProbe = true;
 			} else if ((vecToDest.x > 0 && newVecToDest.x < 0)
-				|| (vecToDest.x < 0 && newVecToDest.x > 0 && vecToDest.y > 0 && newVecToDest.y < 0)
+				|| (vecToDest.x < 0 && newVecToDest.x > 0) || (vecToDest.y > 0 && newVecToDest.y < 0)
 				|| (vecToDest.y < 0 && newVecToDest.y > 0)) { //if the movement has overshot the target, we've arrived
 				galaxyPosition = shipPos;
 				isReturning = false;
@@ -88,7 +87,7 @@ public class ProbeObject {
 				// can still read its position.
 				targetObject.removeObject = true;
 			} else if ((vecToDest.x > 0 && newVecToDest.x < 0)
-				|| (vecToDest.x < 0 && newVecToDest.x > 0 && vecToDest.y > 0 && newVecToDest.y < 0)
+				|| (vecToDest.x < 0 && newVecToDest.x > 0) || (vecToDest.y > 0 && newVecToDest.y < 0)
 				|| (vecToDest.y < 0 && newVecToDest.y > 0)) { //if the movement has overshot the target, we've arrived
 				galaxyPosition = targetObject.galaxyPosition;
 				researchObject = targetObject.researchObject;
