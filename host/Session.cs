@@ -62,9 +62,8 @@ namespace Host
 					case "click": Click(arg); break;
 					case "tap": Tap(arg); break;
 					case "hold":
-						int cut = arg.LastIndexOf(' '); // a path may hold spaces ("UI Root/...")
-						if (cut < 0) throw new ArgumentException("hold takes a path and seconds");
-						Hold(Find(arg.Substring(0, cut).TrimEnd()), float.Parse(arg.Substring(cut + 1), System.Globalization.CultureInfo.InvariantCulture));
+						string[] hs = PathAndValue(arg, "hold takes a path and seconds");
+						Hold(Find(hs[0]), float.Parse(hs[1], System.Globalization.CultureInfo.InvariantCulture));
 						break;
 					case "drag":
 						string[] ends = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -73,10 +72,7 @@ namespace Host
 						break;
 					case "pinch": Pinch(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 					case "set":
-						// the path may hold spaces ("UI Root/..."): the value starts at the first space after its last '/'
-						int cut = arg.IndexOf(' ', arg.LastIndexOf('/') + 1);
-						string[] pv = cut < 0 ? new[] { arg } : new[] { arg.Substring(0, cut), arg.Substring(cut + 1) };
-						if (pv.Length != 2) throw new ArgumentException("set takes a path and a value");
+						string[] pv = PathAndValue(arg, "set takes a path and a value");
 						Set(Find(pv[0]), pv[1]);
 						Frames(1);
 						break;
@@ -167,6 +163,14 @@ namespace Host
 			Release(end);
 			if (from) from.SendMessage("OnMouseUp");
 			Frames(1);
+		}
+
+		/// <summary>A path and the value after it. The path may hold spaces ("UI Root/..."): the value starts at the first space after its last '/'.</summary>
+		static string[] PathAndValue(string arg, string usage)
+		{
+			int cut = arg.IndexOf(' ', arg.LastIndexOf('/') + 1);
+			if (cut < 0) throw new ArgumentException(usage);
+			return new[] { arg.Substring(0, cut), arg.Substring(cut + 1).Trim() };
 		}
 
 		static void Set(GameObject go, string value)
