@@ -1,0 +1,208 @@
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+	public class ObjectivesTests
+	{
+		const string Osd = "UI Root/OSD/", Panel = Osd + "ObjectivesContainer/ObjectivesPanel/", Button = Osd + "ObjectivesContainer/ObjectiveButton(Clone)";
+		const string Reward = Panel + "ObjectiveRewardButton", Tutorial = "UI Root/TutorialOverlay/";
+
+		/// <summary>A ship from a hand-made profile (the parts inside Profile), intro over; the game makes the rest.</summary>
+		static Play Ship(string profile, string data = null)
+		{
+			data ??= Play.NewFolder();
+			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile>" + profile + "<introEnabled>false</introEnabled></Profile>");
+			Play play = new Play(data);
+			play.WaitFor("Connection successful");
+			play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3");
+			return play;
+		}
+
+		static string Objectives(string finished, string active)
+		{
+			return "<finishedObjectives>" + Ints(finished) + "</finishedObjectives><activeObjectives>" + Ints(active) + "</activeObjectives>";
+		}
+
+		static string Ints(string list)
+		{
+			string xml = "";
+			foreach (string n in list.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)) xml += "<int>" + n + "</int>";
+			return xml;
+		}
+
+		static string AllTipsSeen { get { return "<tutorialsSeen>" + string.Concat(System.Linq.Enumerable.Repeat("<boolean>true</boolean>", 12)) + "</tutorialsSeen>"; } }
+
+		/// <summary>The sprite name of a UI object, or "" while it is hidden.</summary>
+		static string Sprite(Play play, string path)
+		{
+			object go = play.Static("Host.Session", "Find", path);
+			dynamic sprite = go.GetType().GetMethod("GetComponent", System.Type.EmptyTypes).MakeGenericMethod(play.Type("UISprite")).Invoke(go, null);
+			return ((dynamic)go).activeInHierarchy ? sprite.spriteName : "";
+		}
+
+		/// <summary>Quits a first run, swaps a room of the saved ship for another, and starts again on the same saves.</summary>
+		static Play Rebuilt(Play first, string room, string with)
+		{
+			first.Do("quit");
+			string layout = Path.Combine(first.Data, "ship_layout.xml");
+			File.WriteAllText(layout, File.ReadAllText(layout).Replace(room, with));
+			Play play = new Play(first.Data, first.Cloud);
+			play.WaitFor("Connection successful");
+			play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3");
+			return play;
+		}
+
+		/// <summary>Plays the open minefield until a coin is found, then banks it.</summary>
+		static string BankACoin(Play play)
+		{
+			const string Field = "UI Root/StarcoinMinefieldScreen/";
+			for (int i = 1; ; i++)
+			{
+				play.Do("click " + Field + "ConfirmSprite/StartButton", "click " + Field + "BoardSprite/TileButton(Clone)#" + i, "wait 0.5");
+				if (play.Show().Contains("1/50 coins found")) return play.Do("click " + Field + "CollectButton", "wait 1", "show");
+				play.Do("click UI Root/GenericPopup/OKButton", "wait 1");
+			}
+		}
+
+		static int Coins(Play play)
+		{
+			return int.Parse(System.Text.RegularExpressions.Regex.Match(play.Show(), "CoinsLabel: (\\d+)").Groups[1].Value);
+		}
+
+		static string Profile(Play play) { return File.ReadAllText(Path.Combine(play.Data, "profile.xml")); }
+
+		/// <summary>Saved active objectives come back as buttons with their task icons; a completed one has a tick.</summary>
+		[Fact]
+		public void ActiveObjectivesShowAsButtonsWithTicks()
+		{
+			Play play = Ship(Objectives("", "1 2 19"));
+			string shown = play.Show();
+			Assert.Contains("button " + Button + "#3\n", shown);
+			Assert.Equal(new[] { "shopCatRoom", "staffTask", "navTask" }, new[] { Sprite(play, Button + "/TaskSprite"), Sprite(play, Button + "#2/TaskSprite"), Sprite(play, Button + "#3/TaskSprite") });
+			Assert.Equal("tickIcon", Sprite(play, Button + "/StarSprite"));
+			Assert.Equal("newIcon", Sprite(play, Button + "#2/StarSprite"));
+			Assert.DoesNotContain("Exception", play.Log);
+		}
+
+		/// <summary>A button opens the panel with subject and text, "Collect" or "How?"; the same button again closes it.</summary>
+		[Fact]
+		public void ObjectivePanelShowsTheObjectiveAndClosesOnSecondClick()
+		{
+			Play play = Ship(Objectives("", "1 2"));
+			string done = play.Do("click " + Button, "show");
+			Assert.Contains("ObjectiveHeader: Connect the Bridge\n", done);
+			Assert.Contains("ObjectiveRewardButton/Label: Collect\n", done);
+			string open = play.Do("click " + Button + "#2", "show");
+			Assert.Contains("ObjectiveHeader: Bridge Crew\n", open);
+			Assert.Contains("ObjectiveLabel: Someone has to steer.", open);
+			Assert.Contains("ObjectiveRewardButton/Label: How?\n", open);
+			Assert.DoesNotContain("ObjectiveHeader", play.Do("click " + Button + "#2", "show"));
+		}
+
+		/// <summary>Collect pays and saves the coins, finishes the objective, fills the free slots and slides in shop and settings.</summary>
+		[Fact]
+		public void CollectPaysAndBringsTheNextObjectives()
+		{
+			Play play = Ship(Objectives("", "1 -1 -1"));
+			Assert.DoesNotContain("ShopButton", play.Show());
+			play.Do("click " + Button, "click " + Reward);
+			string shown = play.WaitFor("CoinsLabel: 550");
+			Assert.Contains("CoinsLabel: 550\n", shown);
+			Assert.Contains("button " + Osd + "ShopButton\n", shown);
+			Assert.Contains("button " + Osd + "SettingsButton\n", shown);
+			Assert.Contains("button " + Button + "#2\n", shown);
+			Assert.DoesNotContain("button " + Button + "#3\n", shown);
+			Assert.Contains("ObjectiveHeader: Engine Room\n", play.Do("click " + Button + "#2", "show"));
+			string profile = Profile(play);
+			Assert.Contains("<totalCoins>550</totalCoins>", profile);
+			Assert.Contains("<finishedObjectives>\n    <int>1</int>\n  </finishedObjectives>", profile);
+			Assert.Contains("<activeObjectives>\n    <int>2</int>\n    <int>3</int>\n    <int>-1</int>", profile);
+		}
+
+		/// <summary>"How?" on an unfinished objective shows the tip for its first criterion; Close hides it.</summary>
+		[Fact]
+		public void HowShowsTheTipForTheFirstCriterion()
+		{
+			Play play = Ship(Objectives("1 2 3", "5 8 4"));
+			string tip = play.Do("click " + Button, "click " + Reward, "wait 1", "show");
+			Assert.Contains("TutorialOverlay/HeaderLabel: Placing Rooms\n", tip);
+			Assert.DoesNotContain("ObjectiveHeader", tip);
+			Assert.DoesNotContain("TutorialOverlay", play.Do("click " + Tutorial + "CloseButton", "wait 1", "show"));
+			Assert.Contains("TutorialOverlay/HeaderLabel: Population\n", play.Do("click " + Button + "#2", "click " + Reward, "wait 1", "show"));
+			Assert.Contains("<boolean>true</boolean>", Profile(play));
+		}
+
+		/// <summary>A new profile shows the intro; Continue steps it, zooming in ends it with the objectives tip, saved as done.</summary>
+		[Fact]
+		public void IntroStepsAndEndsWhenZoomingIn()
+		{
+			Play play = new Play();
+			play.WaitFor("Connection successful");
+			string intro = play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3", "show");
+			Assert.Contains("IntroOverlay/TextPanel/MainLabel: It is time to forget about Earth.", intro);
+			Assert.DoesNotContain(Button, intro);
+			Assert.Contains("MainLabel: You are responsible", play.Do("click UI Root/IntroOverlay/TextPanel/ContinueButton", "show"));
+			string zoom = play.Do("click UI Root/IntroOverlay/TextPanel/ContinueButton", "show");
+			Assert.Contains("ZoomLabel: Pinch to zoom", zoom);
+			Assert.DoesNotContain("ContinueButton", zoom);
+			string after = play.Do("pinch 400", "wait 2", "show");
+			Assert.DoesNotContain("IntroOverlay", after);
+			Assert.Contains("TutorialOverlay/HeaderLabel: Getting Started\n", after);
+			Assert.Contains("button " + Button + "\n", after);
+			Assert.Contains("<introEnabled>false</introEnabled>", Profile(play));
+		}
+
+		/// <summary>A tip shows once and is saved as seen; Close hides it; with tutorials off in the settings none shows.</summary>
+		[Fact]
+		public void TutorialsShowOnceAndNotWhenDisabled()
+		{
+			const string Navigate = "click UI Root/RoomOverlay/RoomButton(Clone)#2", CloseNav = "click UI Root/NavigationOverlay/CloseButton";
+			Play play = Ship(Objectives("1 2", "4 3 -1"));
+			string tip = play.Do("tap RoomBridge(Clone)", "click " + Tutorial + "CloseButton", "wait 1", Navigate, "wait 1", "show");
+			Assert.Contains("TutorialOverlay/HeaderLabel: Navigation\n", tip);
+			Assert.DoesNotContain("TutorialOverlay", play.Do("click " + Tutorial + "CloseButton", "wait 1", "show"));
+			Assert.DoesNotContain("TutorialOverlay", play.Do(CloseNav, "wait 1", "tap RoomBridge(Clone)", Navigate, "wait 1", "show"));
+			Assert.Contains("<tutorialsSeen>\n    <boolean>false</boolean>\n    <boolean>false</boolean>\n    <boolean>false</boolean>\n    <boolean>false</boolean>\n    <boolean>true</boolean>", Profile(play));
+
+			Play off = new Play();
+			off.WaitFor("Connection successful");
+			off.Do("click UI Root/LoadingScreen/SettingsButton", "click UI Root/SettingsScreen/BoxSprite/TutorialCheckbox", "click UI Root/SettingsScreen/CloseButton", "wait 1");
+			Assert.Contains("<tutorialsEnabled>false</tutorialsEnabled>", File.ReadAllText(Path.Combine(off.Data, "settings.xml")));
+			off.Do("click UI Root/LoadingScreen/RadarButton", "wait 3", "click UI Root/IntroOverlay/TextPanel/ContinueButton", "click UI Root/IntroOverlay/TextPanel/ContinueButton", "pinch 400", "wait 2");
+			Assert.DoesNotContain("TutorialOverlay", off.Do("tap RoomBridge(Clone)", "wait 1", Navigate, "wait 1", "show"));
+		}
+
+		/// <summary>The date label shows the game year and month since the save was made (two real hours a year).</summary>
+		[Fact]
+		public void DateLabelShowsGameYearAndMonth()
+		{
+			string data = Play.NewFolder(), cloud = Play.NewFolder();
+			string made = System.DateTimeOffset.Now.AddMinutes(-215).ToString("o");
+			File.WriteAllText(Path.Combine(cloud, "SaveObject.42.json"), "{\"CreatedAt\":\"" + made + "\",\"UpdatedAt\":\"" + made + "\",\"Values\":{}}");
+			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled><parseObjectID>42</parseObjectID></Profile>");
+			Play play = new Play(data, cloud);
+			play.WaitFor("Connection successful");
+			Assert.Contains("TimeLabel: 3001 Oct\n", play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3", "show"));
+		}
+
+		/// <summary>The minefield's reward popup: Collect pays the coins shown, Close pays nothing; the game end completes its objective.</summary>
+		[Fact]
+		public void RewardPopupCollectPaysAndCloseDoesNot()
+		{
+			Play play = Rebuilt(Ship(Objectives("1 2 5 6", "7 -1 -1") + AllTipsSeen), "ROOM_STASIS", "ROOM_MINE");
+			play.Do("tap RoomMine(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "wait 1");
+			string popup = BankACoin(play);
+			Assert.Contains("RewardPopup/RewardLabel: x 1\n", popup);
+			Assert.Equal("tickIcon", Sprite(play, Button + "/StarSprite"));
+			int coins = Coins(play);
+			play.Do("click UI Root/RewardPopup/CollectButton", "wait 1");
+			Assert.Equal(coins + 1, Coins(play));
+			Assert.Contains("<totalCoins>" + (coins + 1) + "</totalCoins>", Profile(play));
+			BankACoin(play);
+			coins = Coins(play);
+			Assert.DoesNotContain("RewardPopup", play.Do("click UI Root/RewardPopup/CloseButton", "wait 1", "show"));
+			Assert.Equal(coins, Coins(play));
+		}
+	}
+}
