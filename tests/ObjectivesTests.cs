@@ -33,20 +33,26 @@ namespace Tests
 
 		static string AllTipsSeen { get { return "<tutorialsSeen>" + string.Concat(System.Linq.Enumerable.Repeat("<boolean>true</boolean>", 12)) + "</tutorialsSeen>"; } }
 
+		/// <summary>The sprite of a UI object.</summary>
+		static dynamic UISprite(Play play, string path)
+		{
+			object go = play.Static("Host.Session", "Find", path);
+			return go.GetType().GetMethod("GetComponent", System.Type.EmptyTypes).MakeGenericMethod(play.Type("UISprite")).Invoke(go, null);
+		}
+
 		/// <summary>The sprite name of a UI object, or "" while it is hidden.</summary>
 		static string Sprite(Play play, string path)
 		{
-			object go = play.Static("Host.Session", "Find", path);
-			dynamic sprite = go.GetType().GetMethod("GetComponent", System.Type.EmptyTypes).MakeGenericMethod(play.Type("UISprite")).Invoke(go, null);
-			return ((dynamic)go).activeInHierarchy ? sprite.spriteName : "";
+			dynamic sprite = UISprite(play, path);
+			return sprite.gameObject.activeInHierarchy ? sprite.spriteName : "";
 		}
 
-		/// <summary>Quits a first run, swaps a room of the saved ship for another, and starts again on the same saves.</summary>
-		static Play Rebuilt(Play first, string room, string with)
+		/// <summary>Quits a first run, edits the saved ship (a pattern replaced), and starts again on the same saves.</summary>
+		static Play Rebuilt(Play first, string pattern, string with)
 		{
 			first.Do("quit");
 			string layout = Path.Combine(first.Data, "ship_layout.xml");
-			File.WriteAllText(layout, File.ReadAllText(layout).Replace(room, with));
+			File.WriteAllText(layout, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(layout), pattern, with));
 			Play play = new Play(first.Data, first.Cloud);
 			play.WaitFor("Connection successful");
 			play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3");
@@ -203,6 +209,35 @@ namespace Tests
 			coins = Coins(play);
 			Assert.DoesNotContain("RewardPopup", play.Do("click UI Root/RewardPopup/CloseButton", "wait 1", "show"));
 			Assert.Equal(coins, Coins(play));
+		}
+
+		/// <summary>Crew assigned and navigation opened complete their objectives and tick their buttons; others stay open.</summary>
+		[Fact]
+		public void PlayCompletesTheObjectivesItsEventsName()
+		{
+			Play play = Ship(Objectives("1", "2 4 3") + AllTipsSeen);
+			play.Do("tap Person(Clone)", "click UI Root/PersonOverlay/AssignButton", "tap RoomBridge(Clone)", "wait 20");
+			Assert.Equal(new[] { "tickIcon", "newIcon", "newIcon" }, new[] { Sprite(play, Button + "/StarSprite"), Sprite(play, Button + "#2/StarSprite"), Sprite(play, Button + "#3/StarSprite") });
+			play.Do("click UI Root/PersonOverlay/CloseButton", "tap RoomBridge(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "wait 1");
+			Assert.Equal("tickIcon", Sprite(play, Button + "#2/StarSprite"));
+			Assert.Equal("newIcon", Sprite(play, Button + "#3/StarSprite"));
+			Assert.Contains("ObjectiveRewardButton/Label: How?", play.Do("click UI Root/NavigationOverlay/CloseButton", "wait 1", "click " + Button + "#3", "show"));
+		}
+
+		/// <summary>A revived colonist brings the population to 4: grade 2 with its popup, rank and population shown and saved.</summary>
+		[Fact]
+		public void PopulationOfFourRaisesTheShipGrade()
+		{
+			Play first = Ship(Objectives("1 2 3", "8 -1 -1") + AllTipsSeen);
+			Assert.DoesNotContain("RankLabel", first.Do("tap RoomStasis(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "wait 1", "click UI Root/StasisOverlay/ReviveButton", "wait 6", "show"));
+			Play play = Rebuilt(first, "<productionTime>[^<]*</productionTime>\\s*<inProduction>true", "<productionTime>2000-01-01T00:00:00</productionTime><inProduction>true");
+			string shown = play.Show();
+			Assert.Contains("GenericPopup/HeaderLabel: New Grade Achieved\n", shown);
+			Assert.Contains("RankSprite/RankLabel: 2\n", shown);
+			Assert.Contains("RankSprite/TargetsLabel: Population: 4\n", shown);
+			Assert.Equal(145, (int)UISprite(play, Osd + "RankSprite/ProgressSprite").width);
+			Assert.Contains("<populationGrade>1</populationGrade>", Profile(play));
+			Assert.Equal("tickIcon", Sprite(play, Button + "/StarSprite"));
 		}
 	}
 }
