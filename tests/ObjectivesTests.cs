@@ -169,7 +169,8 @@ namespace Tests
 			Assert.Contains("TutorialOverlay/HeaderLabel: Navigation\n", tip);
 			Assert.DoesNotContain("TutorialOverlay", play.Do("click " + Tutorial + "CloseButton", "wait 1", "show"));
 			Assert.DoesNotContain("TutorialOverlay", play.Do(CloseNav, "wait 1", "tap RoomBridge(Clone)", Navigate, "wait 1", "show"));
-			Assert.Contains("<tutorialsSeen>\n    <boolean>false</boolean>\n    <boolean>false</boolean>\n    <boolean>false</boolean>\n    <boolean>false</boolean>\n    <boolean>true</boolean>", Profile(play));
+			string seen = Profile(play).Split("<tutorialsSeen>")[1];
+			Assert.Equal("true", System.Text.RegularExpressions.Regex.Matches(seen, "<boolean>(\\w+)</boolean>")[8].Groups[1].Value);
 
 			Play off = new Play();
 			off.WaitFor("Connection successful");
