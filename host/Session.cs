@@ -73,9 +73,9 @@ namespace Host
 						break;
 					case "pinch": Pinch(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 					case "set":
-						string[] pv = arg.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
-						if (pv.Length != 2) throw new ArgumentException("set takes a path and a value");
-						Set(Find(pv[0]), pv[1]);
+						int cut = arg.LastIndexOf(' ');		// paths may hold spaces ("UI Root/..."): the value is the last word
+						if (cut < 0) throw new ArgumentException("set takes a path and a value");
+						Set(Find(arg.Substring(0, cut).Trim()), arg.Substring(cut + 1));
 						Frames(1);
 						break;
 					case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Frames(1); break;

@@ -2596,13 +2596,13 @@ public class PersonBehaviour : MonoBehaviour
 		PersonBehaviour.CrewJob[] jobs = new PersonBehaviour.CrewJob[ rankIndex + 1 ];
 		
 		// Picks the job with the rankIndex-th highest value of rank × 290 + experience. The array
-		// starts filled with UNEMPLOYED (0), so job 0 is always skipped, and a job with 0
-		// experience falls back to UNEMPLOYED.
+		// starts filled with UNEMPLOYED (0), so job 0 is always skipped, and with no job left
+		// that has experience the result is UNSPECIFIED.
 		for ( int rankCheck = 0; rankCheck <= rankIndex; rankCheck++ )
 		{
 			// Determine the highest unchecked effective xp
 			float highestEffectiveXP = 0;
-			PersonBehaviour.CrewJob rankedJob = PersonBehaviour.CrewJob.UNEMPLOYED;
+			PersonBehaviour.CrewJob rankedJob = PersonBehaviour.CrewJob.UNSPECIFIED;
 			
 			for ( int i = 0; i < (int)CrewJob.NUM_JOBS; i++ )
 			{
