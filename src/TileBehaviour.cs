@@ -146,7 +146,7 @@ public class TileBehaviour : MonoBehaviour {
 				
 			}
 			// if we are trying to move the current selected room
-			else if(m_shipManager.ActiveRoom != null && shopID == ShopManager.ShopID.NO_ITEM) {
+			else if(m_shipManager.ActiveRoom != null && shopID == ShopManager.ShopID.TILE_STRUCTURE) {
 				RoomBehaviour tileRoom = m_shipManager.GetRoomAtGridLocation(ShopManager.ShopID.NO_ITEM, gridCol, gridRow, true);
 				// only allowed to move the room to an empty space (i.e. not on top of another room)
 				if(tileRoom == null || tileRoom == m_shipManager.ActiveRoom) {
@@ -158,7 +158,7 @@ public class TileBehaviour : MonoBehaviour {
 			else if(m_shipManager.ActiveTile != null) {
 				// only allowed to move the tile to other areas of the same type (ship to ship)
 				if((m_shipManager.ActiveTile.shopID == ShopManager.ShopID.TILE_STRUCTURE && shopID == ShopManager.ShopID.TILE_FRINGE) || 
-					(m_shipManager.ActiveTile.shopID != ShopManager.ShopID.TILE_STRUCTURE && shopID == ShopManager.ShopID.NO_ITEM)) {
+					(m_shipManager.ActiveTile.shopID != ShopManager.ShopID.TILE_STRUCTURE && shopID == ShopManager.ShopID.TILE_STRUCTURE)) {
 					// have to do the move after one frame otherwise obstacles are reevaluated for the target tile
 					m_moveBuildingToThisTileNextFrame = true;
 				}
@@ -181,7 +181,7 @@ public class TileBehaviour : MonoBehaviour {
 		if(Input.GetMouseButton(0) && m_uiManager.roomOverlay.gameObject.activeSelf && m_shipManager.PositioningMode && m_shipManager.MovingObjectNow) {
 			
 			// if we are trying to move the current selected room
-			if(m_shipManager.ActiveRoom != null &&	(shopID == ShopManager.ShopID.NO_ITEM || shopID == ShopManager.ShopID.TILE_DECK)) {
+			if(m_shipManager.ActiveRoom != null &&	(shopID == ShopManager.ShopID.TILE_STRUCTURE || shopID == ShopManager.ShopID.TILE_DECK)) {
 
 				RoomBehaviour tileRoom = m_shipManager.GetRoomAtGridLocation(ShopManager.ShopID.NO_ITEM, gridCol, gridRow, true);
 				// only allowed to move the room to an empty space or leftover room space (i.e. not on top of an existing room)
@@ -193,7 +193,7 @@ public class TileBehaviour : MonoBehaviour {
 			else if(m_shipManager.ActiveTile != null) {
 				// only allowed to move the tile to other areas of the same type (ship to ship)
 				if((m_shipManager.ActiveTile.shopID == ShopManager.ShopID.TILE_STRUCTURE && shopID == ShopManager.ShopID.TILE_FRINGE) || 
-					(m_shipManager.ActiveTile.shopID != ShopManager.ShopID.TILE_STRUCTURE && shopID == ShopManager.ShopID.NO_ITEM)) {
+					(m_shipManager.ActiveTile.shopID != ShopManager.ShopID.TILE_STRUCTURE && shopID == ShopManager.ShopID.TILE_STRUCTURE)) {
 					m_shipManager.MoveTileToTile(this);
 				}
 			}

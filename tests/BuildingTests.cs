@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Building the ship: loading it, buying, placing, moving and salvaging rooms and tiles, icons, income, camera.</summary>
+	public class BuildingTests
+	{
+		const string Shop = "click UI Root/OSD/ShopButton", Rooms = "click UI Root/ShopScreen/CategoriesContainer/CategoryButton1",
+			Tiles = "click UI Root/ShopScreen/CategoriesContainer/CategoryButton2", Item = "click UI Root/ShopScreen/ScrollMenuPanel/ItemButton(Clone)",
+			OK = "click UI Root/RoomOverlay/RoomButton(Clone)", Second = "click UI Root/RoomOverlay/RoomButton(Clone)#2";
+
+		/// <summary>A saved ship: the new-game column of structure tiles (col 0, rows -5..4) and its four rooms, plus extras.</summary>
+		static string Layout(string tiles = "", string decks = "", string rooms = "")
+		{
+			StringBuilder column = new StringBuilder();
+			for (int row = -5; row <= 4; row++) column.Append(Tile(0, row));
+			return "<ShipLayout><structureTiles>" + column + tiles + "</structureTiles><deckTiles>" + decks + "</deckTiles><rooms>"
+				+ Room("NUM_TILE_TYPES", 0, 4) + Room("ROOM_SLEEPING", 0, 1) + Room("ROOM_STASIS", 0, -3) + Room("ROOM_ENGINE", 0, -5) + rooms + "</rooms></ShipLayout>";
+		}
+
+		static string Tile(int col, int row) =>
+			$"<TileData><tilePos><x>{1.28f * (col + row)}</x><y>{0.96f * (col - row)}</y><z>1</z></tilePos><gridCol>{col}</gridCol><gridRow>{row}</gridRow></TileData>";
+
+		/// <summary>A room; started (when given) is when its construction began.</summary>
+		static string Room(string id, int col, int row, DateTime? started = null, string extra = "") =>
+			$"<RoomData><gridCol>{col}</gridCol><gridRow>{row}</gridRow><roomID>{id}</roomID>" + (started.HasValue
+				? $"<constructionTime>{started.Value:o}</constructionTime><underConstruction>true</underConstruction>" : "") + extra + "</RoomData>";
+
+		/// <summary>A player past the first objective (shop shown, intro and tutorials done) with the given ship, on board.</summary>
+		static Play Aboard(string layout, int coins = 5000)
+		{
+			Play first = new Play();
+			first.WaitFor("Connection successful");
+			first.Do("quit");
+			string profile = Path.Combine(first.Data, "profile.xml");
+			File.WriteAllText(profile, File.ReadAllText(profile).Replace("<finishedObjectives />", "<finishedObjectives><int>1</int></finishedObjectives>")
+				.Replace("<introEnabled>true", "<introEnabled>false").Replace("<totalCoins>500<", "<totalCoins>" + coins + "<").Replace(">false</boolean>", ">true</boolean>"));
+			File.WriteAllText(Path.Combine(first.Data, "ship_layout.xml"), layout);
+			Play play = new Play(first.Data, first.Cloud);
+			play.WaitFor("Connection successful");
+			play.Do("click UI Root/LoadingScreen/RadarButton");
+			play.WaitFor("CoinsLabel");
+			return play;
+		}
+
+		static string Saved(Play play) { play.Do("wait 6"); return File.ReadAllText(Path.Combine(play.Data, "ship_layout.xml")); }
+
+		static int Count(string text, string part) { int n = 0; for (int i = text.IndexOf(part); i >= 0; i = text.IndexOf(part, i + 1)) n++; return n; }
+
+		static dynamic Find(Play play, string path) => play.Static("Host.Session", "Find", path);
+
+		[Fact]
+		public void ShipLoadsTilesDeckRoomsAndResumesConstruction()
+		{
+			Play play = Aboard(Layout(Tile(3, 0), Tile(0, -1), Room("ROOM_CLASS", 3, 0, DateTime.Now)));
+			string ship = play.Show();
+			Assert.Equal(11, Count(ship, "world TileStructure(Clone)"));
+			Assert.Contains("world TileDeck(Clone)\n", ship);
+			foreach (string room in new[] { "RoomBridge", "RoomSleeping", "RoomStasis", "RoomEngine", "RoomClass" })
+				Assert.Contains("world " + room + "(Clone)\n", ship);
+			Assert.Matches(@"BuildProgress\(Clone\)/Thumb/Label: 4m 5\ds", ship);
+			Assert.DoesNotContain("world TileFringe", ship);		// the fringe shows only while building
+			// the deck between quarters and stasis opens a door to the stasis room above it; its right side stays walled
+			Assert.False(Find(play, "TileDeck(Clone)/wallTop").activeSelf);
+			Assert.True(Find(play, "TileDeck(Clone)/wallRight").activeSelf);
+		}
+
+		[Fact]
+		public void BuyAndPlaceRoomChargesAndSavesItUnderConstruction()
+		{
+			Play play = Aboard(Layout(Tile(3, 0)));
+			string preview = play.Do(Shop, Rooms, Item + "#3", "show");		// sleeping quarters, 100
+			Assert.Contains("world RoomSleeping(Clone)#2\n", preview);
+			Assert.Contains("button UI Root/RoomOverlay/RoomButton(Clone) (disabled)\n", preview);	// on the ship's own quarters: red
+			string moved = play.Do("tap TileStructure(Clone)#11", "show");
+			Assert.Contains("button UI Root/RoomOverlay/RoomButton(Clone)\n", moved);
+			string placed = play.Do(OK, "show");
+			Assert.Contains("CoinCostLabel: 100", placed);
+			Assert.Contains("BuildProgress(Clone)/Thumb/Label: 1m 39s", placed);
+			Assert.Contains("CoinsLabel: 4900", play.WaitFor("CoinsLabel: 4900"));
+			Assert.Contains("<gridCol>3</gridCol>\n      <gridRow>0</gridRow>\n      <roomID>ROOM_SLEEPING</roomID>", Saved(play));
+			Assert.Contains("<underConstruction>true</underConstruction>", Saved(play));
+		}
+
+		[Fact]
+		public void ShopCancelLockedAndUnaffordableRoomsChargeNothing()
+		{
+			Play play = Aboard(Layout(Tile(3, 0)), 150);
+			Assert.Contains("Alert/Label: Higher ship grade required", play.Do(Shop, Rooms, Item + "#4", "show"));	// the mine needs grade 2
+			Assert.Contains("Alert/Label: More starcoins required", play.Do(Item, "show"));		// the bridge costs 200
+			string cancelled = play.Do(Item + "#3", "tap TileStructure(Clone)#11", Second, "wait 1", "show");
+			Assert.DoesNotContain("RoomSleeping(Clone)#2", cancelled);
+			Assert.Contains("CoinsLabel: 150", cancelled);
+			Assert.Equal(4, Count(Saved(play), "<RoomData>"));
+		}
+
+		[Fact]
+		public void MoveRoomByDraggingOntoStructureTiles()
+		{
+			Play play = Aboard(Layout(Tile(3, -4)));
+			play.Do("tap RoomStasis(Clone)", "drag RoomStasis(Clone) TileStructure(Clone)#11", OK, "wait 1");
+			Assert.Contains("CoinsLabel: 5000", play.Show());
+			Assert.Contains("<gridCol>3</gridCol>\n      <gridRow>-4</gridRow>\n      <roomID>ROOM_STASIS</roomID>", Saved(play));
+		}
+	}
+}
