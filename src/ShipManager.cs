@@ -2252,6 +2252,7 @@ public class ShipManager : MonoBehaviour
 				// The save entry is found by the anchor cell, so two rooms saved at one anchor
 				// would be ambiguous.
 				SaveManager.ShipLayoutData.RemoveRoomAtGridPos(m_activeRoom.AnchorTile.gridCol, m_activeRoom.AnchorTile.gridRow);
+				SaveManager.RequestSaveShip();
 			}
 			Destroy(m_activeRoom.gameObject);
 			m_activeRoom = null;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -104,6 +105,86 @@ namespace Tests
 			play.Do("tap RoomStasis(Clone)", "drag RoomStasis(Clone) TileStructure(Clone)#11", OK, "wait 1");
 			Assert.Contains("CoinsLabel: 5000", play.Show());
 			Assert.Contains("<gridCol>3</gridCol>\n      <gridRow>-4</gridRow>\n      <roomID>ROOM_STASIS</roomID>", Saved(play));
+		}
+
+		[Fact]
+		public void ConstructionFinishesInPlayAndAtLoad()
+		{
+			DateTime started = DateTime.Now.AddSeconds(-296);		// a classroom takes 300 s; the lab's time is long past
+			Play play = Aboard(Layout(Tile(3, 0) + Tile(3, -4), "", Room("ROOM_CLASS", 3, 0, started) + Room("ROOM_LAB", 3, -4, started.AddHours(-1))));
+			Assert.Equal(1, Count(play.Show(), "BuildProgress(Clone)/Thumb/Label"));
+			Assert.Equal(1, Count(Saved(play), "<underConstruction>true"));		// the lab finished at load
+			System.Threading.Thread.Sleep(started.AddSeconds(300.5) - DateTime.Now);
+			string done = play.Do("wait 1", "show");
+			Assert.DoesNotContain("BuildProgress", done);
+			Assert.DoesNotContain("TutorialOverlay", done);		// the mining tutorial was seen already
+		}
+
+		[Fact]
+		public void SalvageRoomRefundsThreeQuartersAndDropsIt()
+		{
+			Play play = Aboard(Layout(Tile(3, 0), "", Room("ROOM_CLASS", 3, 0)));
+			string popup = play.Do("tap RoomClass(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "show");
+			Assert.Contains("refund you 225 Starcoins", popup);
+			string after = play.Do("click UI Root/GenericPopup/OKButton", "wait 3", "show");
+			Assert.Contains("CoinsLabel: 5225", after);
+			Assert.DoesNotContain("RoomClass", after);
+			Assert.DoesNotContain("ROOM_CLASS", Saved(play));
+		}
+
+		[Fact]
+		public void BuyStructureTileOnTheFringe()
+		{
+			Play play = Aboard(Layout());
+			int fringe = Count(play.Do(Shop, Tiles, Item, "show"), "world TileFringe(Clone)");
+			Assert.NotEqual(0, fringe);
+			play.Do(OK, Second, "wait 1");		// OK buys one and offers the next; Cancel stops
+			string ship = play.Show();
+			Assert.Contains("CoinsLabel: 4980", ship);		// twice the ten tiles
+			Assert.Equal(11, Count(ship, "world TileStructure(Clone)"));
+			Assert.Equal(11, Count(Saved(play), "<TileData>"));
+			// it took the fringe cell (1,0) under the quarters, and its ring added (2,0)
+			Assert.Equal(fringe, Count(play.Do(Shop, Tiles, Item, "show"), "world TileFringe(Clone)"));
+		}
+
+		[Fact]
+		public void BuyDeckTileConnectsTheEngine()
+		{
+			Play play = Aboard(Layout());
+			Assert.True(Find(play, "RoomEngine(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
+			play.Do(Shop, Tiles, Item + "#2", "tap TileStructure(Clone)#5", OK, Second, "wait 1");	// between quarters and stasis
+			string ship = play.Show();
+			Assert.Contains("CoinsLabel: 4990", ship);
+			Assert.Contains("world TileDeck(Clone)\n", ship);
+			Assert.False(Find(play, "RoomEngine(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
+			Assert.Contains("<deckTiles>\n    <TileData>", Saved(play));
+		}
+
+		[Fact]
+		public void RoomStateIconsShowUnstaffedAndDisconnected()
+		{
+			Play play = Aboard(Layout(Tile(3, 1) + Tile(3, -4), "", Room("ROOM_CLASS", 3, 1) + Room("ROOM_CLUB", 3, -4)));
+			play.Do("wait 1");
+			Assert.True(Find(play, "RoomClass(Clone)/UnstaffedRoomIcon(Clone)").activeSelf);		// beside the quarters, nobody teaches
+			Assert.False(Find(play, "RoomClass(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
+			Assert.True(Find(play, "RoomClub(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);		// no way from the quarters
+			Assert.False(Find(play, "RoomClub(Clone)/UnstaffedRoomIcon(Clone)").activeSelf);
+		}
+
+		[Fact]
+		public void RoomActionButtonsOpenTheirScreens()
+		{
+			Play play = Aboard(Layout(Tile(3, 1) + Tile(3, -3) + Tile(-3, 1) + Tile(-3, -3), "",
+				Room("ROOM_CLUB", 3, 1) + Room("ROOM_PRIVATE", 3, -3) + Room("ROOM_MINE", -3, 1) + Room("ROOM_LAB", -3, -3)));
+			foreach (string[] c in new[] { new[] { "RoomStasis", "Revive", "StasisOverlay" }, new[] { "RoomBridge", "Navigate", "NavigationOverlay" },
+				new[] { "RoomClub", "Dating", "DateOverlay" }, new[] { "RoomPrivate", "Booking", "PrivateTimeOverlay" },
+				new[] { "RoomMine", "Minefield", "StarcoinMinefieldScreen" }, new[] { "RoomLab", "Research", "ResearchCollection" } })
+			{
+				Match action = Regex.Match(play.Do("tap " + c[0] + "(Clone)", "show"), @"(UI Root/RoomOverlay/RoomButton\(Clone\)\S*)/Label: " + c[1] + "\n");
+				Assert.True(action.Success, c[0]);
+				Assert.Contains("UI Root/" + c[2] + "/", play.Do("click " + action.Groups[1].Value, "wait 1", "show"));
+				Assert.DoesNotContain("UI Root/" + c[2] + "/", play.Do("click UI Root/" + c[2] + "/CloseButton", "wait 1", "show"));
+			}
 		}
 	}
 }
