@@ -186,5 +186,33 @@ namespace Tests
 				Assert.DoesNotContain("UI Root/" + c[2] + "/", play.Do("click UI Root/" + c[2] + "/CloseButton", "wait 1", "show"));
 			}
 		}
+
+		[Fact]
+		public void CameraPansAndZoomsUnlessAScreenBlocks()
+		{
+			Play play = Aboard(Layout());
+			dynamic cam = play.Static("UnityEngine.Camera", "main");
+			float x = cam.transform.position.x, size = cam.orthographicSize;
+			play.Do("drag Background RoomEngine(Clone)", "wait 1");
+			Assert.NotEqual(x, (float)cam.transform.position.x);
+			play.Do("pinch 400", "wait 1");
+			Assert.True(cam.orthographicSize < size && cam.orthographicSize >= 4f);
+			play.Do("pinch -150", "pinch -150", "pinch -150", "pinch -150", "pinch -150", "wait 1");
+			Assert.Equal(12f, (float)cam.orthographicSize);
+			x = cam.transform.position.x;
+			play.Do(Shop, "drag Background RoomBridge(Clone)", "pinch 400", "wait 1");
+			Assert.Equal(x, (float)cam.transform.position.x);
+			Assert.Equal(12f, (float)cam.orthographicSize);
+		}
+
+		[Fact]
+		public void StaffedMineFillsAndItsAlertPays()
+		{
+			Play play = Aboard(Layout(Tile(3, 1), "", Room("ROOM_MINE", 3, 1, null, "<resourcesHeld>9</resourcesHeld>")));
+			play.Do("tap Person(Clone)", "click UI Root/PersonOverlay/AssignButton", "tap RoomMine(Clone)");
+			Assert.Contains("button UI Root/OSD/CollectAlert(Clone)\n", play.WaitFor("CollectAlert", 60));
+			play.Do("click UI Root/OSD/CollectAlert(Clone)");
+			Assert.Contains("CoinsLabel: 5010", play.WaitFor("CoinsLabel: 5010"));
+		}
 	}
 }
