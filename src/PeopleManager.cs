@@ -20,6 +20,8 @@ public class PeopleManager : MonoBehaviour
 	private CharacterData			m_spawnThisCharacterFromStasis;
 	private PersonBehaviour			m_moveThisCharacterInStasis;
 	private PersonBehaviour			m_moveThisCharacterToQuarters;
+	private ChildBehaviour			m_moveThisChildToQuarters;
+	private bool					m_childWalksToQuarters;
 
 
 	#region Startup
@@ -539,6 +541,13 @@ public class PeopleManager : MonoBehaviour
 			
 		}
 
+		// a newborn moves once its Start has registered the animations that walking plays
+		if (m_moveThisChildToQuarters != null)
+		{
+			m_moveThisChildToQuarters.MoveToRoom(m_shipManager.GetNearestRoomToPos(m_moveThisChildToQuarters.transform.position, ShopManager.ShopID.ROOM_SLEEPING), m_childWalksToQuarters, true);
+			m_moveThisChildToQuarters = null;
+		}
+
 		//if child becomes 16 years old, spawn them as a PersonBehaviour then remove them as a ChildBehaviour
 		ChildBehaviour childToRemove = null;
 		foreach (ChildBehaviour child in m_children)
@@ -688,7 +697,8 @@ public class PeopleManager : MonoBehaviour
 
 		ChildBehaviour newChild = CreateChildFromData(assignCharDat, childPos);
 		// The second flag is true only for children of about age 4 or less.
-		newChild.MoveToRoom(m_shipManager.GetNearestRoomToPos(childPos, ShopManager.ShopID.ROOM_SLEEPING), (startingAge < 4.1f), true);
+		m_moveThisChildToQuarters = newChild;
+		m_childWalksToQuarters = (startingAge < 4.1f);
 		m_children.Add(newChild);
 		m_progressionManager.ProcessPopulationIncrease(GetTotalPopulation());
 		SaveManager.CharactersData.AddNewCharacterToList(assignCharDat);

@@ -1,0 +1,245 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Dates, private time, pregnancy and birth, school and growing up, on a hand-made ship: the starting
+	/// column plus a club, a private room and a class room beside it. Game time follows the real clock (one game
+	/// year is two real hours), so each stage is saved as begun just short of its end.</summary>
+	public class FamilyTests
+	{
+		const string Overlay = "label UI Root/PersonOverlay/CharacterContainer/";
+		static DateTime Now { get { return DateTime.Now; } }
+
+		/// <summary>Dating, at full compatibility, turns into a partnership after a quarter game year (30 real minutes).</summary>
+		[Fact]
+		public void DatingCoupleBecomesPartners()
+		{
+			Play play = Ship(11, Adult(0, "Adam", "Smith", true, 36, "DATING", 1, Minutes(30)), Adult(1, "Eve", "Jones", false, 30, "DATING", 0, Minutes(30)));
+			play.Do("tap Person(Clone)", "wait 0.5");
+			Assert.Contains(Overlay + "StatusPanel/RelationshipLabel: Dating: Eve Jones", play.Show());
+			Assert.Contains(Overlay + "StatusPanel/RelationshipLabel: Partner: Eve Jones", play.WaitFor("Partner: Eve", 1200));
+			play.Do("wait 6");
+			Assert.Equal(2, Regex.Matches(File.ReadAllText(Path.Combine(play.Data, "characters.xml")), "<relationship>PARTNER<").Count);
+		}
+
+		/// <summary>The club's Dating action: adults listed, the performer on stage can't be picked, a poor match keeps
+		/// OK disabled, a good one arranges the date; with no performer the venue says so.</summary>
+		[Fact]
+		public void ClubArrangesADate()
+		{
+			Play play = Ship(11, Adult(0, "Adam", "Smith", true, 36), Adult(1, "Eve", "Jones", false, 30), Adult(2, "Bob", "Hill", true, 40),
+				Adult(3, "Pat", "Doe", true, 40, job: "PERFORMER"), Child(4, "Kim", 10));
+			play.Do("wait 30");
+			string shown = Dialog(play, "RoomClub(Clone)", "Dating");
+			const string list = "UI Root/DateOverlay/ListContainer/";
+			string[] names = { "Adam Smith", "Eve Jones", "Bob Hill", "Pat Doe" };
+			for (int i = 0; i < names.Length; i++)
+				Assert.Contains(list + "ScrollView1/Item1Button(Clone)" + (i == 0 ? "" : "#" + (i + 1)) + "/ItemLabel: " + names[i], shown);
+			Assert.DoesNotContain("Kim", shown);
+			Assert.Contains(list + "Info1Label: Age: 36", shown);
+
+			play.Do("click " + list + "ScrollView2/Item2Button(Clone)#4");
+			Assert.Contains(list + "Character2Label: Adam Smith", play.Show());
+			play.Do("click " + list + "ScrollView2/Item2Button(Clone)#3");
+			shown = play.Show();
+			Assert.Contains("label UI Root/DateOverlay/Heart/Label: 0%", shown);
+			Assert.Contains("button UI Root/DateOverlay/OKButton (disabled)", shown);
+			play.Do("click " + list + "ScrollView2/Item2Button(Clone)#2");
+			shown = play.Show();
+			Assert.Contains(list + "Info2Label: Age: 30", shown);
+			Assert.Contains("label UI Root/DateOverlay/Heart/Label: 100%", shown);
+			play.Do("click UI Root/DateOverlay/OKButton", "wait 6", "click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)");
+			shown = play.Show();
+			Assert.DoesNotContain("DateOverlay", shown);
+			Assert.Contains("ObjectiveRewardButton/Label: Collect", shown);
+			string saved = File.ReadAllText(Path.Combine(play.Data, "characters.xml"));
+			Assert.Contains("<relationship>DATING</relationship>\n      <partnerID>1</partnerID>", saved.Replace("\r", ""));
+			Assert.Contains("<relationship>DATING</relationship>\n      <partnerID>0</partnerID>", saved.Replace("\r", ""));
+
+			play = Ship(11, Adult(0, "Adam", "Smith", true, 36), Adult(1, "Eve", "Jones", false, 30));
+			Assert.Contains("DateOverlay/UnstaffedPanel/Label: There is currently no show playing at this venue", Dialog(play, "RoomClub(Clone)", "Dating"));
+		}
+
+		/// <summary>The private room's Booking lists couples; OK sends them there, and the woman comes back pregnant.</summary>
+		[Fact]
+		public void PrivateTimeLeadsToPregnancy()
+		{
+			Play play = Ship(14, Adult(0, "Adam", "Smith", true, 36, "PARTNER", 1), Adult(1, "Eve", "Jones", false, 30, "PARTNER", 0), Adult(2, "Bob", "Hill", true, 40));
+			string shown = Dialog(play, "RoomPrivate(Clone)", "Booking");
+			Assert.Contains("label UI Root/PrivateTimeOverlay/ScrollView/ItemButton(Clone)/ItemLabel: Adam and Eve\n", shown);
+			Assert.DoesNotContain("ItemButton(Clone)#2", shown);
+			play.Do("click UI Root/PrivateTimeOverlay/OKButton", "wait 10");
+			Assert.Contains("PrivateTimeOverlay/UnavailableLabel: This room is already in use", Dialog(play, "RoomPrivate(Clone)", "Booking"));
+			play.Do("click UI Root/PrivateTimeOverlay/CloseButton", "wait 1", "click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)");
+			Assert.Contains("ObjectiveRewardButton/Label: Collect", play.Show());
+			play.Do("wait 300");
+			Assert.Contains("<relationship>PREGNANT</relationship>", File.ReadAllText(Path.Combine(play.Data, "characters.xml")));
+		}
+
+		/// <summary>Maternity clothes until the baby comes (three quarters of a game year), then the baby is carried and
+		/// BABY_BORN completes "Little One".</summary>
+		[Fact]
+		public void PregnancyEndsWithABaby()
+		{
+			Play play = Ship(15, Adult(0, "Adam", "Smith", true, 36, "PARTNER", 1), Adult(1, "Eve", "Jones", false, 30, "PREGNANT", 0, Minutes(90)));
+			Assert.Equal("clothesPregnant", Sprite(play, "Person(Clone)#2/clothes"));
+			play.Do("click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)");
+			Assert.Contains("ObjectiveRewardButton/Label: How?", play.Show());
+			play.Do("click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)");
+			for (int i = 0; i < 1200 && Sprite(play, "Person(Clone)#2/clothes") == "clothesPregnant"; i++) play.Do("wait 1");
+			Assert.Equal("clothesUnemployed", Sprite(play, "Person(Clone)#2/clothes"));
+			play.Do("click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)");
+			Assert.Contains("ObjectiveRewardButton/Label: Collect", play.Show());
+			Assert.True(((dynamic)play.Static("Host.Session", "Find", "Person(Clone)#2/baby")).activeSelf);
+		}
+
+		/// <summary>Four game years after the baby arrives a child is born with the family surname, goes to the quarters
+		/// and is saved.</summary>
+		[Fact]
+		public void ChildIsBornToTheFamily()
+		{
+			Play play = Ship(15, Adult(0, "Bob", "Hill", true, 36, "PARTNER", 1), Adult(1, "Ann", "Moss", false, 30, "WITH_BABY", 0, Minutes(480)));
+			Assert.DoesNotContain("Child(Clone)", play.Show());
+			Assert.Contains("world Child(Clone)\n", play.WaitFor("Child(Clone)", 1200));
+			play.Do("tap Child(Clone)", "wait 0.5");
+			string shown = play.WaitFor("Status: Sleeping", 60);
+			Assert.Matches(Overlay + "NameLabel: \\w+ Hill\n", shown);
+			Assert.Contains(Overlay + "AgeLabel: Age: 4\n", shown);
+			Assert.Contains(Overlay + "StatusPanel/StatusLabel: Status: Sleeping", shown);
+			Assert.Equal(2, Regex.Matches(File.ReadAllText(Path.Combine(play.Data, "characters.xml")), "<surname>Hill<").Count);
+			Assert.DoesNotContain("Exception", play.Log);
+		}
+
+		/// <summary>A child studies while the class room has its teacher (CHILD_START_LESSON completes "School Day"),
+		/// collects an aptitude at the study cap, and goes back to the quarters once the teacher is assigned elsewhere.</summary>
+		[Fact]
+		public void ChildStudiesWithATeacher()
+		{
+			Play play = Ship(17, Adult(0, "Tess", "Smith", false, 36, job: "TEACHER"), Child(1, "Kim", 10, 289.99f));
+			play.Do("wait 30", "tap Child(Clone)", "wait 0.5");
+			Assert.Contains(Overlay + "StatusPanel/StatusLabel: Status: Studying", play.Show());
+			play.Do("click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)");
+			Assert.Contains("ObjectiveRewardButton/Label: Collect", play.Show());
+			play.Do("click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)", "click UI Root/OSD/CollectAlert(Clone)", "wait 0.5");
+			Assert.Contains("label UI Root/OSD/CollectAlert(Clone)/Label: Attribute / Increase", play.Show());
+			play.Do("wait 6");
+			Assert.Contains("<aptitudes>\n        <int>5</int>\n        <int>5</int>\n        <int>5</int>", Saved(play, "Tess"));
+			Assert.DoesNotContain("<aptitudes>\n        <int>5</int>\n        <int>5</int>\n        <int>5</int>", Saved(play, "Kim"));
+
+			play.Do("tap Person(Clone)", "wait 0.5", "click UI Root/PersonOverlay/AssignButton", "tap RoomEngine(Clone)", "wait 1", "tap Child(Clone)", "wait 0.5");
+			Assert.Contains(Overlay + "StatusPanel/StatusLabel: Status: Walking", play.Show());
+			Assert.Contains(Overlay + "StatusPanel/StatusLabel: Status: Sleeping", play.WaitFor("Status: Sleeping", 60));
+		}
+
+		/// <summary>A child turning 16 becomes an adult in place, keeping name and data, and can be given a job.</summary>
+		[Fact]
+		public void ChildGrowsUpAndTakesAJob()
+		{
+			Play play = Ship(11, Adult(0, "Tess", "Smith", false, 36), Child(1, "Kim", 16 - 10 / 7200.0));
+			Assert.Contains("world Child(Clone)\n", play.Show());
+			string shown = play.WaitFor("Person(Clone)#2", 1200);
+			Assert.DoesNotContain("Child(Clone)", shown);
+			play.Do("tap Person(Clone)#2", "wait 0.5");
+			shown = play.Show();
+			Assert.Contains(Overlay + "NameLabel: Kim Lee", shown);
+			Assert.Contains(Overlay + "AgeLabel: Age: 16", shown);
+			play.Do("click UI Root/PersonOverlay/AssignButton", "tap RoomEngine(Clone)", "wait 30", "tap Person(Clone)#2", "wait 0.5");
+			Assert.Contains(Overlay + "StatusPanel/JobLabel: Job: Engineer", play.Show());
+			play.Do("wait 6");
+			Assert.Contains("<job>ENGINEER</job>", Saved(play, "Kim"));
+			Assert.Contains("<surname>Lee</surname>", Saved(play, "Kim"));
+		}
+
+		// ---- set-up ----
+
+		/// <summary>Writes the crew, the ship and a profile with that objective active (those before it done), then plays.</summary>
+		static Play Ship(int objective, params string[] crew)
+		{
+			string data = Play.NewFolder();
+			string done = "";
+			for (int i = 1; i < objective; i++) done += "<int>" + i + "</int>";
+			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled><populationGrade>9</populationGrade><tutorialsSeen>"
+				+ string.Concat(System.Linq.Enumerable.Repeat("<boolean>true</boolean>", 12)) + "</tutorialsSeen><finishedObjectives>" + done
+				+ "</finishedObjectives><activeObjectives><int>" + objective + "</int><int>-1</int><int>-1</int></activeObjectives></Profile>");
+			string layout = "<ShipLayout><structureTiles>";
+			foreach (int[] t in new[] { new[] { 3, 1 }, new[] { 3, -3 }, new[] { 3, 4 }, new[] { 3, -1 } })
+				layout += Tile(t[0], t[1]);
+			for (int row = -5; row <= 4; row++) layout += Tile(0, row);
+			layout += "</structureTiles><deckTiles>" + Tile(0, -1) + Tile(3, -1) + "</deckTiles><rooms>";
+			foreach (string room in new[] { "NUM_TILE_TYPES 0 4", "ROOM_SLEEPING 0 1", "ROOM_STASIS 0 -3", "ROOM_ENGINE 0 -5", "ROOM_CLUB 3 1", "ROOM_PRIVATE 3 -3", "ROOM_CLASS 3 4" })
+			{
+				string[] r = room.Split(' ');
+				layout += "<RoomData><gridCol>" + r[1] + "</gridCol><gridRow>" + r[2] + "</gridRow><roomID>" + r[0] + "</roomID></RoomData>";
+			}
+			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), layout + "</rooms></ShipLayout>");
+			File.WriteAllText(Path.Combine(data, "characters.xml"), "<Characters><characterList>" + string.Concat(crew)
+				+ "</characterList><lastSavedTime>" + Time(Now) + "</lastSavedTime></Characters>");
+			Play play = new Play(data);
+			play.WaitFor("Connection successful");
+			play.Do("click UI Root/LoadingScreen/RadarButton");
+			play.WaitFor("CoinsLabel");
+			return play;
+		}
+
+		static string Tile(int col, int row)
+		{
+			return FormattableString.Invariant($"<TileData><tilePos><x>{1.28 * (col + row)}</x><y>{0.96 * (col - row)}</y><z>1</z></tilePos><gridCol>{col}</gridCol><gridRow>{row}</gridRow></TileData>");
+		}
+
+		/// <summary>A stage begun that many real minutes ago, less a few seconds for the start to load.</summary>
+		static DateTime Minutes(double minutes) { return Now.AddMinutes(-minutes).AddSeconds(10); }
+
+		static string Adult(int id, string forename, string surname, bool male, double age, string relationship = "SINGLE", int partner = -1,
+			DateTime stage = default, string job = "UNEMPLOYED")
+		{
+			return Character(id, forename, surname, male, age, job, relationship, partner, stage == default ? Now : stage, 0);
+		}
+
+		static string Child(int id, string forename, double age, float study = 0) { return Character(id, forename, "Lee", false, age, "UNEMPLOYED", "SINGLE", -1, Now, study); }
+
+		/// <summary>A character as CharacterData saves it; age in game years (two real hours each).</summary>
+		static string Character(int id, string forename, string surname, bool male, double age, string job, string relationship, int partner, DateTime stage, float study)
+		{
+			string floats = "", ints = "";
+			for (int i = 0; i < 6; i++) { floats += "<float>0</float>"; ints += "<int>0</int>"; }
+			return FormattableString.Invariant($@"<CharacterData><id>{id}</id><forename>{forename}</forename><surname>{surname}</surname>
+<birthDate>{Time(Now.AddHours(-2 * age))}</birthDate><isMale>{(male ? "true" : "false")}</isMale><hairColour><r>1</r><g>0</g><b>0</b><a>1</a></hairColour>
+<hairStyle>1</hairStyle><skinLightness>0.8</skinLightness><job>{job}</job><jobExperience><float>{study}</float>{floats}</jobExperience>
+<jobRank><int>0</int>{ints}</jobRank><wasOnDate>false</wasOnDate><relationship>{relationship}</relationship><partnerID>{partner}</partnerID>
+<relationshipStageStartedTime>{Time(stage)}</relationshipStageStartedTime><agePregnancyLastChecked>0</agePregnancyLastChecked>
+<ageAttributesLastUpdated>{(int)age}</ageAttributesLastUpdated><sexuality>{(male ? 0 : 1)}</sexuality><mood>0</mood><lastWokeTime>{Time(Now)}</lastWokeTime>
+<atStasis>false</atStasis><aptitudes><int>5</int><int>5</int><int>5</int><int>5</int><int>18</int></aptitudes></CharacterData>");
+		}
+
+		static string Time(DateTime t) { return t.ToString("o"); }
+
+		// ---- reading the screen and the saves ----
+
+		/// <summary>Taps the room, clicks its action button with that label, and returns what shows.</summary>
+		static string Dialog(Play play, string room, string action)
+		{
+			play.Do("tap " + room, "wait 0.5");
+			Match button = Regex.Match(play.Show(), "label (UI Root/RoomOverlay/[^\n]+)/Label: " + action + "\n");
+			Assert.True(button.Success, action);
+			play.Do("click " + button.Groups[1].Value, "wait 1");
+			return play.Show();
+		}
+
+		static string Sprite(Play play, string path)
+		{
+			dynamic go = play.Static("Host.Session", "Find", path);
+			return go.transform.renderer.sprite.name;
+		}
+
+		/// <summary>One character's saved entry, with plain line ends.</summary>
+		static string Saved(Play play, string forename)
+		{
+			string xml = File.ReadAllText(Path.Combine(play.Data, "characters.xml")).Replace("\r", "");
+			int start = xml.IndexOf("<forename>" + forename + "<");
+			return xml.Substring(start, xml.IndexOf("</CharacterData>", start) - start);
+		}
+	}
+}
