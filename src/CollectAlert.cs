@@ -107,6 +107,7 @@ public class CollectAlert : MonoBehaviour
 				m_attachedToChild.CharData.aptitudes[randAptitude]++;
 				// Aptitudes are capped at 20, so a child at 20 gains nothing.
 				m_attachedToChild.CharData.aptitudes[randAptitude] = Mathf.Min( m_attachedToChild.CharData.aptitudes[randAptitude], 20 );
+				m_attachedToChild.CharData.jobExperience[0] = 0.0f;		// study progress starts again, as a promotion's does
 				
 				SaveManager.CharactersData.GetCharacterByID(m_attachedToChild.CharData.id).aptitudes[randAptitude] = m_attachedToChild.CharData.aptitudes[randAptitude];
 				SaveManager.RequestSaveCharacters();

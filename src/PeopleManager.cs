@@ -696,6 +696,12 @@ public class PeopleManager : MonoBehaviour
 		}
 
 		ChildBehaviour newChild = CreateChildFromData(assignCharDat, childPos);
+		// saved before it reaches a bed, so it keeps the tile it is born on as its last tile, which resuming its day reads
+		TileBehaviour birthTile = m_shipManager.GetTileAtPoint(childPos);
+		assignCharDat.lastTile = new TileData();
+		assignCharDat.lastTile.tilePos = birthTile.transform.position;
+		assignCharDat.lastTile.gridCol = birthTile.gridCol;
+		assignCharDat.lastTile.gridRow = birthTile.gridRow;
 		// The second flag is true only for children of about age 4 or less.
 		m_moveThisChildToQuarters = newChild;
 		m_childWalksToQuarters = (startingAge < 4.1f);

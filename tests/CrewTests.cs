@@ -34,6 +34,23 @@ namespace Tests
 			Assert.DoesNotContain("Exception", play.Log);
 		}
 
+		/// <summary>A new crew saved before anyone has entered a room (the app closed just after the ship first shows) is put to bed
+		/// when the next run falls in their sleep.</summary>
+		[Fact]
+		public void NewCrewClosedAtOnceSleepsOnTheNextRun()
+		{
+			Play first = new Play();
+			first.WaitFor("Connection successful");
+			first.Do("click UI Root/LoadingScreen/RadarButton");
+			first.WaitFor("CoinsLabel");
+			Assert.DoesNotContain("<lastTile>", Characters(first));
+			for (int i = 0; i < 3; i++) EditCharacter(first, i, x => Regex.Replace(x, "<lastWokeTime>.*?</lastWokeTime>", "<lastWokeTime>" + Ago(0.085) + "</lastWokeTime>"));
+			Play play = Board(new Play(first.Data, first.Cloud));
+			play.Do("tap Person(Clone)", "wait 1");
+			Assert.Contains("StatusLabel: Status: Sleeping", play.Show());
+			Assert.DoesNotContain("Exception", play.Log);
+		}
+
 		/// <summary>A tap shows the info panel with its status lines; the tabs show personality and job lines; close or a tap on space hides it.</summary>
 		[Fact]
 		public void SelectingAPersonShowsTheInfoPanel()

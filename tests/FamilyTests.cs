@@ -113,6 +113,23 @@ namespace Tests
 			Assert.DoesNotContain("Exception", play.Log);
 		}
 
+		/// <summary>A newborn saved on its way to the quarters resumes its day when the game is closed at once and played again
+		/// a minute later, while it would be at school.</summary>
+		[Fact]
+		public void NewbornResumesItsDayOnTheNextRun()
+		{
+			Play play = Ship(15, Adult(0, "Bob", "Hill", true, 36, "PARTNER", 1), Adult(1, "Ann", "Moss", false, 30, "WITH_BABY", 0, Minutes(480)));
+			play.WaitFor("Child(Clone)", 1200);
+			string path = Path.Combine(play.Data, "characters.xml");
+			File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "<(lastWokeTime|lastSavedTime)>(.*?)<", m => $"<{m.Groups[1]}>{Time(DateTime.Parse(m.Groups[2].Value).AddMinutes(-1))}<"));
+			play = new Play(play.Data, play.Cloud);
+			play.WaitFor("Connection successful");
+			play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3", "tap Child(Clone)", "wait 0.5");
+			Assert.Contains(Overlay + "StatusPanel/StatusLabel: Status: Idle", play.Show());
+			Assert.Contains(": resume studying", play.Log);
+			Assert.DoesNotContain("Exception", play.Log);
+		}
+
 		/// <summary>A child studies while the class room has its teacher (CHILD_START_LESSON completes "School Day"),
 		/// collects an aptitude at the study cap, and goes back to the quarters once the teacher is assigned elsewhere.</summary>
 		[Fact]
@@ -126,6 +143,7 @@ namespace Tests
 			play.Do("click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)", "click UI Root/OSD/CollectAlert(Clone)", "wait 0.5");
 			Assert.Contains("label UI Root/OSD/CollectAlert(Clone)/Label: Attribute / Increase", play.Show());
 			play.Do("wait 6");
+			Assert.DoesNotContain("CollectAlert", play.Show());		// study starts again from nothing
 			Assert.Contains("<aptitudes>\n        <int>5</int>\n        <int>5</int>\n        <int>5</int>", Saved(play, "Tess"));
 			Assert.DoesNotContain("<aptitudes>\n        <int>5</int>\n        <int>5</int>\n        <int>5</int>", Saved(play, "Kim"));
 
