@@ -2348,10 +2348,13 @@ public class PersonBehaviour : MonoBehaviour
 			float sleepTime = newTime - ( m_pathDuration * 2.0f ) - m_workDuration - m_recDuration;
 			m_condition = sleepTime * SLEEP_CONDITION_REGEN;
 
-			// Could not path from the last occupied tile to here: condition drops to 0 and the person
-			// stays in their previous room so they sleep there. The last tile is read only when they
-			// were in a room, which saved it; crew saved before first entering a room have none.
-			if ( wasInRoom != null && m_shipManager.GetPathFromTileToTile( m_shipManager.GetTileAtGridLocation( ShopManager.ShopID.NO_ITEM, m_charData.lastTile.gridCol, m_charData.lastTile.gridRow, true ), m_currentTile ).Count == 0 )
+			// Uses the last occupied tile, not favouredSleepTile, despite the variable name. Crew saved
+			// before first entering a room have none, but then they were in no room either.
+			TileBehaviour favouredSleepTile = wasInRoom != null ? m_shipManager.GetTileAtGridLocation( ShopManager.ShopID.NO_ITEM, m_charData.lastTile.gridCol, m_charData.lastTile.gridRow, true ) : null;
+			
+			// Could not path from the last tile to here: condition drops to 0 and the person stays
+			// in their previous room so they sleep there.
+			if ( wasInRoom != null && m_shipManager.GetPathFromTileToTile( favouredSleepTile, m_currentTile ).Count == 0 )
 			{
 				Debug.LogWarning( "Cannot path to sleeping quarters" );
 				m_condition = 0;
