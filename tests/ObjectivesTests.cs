@@ -47,12 +47,13 @@ namespace Tests
 			return sprite.gameObject.activeInHierarchy ? sprite.spriteName : "";
 		}
 
-		/// <summary>Quits a first run, edits the saved ship (a pattern replaced), and starts again on the same saves.</summary>
-		static Play Rebuilt(Play first, string pattern, string with)
+		/// <summary>Quits a first run, edits the saved ship (each pattern replaced by the text after it), and starts again on the same saves.</summary>
+		static Play Rebuilt(Play first, params string[] edits)
 		{
 			first.Do("quit");
 			string layout = Path.Combine(first.Data, "ship_layout.xml");
-			File.WriteAllText(layout, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(layout), pattern, with));
+			for (int i = 0; i < edits.Length; i += 2)
+				File.WriteAllText(layout, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(layout), edits[i], edits[i + 1]));
 			Play play = new Play(first.Data, first.Cloud);
 			play.WaitFor("Connection successful");
 			play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3");
@@ -77,6 +78,20 @@ namespace Tests
 		}
 
 		static string Profile(Play play) { return File.ReadAllText(Path.Combine(play.Data, "profile.xml")); }
+
+		/// <summary>Edits for Rebuilt: a structure tile and a room on it (extra: more RoomData, e.g. construction) added to the saved ship.</summary>
+		static string[] RoomOnNewTile(int col, int row, string room, string extra = "")
+		{
+			string tile = string.Format(System.Globalization.CultureInfo.InvariantCulture, "<TileData><tilePos><x>{0}</x><y>{1}</y><z>1</z></tilePos><gridCol>{2}</gridCol><gridRow>{3}</gridRow></TileData>",
+				1.28f * (col + row), 0.96f * (col - row), col, row);
+			return new[] { "</structureTiles>", tile + "</structureTiles>", "</rooms>", "<RoomData><gridCol>" + col + "</gridCol><gridRow>" + row + "</gridRow><roomID>" + room + "</roomID>" + extra + "</RoomData></rooms>" };
+		}
+
+		/// <summary>Taps a person, Assign, then the room; waits for the panel to go.</summary>
+		static void Assign(Play play, string person, string room)
+		{
+			play.Do("tap " + person, "wait 1", "click UI Root/PersonOverlay/AssignButton", "tap " + room, "wait 3");
+		}
 
 		/// <summary>Saved active objectives come back as buttons with their task icons; a completed one has a tick.</summary>
 		[Fact]
@@ -238,6 +253,60 @@ namespace Tests
 			Assert.Contains("RankSprite/TargetsLabel: Population: 4\n", shown);
 			Assert.Equal(145, (int)UISprite(play, Osd + "RankSprite/ProgressSprite").width);
 			Assert.Contains("<populationGrade>1</populationGrade>", Profile(play));
+			Assert.Equal("tickIcon", Sprite(play, Button + "/StarSprite"));
+		}
+
+		/// <summary>A deck tile to the engine and an engineer, a club finishing construction and its performer, then a job for the last
+		/// idle colonist complete "Engine Room", "Music Club" and "Idle Hands" (which came in because someone was unemployed).</summary>
+		[Fact]
+		public void BuildingAndStaffingCompleteTheirObjectives()
+		{
+			System.DateTime started = System.DateTime.Now.AddSeconds(-190);		// a club takes 200 s
+			Play play = Rebuilt(Ship(Objectives("1 2 4 5 6 7 8", "3 10 -1") + AllTipsSeen),
+				RoomOnNewTile(3, 1, "ROOM_CLUB", "<constructionTime>" + started.ToString("o") + "</constructionTime><underConstruction>true</underConstruction>"));
+			Assert.Contains("ObjectiveHeader: Idle Hands\n", play.Do("click " + Button + "#3", "show"));		// seen now: no star
+			play.Do("click " + Button + "#3");
+			System.Threading.Thread.Sleep(started.AddSeconds(200.5) - System.DateTime.Now);
+			play.Do("wait 1", "click UI Root/OSD/ShopButton", "click UI Root/ShopScreen/CategoriesContainer/CategoryButton2", "click UI Root/ShopScreen/ScrollMenuPanel/ItemButton(Clone)#2",
+				"tap TileStructure(Clone)#5", "click UI Root/RoomOverlay/RoomButton(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "wait 1");
+			Assert.DoesNotContain("BuildProgress", play.Show());
+			Assign(play, "Person(Clone)", "RoomEngine(Clone)");
+			Assign(play, "Person(Clone)#2", "RoomClub(Clone)");
+			play.Do("wait 20");
+			Assert.Equal(new[] { "tickIcon", "tickIcon", "" }, new[] { Sprite(play, Button + "/StarSprite"), Sprite(play, Button + "#2/StarSprite"), Sprite(play, Button + "#3/StarSprite") });
+			Assign(play, "Person(Clone)#3", "RoomBridge(Clone)");
+			play.Do("wait 20");
+			Assert.Equal("tickIcon", Sprite(play, Button + "#3/StarSprite"));
+		}
+
+		/// <summary>The ship grade reached in play brings "Laboratory" only when a collect frees a slot; a researcher completes it.
+		/// "Probe Network" needs a second probe out at the same time.</summary>
+		[Fact]
+		public void GradeBringsTheLabAndTwoProbesCompleteTheNetwork()
+		{
+			string space = "<spaceObjects><SpaceObject><galaxyPosition><x>3</x><y>1</y></galaxyPosition></SpaceObject><SpaceObject><galaxyPosition><x>1</x><y>3</y></galaxyPosition></SpaceObject></spaceObjects>";
+			Play first = Ship(Objectives("2 3 4 5 6 7 8 9 10 11 12 13 14 15 16 17 19", "1 -1 -1") + AllTipsSeen + space + "<firstProbeDeployed>true</firstProbeDeployed>");
+			first.Do("tap RoomStasis(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "wait 1", "click UI Root/StasisOverlay/ReviveButton", "wait 6");
+			System.DateTime started = System.DateTime.Now.AddSeconds(-95);		// the revive resumes as 100 s
+			string[] edits = RoomOnNewTile(3, 1, "ROOM_LAB");
+			Play play = Rebuilt(first, edits[0], edits[1], edits[2], edits[3], "<productionTime>[^<]*</productionTime>\\s*<inProduction>true",
+				"<productionTime>" + started.ToString("o") + "</productionTime><inProduction>true");
+			Assert.DoesNotContain("New Grade", play.Show());
+			System.Threading.Thread.Sleep(started.AddSeconds(100.5) - System.DateTime.Now);
+			play.WaitFor("New Grade Achieved");
+			Assert.DoesNotContain(Button + "#3", play.Do("click UI Root/GenericPopup/OKButton", "wait 1", "show"));
+			play.Do("click " + Button, "click " + Reward, "wait 3");
+			Assert.Contains("ObjectiveHeader: Laboratory\n", play.Do("click " + Button + "#2", "show"));
+			play.Do("click " + Button + "#2");
+			Assign(play, "Person(Clone)", "RoomLab(Clone)");
+			Assign(play, "Person(Clone)#2", "RoomBridge(Clone)");
+			play.Do("wait 20");
+			Assert.Equal("tickIcon", Sprite(play, Button + "#2/StarSprite"));
+
+			const string Nav = "UI Root/NavigationOverlay/";
+			play.Do("tap RoomBridge(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "wait 1", "click " + Nav + "RadarSprite/TargetButton1", "click " + Nav + "ProbePopup/OKButton", "wait 1");
+			Assert.NotEqual("tickIcon", Sprite(play, Button + "/StarSprite"));
+			play.Do("click " + Nav + "RadarSprite/TargetButton2", "click " + Nav + "ProbePopup/OKButton", "wait 1");
 			Assert.Equal("tickIcon", Sprite(play, Button + "/StarSprite"));
 		}
 	}
