@@ -13,23 +13,6 @@ namespace Tests
 			Tiles = "click UI Root/ShopScreen/CategoriesContainer/CategoryButton2", Item = "click UI Root/ShopScreen/ScrollMenuPanel/ItemButton(Clone)",
 			OK = "click UI Root/RoomOverlay/RoomButton(Clone)", Second = "click UI Root/RoomOverlay/RoomButton(Clone)#2";
 
-		/// <summary>A saved ship: the new-game column of structure tiles (col 0, rows -5..4) and its four rooms, plus extras.</summary>
-		static string Layout(string tiles = "", string decks = "", string rooms = "")
-		{
-			StringBuilder column = new StringBuilder();
-			for (int row = -5; row <= 4; row++) column.Append(Tile(0, row));
-			return "<ShipLayout><structureTiles>" + column + tiles + "</structureTiles><deckTiles>" + decks + "</deckTiles><rooms>"
-				+ Room("NUM_TILE_TYPES", 0, 4) + Room("ROOM_SLEEPING", 0, 1) + Room("ROOM_STASIS", 0, -3) + Room("ROOM_ENGINE", 0, -5) + rooms + "</rooms></ShipLayout>";
-		}
-
-		static string Tile(int col, int row) =>
-			$"<TileData><tilePos><x>{1.28f * (col + row)}</x><y>{0.96f * (col - row)}</y><z>1</z></tilePos><gridCol>{col}</gridCol><gridRow>{row}</gridRow></TileData>";
-
-		/// <summary>A room; started (when given) is when its construction began.</summary>
-		static string Room(string id, int col, int row, DateTime? started = null, string extra = "") =>
-			$"<RoomData><gridCol>{col}</gridCol><gridRow>{row}</gridRow><roomID>{id}</roomID>" + (started.HasValue
-				? $"<constructionTime>{started.Value:o}</constructionTime><underConstruction>true</underConstruction>" : "") + extra + "</RoomData>";
-
 		/// <summary>A player past the first objective (shop shown, intro and tutorials done) with the given ship, on board.</summary>
 		static Play Aboard(string layout, int coins = 5000)
 		{
@@ -41,9 +24,7 @@ namespace Tests
 				.Replace("<introEnabled>true", "<introEnabled>false").Replace("<totalCoins>500<", "<totalCoins>" + coins + "<").Replace(">false</boolean>", ">true</boolean>"));
 			File.WriteAllText(Path.Combine(first.Data, "ship_layout.xml"), layout);
 			Play play = new Play(first.Data, first.Cloud);
-			play.WaitFor("Connection successful");
-			play.Do("click UI Root/LoadingScreen/RadarButton");
-			play.WaitFor("CoinsLabel");
+			play.Board();
 			return play;
 		}
 
@@ -51,12 +32,11 @@ namespace Tests
 
 		static int Count(string text, string part) { int n = 0; for (int i = text.IndexOf(part); i >= 0; i = text.IndexOf(part, i + 1)) n++; return n; }
 
-		static dynamic Find(Play play, string path) => play.Static("Host.Session", "Find", path);
 
 		[Fact]
 		public void ShipLoadsTilesDeckRoomsAndResumesConstruction()
 		{
-			Play play = Aboard(Layout(Tile(3, 0), Tile(0, -1), Room("ROOM_CLASS", 3, 0, DateTime.Now)));
+			Play play = Aboard(Saves.Layout(Saves.Tile(3, 0), Saves.Tile(0, -1), Saves.Room("ROOM_CLASS", 3, 0, DateTime.Now)));
 			string ship = play.Show();
 			Assert.Equal(11, Count(ship, "world TileStructure(Clone)"));
 			Assert.Contains("world TileDeck(Clone)\n", ship);
@@ -65,14 +45,14 @@ namespace Tests
 			Assert.Matches(@"BuildProgress\(Clone\)/Thumb/Label: 4m 5\ds", ship);
 			Assert.DoesNotContain("world TileFringe", ship);		// the fringe shows only while building
 			// the deck between quarters and stasis opens a door to the stasis room above it; its right side stays walled
-			Assert.False(Find(play, "TileDeck(Clone)/wallTop").activeSelf);
-			Assert.True(Find(play, "TileDeck(Clone)/wallRight").activeSelf);
+			Assert.False(play.Find("TileDeck(Clone)/wallTop").activeSelf);
+			Assert.True(play.Find("TileDeck(Clone)/wallRight").activeSelf);
 		}
 
 		[Fact]
 		public void BuyAndPlaceRoomChargesAndSavesItUnderConstruction()
 		{
-			Play play = Aboard(Layout(Tile(3, 0)));
+			Play play = Aboard(Saves.Layout(Saves.Tile(3, 0)));
 			string preview = play.Do(Shop, Rooms, Item + "#3", "show");		// sleeping quarters, 100
 			Assert.Contains("world RoomSleeping(Clone)#2\n", preview);
 			Assert.Contains("button UI Root/RoomOverlay/RoomButton(Clone) (disabled)\n", preview);	// on the ship's own quarters: red
@@ -89,7 +69,7 @@ namespace Tests
 		[Fact]
 		public void ShopCancelLockedAndUnaffordableRoomsChargeNothing()
 		{
-			Play play = Aboard(Layout(Tile(3, 0)), 150);
+			Play play = Aboard(Saves.Layout(Saves.Tile(3, 0)), 150);
 			Assert.Contains("Alert/Label: Higher ship grade required", play.Do(Shop, Rooms, Item + "#4", "show"));	// the mine needs grade 2
 			Assert.Contains("Alert/Label: More starcoins required", play.Do(Item, "show"));		// the bridge costs 200
 			string cancelled = play.Do(Item + "#3", "tap TileStructure(Clone)#11", Second, "wait 1", "show");
@@ -101,7 +81,7 @@ namespace Tests
 		[Fact]
 		public void MoveRoomByDraggingOntoStructureTiles()
 		{
-			Play play = Aboard(Layout(Tile(3, -4)));
+			Play play = Aboard(Saves.Layout(Saves.Tile(3, -4)));
 			play.Do("tap RoomStasis(Clone)", "drag RoomStasis(Clone) TileStructure(Clone)#11", OK, "wait 1");
 			Assert.Contains("CoinsLabel: 5000", play.Show());
 			Assert.Contains("<gridCol>3</gridCol>\n      <gridRow>-4</gridRow>\n      <roomID>ROOM_STASIS</roomID>", Saved(play));
@@ -111,7 +91,7 @@ namespace Tests
 		public void ConstructionFinishesInPlayAndAtLoad()
 		{
 			DateTime started = DateTime.Now.AddSeconds(-296);		// a classroom takes 300 s; the lab's time is long past
-			Play play = Aboard(Layout(Tile(3, 0) + Tile(3, -4), "", Room("ROOM_CLASS", 3, 0, started) + Room("ROOM_LAB", 3, -4, started.AddHours(-1))));
+			Play play = Aboard(Saves.Layout(Saves.Tile(3, 0) + Saves.Tile(3, -4), "", Saves.Room("ROOM_CLASS", 3, 0, started) + Saves.Room("ROOM_LAB", 3, -4, started.AddHours(-1))));
 			Assert.Equal(1, Count(play.Show(), "BuildProgress(Clone)/Thumb/Label"));
 			Assert.Equal(1, Count(Saved(play), "<underConstruction>true"));		// the lab finished at load
 			System.Threading.Thread.Sleep(started.AddSeconds(300.5) - DateTime.Now);
@@ -123,7 +103,7 @@ namespace Tests
 		[Fact]
 		public void SalvageRoomRefundsThreeQuartersAndDropsIt()
 		{
-			Play play = Aboard(Layout(Tile(3, 0), "", Room("ROOM_CLASS", 3, 0)));
+			Play play = Aboard(Saves.Layout(Saves.Tile(3, 0), "", Saves.Room("ROOM_CLASS", 3, 0)));
 			string popup = play.Do("tap RoomClass(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "show");
 			Assert.Contains("refund you 225 Starcoins", popup);
 			string after = play.Do("click UI Root/GenericPopup/OKButton", "wait 3", "show");
@@ -135,7 +115,7 @@ namespace Tests
 		[Fact]
 		public void BuyStructureTileOnTheFringe()
 		{
-			Play play = Aboard(Layout());
+			Play play = Aboard(Saves.Layout());
 			int fringe = Count(play.Do(Shop, Tiles, Item, "show"), "world TileFringe(Clone)");
 			Assert.NotEqual(0, fringe);
 			play.Do(OK, Second, "wait 1");		// OK buys one and offers the next; Cancel stops
@@ -150,32 +130,32 @@ namespace Tests
 		[Fact]
 		public void BuyDeckTileConnectsTheEngine()
 		{
-			Play play = Aboard(Layout());
-			Assert.True(Find(play, "RoomEngine(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
+			Play play = Aboard(Saves.Layout());
+			Assert.True(play.Find("RoomEngine(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
 			play.Do(Shop, Tiles, Item + "#2", "tap TileStructure(Clone)#5", OK, Second, "wait 1");	// between quarters and stasis
 			string ship = play.Show();
 			Assert.Contains("CoinsLabel: 4990", ship);
 			Assert.Contains("world TileDeck(Clone)\n", ship);
-			Assert.False(Find(play, "RoomEngine(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
+			Assert.False(play.Find("RoomEngine(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
 			Assert.Contains("<deckTiles>\n    <TileData>", Saved(play));
 		}
 
 		[Fact]
 		public void RoomStateIconsShowUnstaffedAndDisconnected()
 		{
-			Play play = Aboard(Layout(Tile(3, 1) + Tile(3, -4), "", Room("ROOM_CLASS", 3, 1) + Room("ROOM_CLUB", 3, -4)));
+			Play play = Aboard(Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -4), "", Saves.Room("ROOM_CLASS", 3, 1) + Saves.Room("ROOM_CLUB", 3, -4)));
 			play.Do("wait 1");
-			Assert.True(Find(play, "RoomClass(Clone)/UnstaffedRoomIcon(Clone)").activeSelf);		// beside the quarters, nobody teaches
-			Assert.False(Find(play, "RoomClass(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
-			Assert.True(Find(play, "RoomClub(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);		// no way from the quarters
-			Assert.False(Find(play, "RoomClub(Clone)/UnstaffedRoomIcon(Clone)").activeSelf);
+			Assert.True(play.Find("RoomClass(Clone)/UnstaffedRoomIcon(Clone)").activeSelf);		// beside the quarters, nobody teaches
+			Assert.False(play.Find("RoomClass(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
+			Assert.True(play.Find("RoomClub(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);		// no way from the quarters
+			Assert.False(play.Find("RoomClub(Clone)/UnstaffedRoomIcon(Clone)").activeSelf);
 		}
 
 		[Fact]
 		public void RoomActionButtonsOpenTheirScreens()
 		{
-			Play play = Aboard(Layout(Tile(3, 1) + Tile(3, -3) + Tile(-3, 1) + Tile(-3, -3), "",
-				Room("ROOM_CLUB", 3, 1) + Room("ROOM_PRIVATE", 3, -3) + Room("ROOM_MINE", -3, 1) + Room("ROOM_LAB", -3, -3)));
+			Play play = Aboard(Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -3) + Saves.Tile(-3, 1) + Saves.Tile(-3, -3), "",
+				Saves.Room("ROOM_CLUB", 3, 1) + Saves.Room("ROOM_PRIVATE", 3, -3) + Saves.Room("ROOM_MINE", -3, 1) + Saves.Room("ROOM_LAB", -3, -3)));
 			foreach (string[] c in new[] { new[] { "RoomStasis", "Revive", "StasisOverlay" }, new[] { "RoomBridge", "Navigate", "NavigationOverlay" },
 				new[] { "RoomClub", "Dating", "DateOverlay" }, new[] { "RoomPrivate", "Booking", "PrivateTimeOverlay" },
 				new[] { "RoomMine", "Minefield", "StarcoinMinefieldScreen" }, new[] { "RoomLab", "Research", "ResearchCollection" } })
@@ -190,7 +170,7 @@ namespace Tests
 		[Fact]
 		public void CameraPansAndZoomsUnlessAScreenBlocks()
 		{
-			Play play = Aboard(Layout());
+			Play play = Aboard(Saves.Layout());
 			dynamic cam = play.Static("UnityEngine.Camera", "main");
 			float x = cam.transform.position.x, size = cam.orthographicSize;
 			play.Do("drag Background RoomEngine(Clone)", "wait 1");
@@ -208,7 +188,7 @@ namespace Tests
 		[Fact]
 		public void StaffedMineFillsAndItsAlertPays()
 		{
-			Play play = Aboard(Layout(Tile(3, 1), "", Room("ROOM_MINE", 3, 1, null, "<resourcesHeld>9</resourcesHeld>")));
+			Play play = Aboard(Saves.Layout(Saves.Tile(3, 1), "", Saves.Room("ROOM_MINE", 3, 1, null, "<resourcesHeld>9</resourcesHeld>")));
 			play.Do("tap Person(Clone)", "click UI Root/PersonOverlay/AssignButton", "tap RoomMine(Clone)");
 			Assert.Contains("button UI Root/OSD/CollectAlert(Clone)\n", play.WaitFor("CollectAlert", 60));
 			play.Do("click UI Root/OSD/CollectAlert(Clone)");

@@ -206,8 +206,7 @@ namespace Tests
 		/// <summary>Connects, plays and reads through the first two intro pages (the third lets the ship be used).</summary>
 		static Play Board(Play play)
 		{
-			play.WaitFor("Connection successful");
-			play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3");
+			play.Board();
 			if (play.Show().Contains("ContinueButton"))
 				play.Do("click UI Root/IntroOverlay/TextPanel/ContinueButton", "click UI Root/IntroOverlay/TextPanel/ContinueButton", "wait 1");
 			return play;

@@ -93,7 +93,7 @@ namespace Tests
 			Assert.Equal("clothesUnemployed", Sprite(play, "Person(Clone)#2/clothes"));
 			play.Do("click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)");
 			Assert.Contains("ObjectiveRewardButton/Label: Collect", play.Show());
-			Assert.True(((dynamic)play.Static("Host.Session", "Find", "Person(Clone)#2/baby")).activeSelf);
+			Assert.True(((dynamic)play.Find("Person(Clone)#2/baby")).activeSelf);
 		}
 
 		/// <summary>Four game years after the baby arrives a child is born with the family surname, goes to the quarters
@@ -182,29 +182,13 @@ namespace Tests
 			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled><populationGrade>9</populationGrade><tutorialsSeen>"
 				+ string.Concat(System.Linq.Enumerable.Repeat("<boolean>true</boolean>", 12)) + "</tutorialsSeen><finishedObjectives>" + done
 				+ "</finishedObjectives><activeObjectives><int>" + objective + "</int><int>-1</int><int>-1</int></activeObjectives></Profile>");
-			string layout = "<ShipLayout><structureTiles>";
-			foreach (int[] t in new[] { new[] { 3, 1 }, new[] { 3, -3 }, new[] { 3, 4 }, new[] { 3, -1 } })
-				layout += Tile(t[0], t[1]);
-			for (int row = -5; row <= 4; row++) layout += Tile(0, row);
-			layout += "</structureTiles><deckTiles>" + Tile(0, -1) + Tile(3, -1) + "</deckTiles><rooms>";
-			foreach (string room in new[] { "NUM_TILE_TYPES 0 4", "ROOM_SLEEPING 0 1", "ROOM_STASIS 0 -3", "ROOM_ENGINE 0 -5", "ROOM_CLUB 3 1", "ROOM_PRIVATE 3 -3", "ROOM_CLASS 3 4" })
-			{
-				string[] r = room.Split(' ');
-				layout += "<RoomData><gridCol>" + r[1] + "</gridCol><gridRow>" + r[2] + "</gridRow><roomID>" + r[0] + "</roomID></RoomData>";
-			}
-			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), layout + "</rooms></ShipLayout>");
+			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -3) + Saves.Tile(3, 4) + Saves.Tile(3, -1),
+				Saves.Tile(0, -1) + Saves.Tile(3, -1), Saves.Room("ROOM_CLUB", 3, 1) + Saves.Room("ROOM_PRIVATE", 3, -3) + Saves.Room("ROOM_CLASS", 3, 4)));
 			File.WriteAllText(Path.Combine(data, "characters.xml"), "<Characters><characterList>" + string.Concat(crew)
 				+ "</characterList><lastSavedTime>" + Time(Now) + "</lastSavedTime></Characters>");
 			Play play = new Play(data);
-			play.WaitFor("Connection successful");
-			play.Do("click UI Root/LoadingScreen/RadarButton");
-			play.WaitFor("CoinsLabel");
+			play.Board();
 			return play;
-		}
-
-		static string Tile(int col, int row)
-		{
-			return FormattableString.Invariant($"<TileData><tilePos><x>{1.28 * (col + row)}</x><y>{0.96 * (col - row)}</y><z>1</z></tilePos><gridCol>{col}</gridCol><gridRow>{row}</gridRow></TileData>");
 		}
 
 		/// <summary>A stage begun that many real minutes ago, less a few seconds for the start to load.</summary>
@@ -248,7 +232,7 @@ namespace Tests
 
 		static string Sprite(Play play, string path)
 		{
-			dynamic go = play.Static("Host.Session", "Find", path);
+			dynamic go = play.Find(path);
 			return go.transform.renderer.sprite.name;
 		}
 

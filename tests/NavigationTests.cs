@@ -75,7 +75,7 @@ namespace Tests
 			Assert.Contains("ProbePopup/TextLabel: This object is now within range of our probes.", play.Show());
 
 			play.Do("click " + Nav + "ProbePopup/OKButton", "wait 1");
-			Assert.True(Find(play, Nav + "RadarSprite/ProbeSprite(Clone)").activeSelf);
+			Assert.True(play.Find(Nav + "RadarSprite/ProbeSprite(Clone)").activeSelf);
 			Assert.Matches("<probeObjects>\\s*<ProbeObject>\\s*<id>0</id>", Saved(play, "profile.xml"));
 			play.Do("click " + Radar + "1");
 			Assert.Contains("HeaderLabel: Probe in Transit", play.Show());
@@ -185,12 +185,7 @@ namespace Tests
 		static Play Ship(string profile, string profileMore = "", string rooms = "", string jobs = "ENGINEER NAVIGATOR", bool engineLinked = true)
 		{
 			string data = Play.NewFolder();
-			StringBuilder tiles = new StringBuilder();
-			for (int row = -5; row <= 4; row++) tiles.Append(Tile(0, row));
-			string layout = "<ShipLayout><structureTiles>" + tiles + Tile(3, 1) + Tile(3, -2) + "</structureTiles><deckTiles>"
-				+ (engineLinked ? Tile(0, -1) : "") + "</deckTiles><rooms>" + Room(0, 4, "NUM_TILE_TYPES") + Room(0, 1, "ROOM_SLEEPING")
-				+ Room(0, -3, "ROOM_STASIS") + Room(0, -5, "ROOM_ENGINE") + rooms + "</rooms></ShipLayout>";
-			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), layout);
+			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -2), engineLinked ? Saves.Tile(0, -1) : "", rooms));
 			StringBuilder crew = new StringBuilder();
 			string[] job = jobs.Split(' ');
 			for (int id = 0; id < job.Length; id++)
@@ -204,19 +199,9 @@ namespace Tests
 			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled><tutorialsSeen>"
 				+ Repeat("<boolean>true</boolean>", 12) + "</tutorialsSeen>" + profile + profileMore + "</Profile>");
 			Play play = new Play(data);
-			play.WaitFor("Connection successful");
-			play.Do("click UI Root/LoadingScreen/RadarButton");
-			play.WaitFor("CoinsLabel");
+			play.Board();
 			return play;
 		}
-
-		static string Tile(int col, int row)
-		{
-			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "<TileData><tilePos><x>{0}</x><y>{1}</y><z>1</z></tilePos><gridCol>{2}</gridCol><gridRow>{3}</gridRow></TileData>",
-				1.28f * (col + row), 0.96f * (col - row), col, row);
-		}
-
-		static string Room(int col, int row, string id) { return "<RoomData><gridCol>" + col + "</gridCol><gridRow>" + row + "</gridRow><roomID>" + id + "</roomID></RoomData>"; }
 
 		static string Research(string item) { return "<resourcesHeld>99</resourcesHeld><researchObject>" + item + "</researchObject>"; }
 
@@ -299,17 +284,16 @@ namespace Tests
 
 		// ---- what show cannot print: colours, sprites, positions ----
 
-		static dynamic Find(Play play, string path) { return play.Static("Host.Session", "Find", path); }
 
 		static dynamic Component(Play play, string path, string type)
 		{
-			object go = Find(play, path);
+			object go = play.Find(path);
 			return go.GetType().GetMethod("GetComponent", Type.EmptyTypes).MakeGenericMethod(play.Type(type)).Invoke(go, null);
 		}
 
 		static dynamic Sprite(Play play, string path) { return Component(play, path, "UISprite"); }
 
-		static dynamic Position(Play play, string path) { return Find(play, path).transform.localPosition; }
+		static dynamic Position(Play play, string path) { return play.Find(path).transform.localPosition; }
 
 		static object Color(Play play, string name) { return play.Static("UnityEngine.Color", name); }
 	}

@@ -36,7 +36,7 @@ namespace Tests
 		/// <summary>The sprite of a UI object.</summary>
 		static dynamic UISprite(Play play, string path)
 		{
-			object go = play.Static("Host.Session", "Find", path);
+			object go = play.Find(path);
 			return go.GetType().GetMethod("GetComponent", System.Type.EmptyTypes).MakeGenericMethod(play.Type("UISprite")).Invoke(go, null);
 		}
 

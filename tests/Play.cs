@@ -45,6 +45,17 @@ namespace Tests
 
 		public string Show() { return Do("show"); }
 
+		/// <summary>From the loading screen onto the ship: waits for the connection, touches the radar, waits for the HUD.</summary>
+		public string Board()
+		{
+			WaitFor("Connection successful");
+			Do("click UI Root/LoadingScreen/RadarButton");
+			return WaitFor("CoinsLabel");
+		}
+
+		/// <summary>An object of this run's scenes by its path, for what show does not print (sprites, positions).</summary>
+		public dynamic Find(string path) { return Static("Host.Session", "Find", path); }
+
 		/// <summary>Runs frames until what show prints contains the text, or the seconds run out.</summary>
 		public string WaitFor(string text, float seconds = 10f)
 		{
