@@ -63,14 +63,14 @@ namespace Host
 					case "tap": Tap(arg); break;
 					case "hold":
 						string[] hs = PathAndValue(arg, "hold takes a path and seconds");
-						Hold(Find(hs[0]), float.Parse(hs[1], System.Globalization.CultureInfo.InvariantCulture));
+						Hold(Find(hs[0]), Number(hs[1]));
 						break;
 					case "drag":
 						string[] ends = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 						if (ends.Length != 2) throw new ArgumentException("drag takes two paths");
 						Drag(ends[0], ends[1]);
 						break;
-					case "pinch": Pinch(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+					case "pinch": Pinch(Number(arg)); break;
 					case "set":
 						string[] pv = PathAndValue(arg, "set takes a path and a value");
 						Set(Find(pv[0]), pv[1]);
@@ -79,13 +79,13 @@ namespace Host
 					case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Frames(1); break;
 					case "pause": Engine.Broadcast("OnApplicationPause", true); Frames(1); break;
 					case "resume": Engine.Broadcast("OnApplicationPause", false); Frames(1); break;
-					case "wait": Frames((int)Math.Round(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) / Time.FrameLength)); break;
+					case "wait": Frames((int)Math.Round(Number(arg) / Time.FrameLength)); break;
 					case "show": Output.Write(Show()); break;
 					case "quit": End(); break;
 					default: Output.WriteLine("unknown command: " + words[0]); return false;
 				}
 			}
-			catch (ArgumentException e)
+			catch (Exception e) when (e is ArgumentException || e is FormatException)
 			{
 				Output.WriteLine(e.Message);
 				return false;
@@ -93,6 +93,8 @@ namespace Host
 			if (Engine.QuitRequested) End();
 			return true;
 		}
+
+		static float Number(string text) { return float.Parse(text, System.Globalization.CultureInfo.InvariantCulture); }
 
 		public void End()
 		{
@@ -176,7 +178,7 @@ namespace Host
 		static void Set(GameObject go, string value)
 		{
 			if (go.TryGetComponent(out UIInput input)) input.value = value;
-			else if (go.TryGetComponent(out UIProgressBar slider)) slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+			else if (go.TryGetComponent(out UIProgressBar slider)) slider.value = Number(value);
 			else throw new ArgumentException("neither a slider nor an input: " + go.name);
 		}
 
