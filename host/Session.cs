@@ -272,7 +272,7 @@ namespace Host
 			{
 				string name = part; int n = 1;
 				int hash = part.LastIndexOf('#');
-				if (hash > 0 && int.TryParse(part.Substring(hash + 1), out n)) name = part.Substring(0, hash);
+				if (hash > 0 && int.TryParse(part.Substring(hash + 1), out int k)) { name = part.Substring(0, hash); n = k; }
 				IEnumerable<Transform> candidates = current == null ? RootTransforms() : Children(current);
 				Transform match = null;
 				foreach (Transform t in candidates)
