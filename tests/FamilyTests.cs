@@ -156,7 +156,7 @@ namespace Tests
 		[Fact]
 		public void ChildGrowsUpAndTakesAJob()
 		{
-			Play play = Ship(11, Adult(0, "Tess", "Smith", false, 36), Child(1, "Kim", 16 - 10 / 7200.0));
+			Play play = Ship(11, Adult(0, "Tess", "Smith", false, 36), Child(1, "Kim", 16 - 20 / 7200.0));
 			Assert.Contains("world Child(Clone)\n", play.Show());
 			string shown = play.WaitFor("Person(Clone)#2", 1200);
 			Assert.DoesNotContain("Child(Clone)", shown);
