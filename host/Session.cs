@@ -2,8 +2,8 @@
 // loads scene 0, runs frames of 1/30 s, and takes typed commands:
 //   click PATH        a UI click (press, release, click)
 //   hold PATH SECONDS a UI press held that long, then released
-//   tap PATH          a press and release on a world object
-//   drag PATH PATH    press on the first world object, move over to the second, release
+//   tap PATH          a press and release on a world object, where it is the tappable one in front
+//   drag PATH PATH    press on the first world object (as tap), move over to the second, release
 //   pinch PIXELS      two touches spreading apart by that many pixels (closing when negative): a zoom
 //   set PATH VALUE    drags a slider to a value from 0 to 1, or types text into an input field
 //   key NAME          a key pressed and released (Escape is the back key)
@@ -63,7 +63,7 @@ namespace Host
 					case "tap": Tap(arg); break;
 					case "hold":
 						string[] hs = PathAndValue(arg, "hold takes a path and seconds");
-						Hold(Find(hs[0]), Number(hs[1]));
+						Hold(hs[0], Number(hs[1]));
 						break;
 					case "drag":
 						string[] ends = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -121,20 +121,19 @@ namespace Host
 			Frames(1);
 		}
 
-		void Hold(GameObject go, float seconds)
+		void Hold(string path, float seconds)
 		{
-			if (!go.activeInHierarchy || (go.TryGetComponent(out UIButton b) && !b.isEnabled)) { Output.WriteLine("not clickable: " + go.name); return; }
-			go.SendMessage("OnPress", true);
+			GameObject go = Find(path);
+			if (!UICamera.Press(go, UICamera.ScreenPosition(go))) { Output.WriteLine("not clickable: " + path); return; }
 			Frames((int)Math.Round(seconds / Time.FrameLength));
-			go.SendMessage("OnPress", false);
-			if (go.activeInHierarchy) go.SendMessage("OnClick"); // released over the object: NGUI's click
+			UICamera.Release(go); // released over the object: NGUI's click
 			Frames(1);
 		}
 
 		void Tap(string path)
 		{
 			GameObject go = Find(path);
-			Vector2 screen = ScreenPoint(go);
+			if (!PressPoint(go, out Vector2 screen)) { Output.WriteLine("not tappable: " + path); return; }
 			Press(screen);
 			go.SendMessage("OnMouseDown");
 			Over(screen);
@@ -147,7 +146,8 @@ namespace Host
 		void Drag(string fromPath, string toPath)
 		{
 			GameObject from = Find(fromPath), to = Find(toPath);
-			Vector2 start = ScreenPoint(from), end = ScreenPoint(to), last = start;
+			if (!PressPoint(from, out Vector2 start)) { Output.WriteLine("not tappable: " + fromPath); return; }
+			Vector2 end = ScreenPoint(to), last = start;
 			Press(start);
 			from.SendMessage("OnMouseDown");
 			Over(start);
@@ -228,6 +228,23 @@ namespace Host
 			return Camera.main.WorldToScreenPoint(centre);
 		}
 
+		/// <summary>Where a finger presses the object: its centre, or else the grid point of the screen nearest to it where
+		/// it is the tappable object in front. False where there is none (inactive, no enabled collider, layer 2, covered).</summary>
+		static bool PressPoint(GameObject go, out Vector2 screen)
+		{
+			Vector2 centre = screen = ScreenPoint(go);
+			if (Pick(centre) == go) return true;
+			bool found = false;
+			for (float x = 0; x <= Screen.width; x += Screen.width / 64f)
+				for (float y = 0; y <= Screen.height; y += Screen.height / 36f)
+				{
+					Vector2 p = new Vector2(x, y);
+					if ((!found || Vector2.Distance(p, centre) < Vector2.Distance(screen, centre)) && Pick(p) == go) { screen = p; found = true; }
+				}
+			return found;
+		}
+
+		/// <summary>The tappable world object in front under the screen point: the nearest, and of equal depth the later one, drawn over.</summary>
 		static GameObject Pick(Vector2 screen)
 		{
 			Vector3 world = Camera.main.ScreenToWorldPoint(screen);
@@ -237,7 +254,7 @@ namespace Host
 				BoxCollider box = Collider(go);
 				Vector3 s = go.transform.lossyScale, c = go.transform.position + Vector3.Scale(box.center, s);
 				if (Math.Abs(world.x - c.x) <= Math.Abs(box.size.x * s.x) / 2 && Math.Abs(world.y - c.y) <= Math.Abs(box.size.y * s.y) / 2
-					&& (best == null || c.z < best.transform.position.z))
+					&& (best == null || c.z <= best.transform.position.z))
 					best = go;
 			}
 			return best;

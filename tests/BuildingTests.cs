@@ -56,6 +56,9 @@ namespace Tests
 			string preview = play.Do(Shop, Rooms, Item + "#3", "show");		// sleeping quarters, 100
 			Assert.Contains("world RoomSleeping(Clone)#2\n", preview);
 			Assert.Contains("button UI Root/RoomOverlay/RoomButton(Clone) (disabled)\n", preview);	// on the ship's own quarters: red
+			string refused = play.Do("tap Person(Clone)", "show");		// people are out of reach while a room is in hand
+			Assert.StartsWith("not tappable: Person(Clone)\n", refused);
+			Assert.DoesNotContain("PersonOverlay", refused);
 			string moved = play.Do("tap TileStructure(Clone)#11", "show");
 			Assert.Contains("button UI Root/RoomOverlay/RoomButton(Clone)\n", moved);
 			string placed = play.Do(OK, "show");

@@ -78,10 +78,17 @@ public static class UICamera
 	/// <summary>A click on a UI object at the screen position of the object's centre: see Click(go, position).</summary>
 	public static bool Click(GameObject go) { return Click(go, ScreenPosition(go)); }
 
-	/// <summary>A press and release on a UI object at a screen position (pixels): sends OnPress(true),
-	/// OnPress(false) and OnClick to the object. Refused (false) when the object is missing or inactive, its
-	/// collider is disabled, or its UIButton is disabled.</summary>
+	/// <summary>A press and release on a UI object at a screen position (pixels): see Press and Release.</summary>
 	public static bool Click(GameObject go, Vector2 screenPosition)
+	{
+		if (!Press(go, screenPosition)) return false;
+		Release(go);
+		return true;
+	}
+
+	/// <summary>A press on a UI object at a screen position (pixels): sends OnPress(true) to the object. Refused
+	/// (false) when the object is missing or inactive, its collider is disabled, or its UIButton is disabled.</summary>
+	public static bool Press(GameObject go, Vector2 screenPosition)
 	{
 		if (go == null || !go.activeInHierarchy) return false;
 		foreach (Component c in go.m_components)
@@ -91,9 +98,14 @@ public static class UICamera
 		}
 		lastTouchPosition = screenPosition;
 		go.SendMessage("OnPress", true);
+		return true;
+	}
+
+	/// <summary>The release of a press: OnPress(false), then OnClick while the object is still active.</summary>
+	public static void Release(GameObject go)
+	{
 		go.SendMessage("OnPress", false);
 		if (go != null && go.activeInHierarchy) go.SendMessage("OnClick");
-		return true;
 	}
 
 	/// <summary>Where an object under a UIRoot shows on the screen: the root is activeHeight units tall
