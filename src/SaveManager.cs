@@ -57,6 +57,8 @@ public class SaveManager : MonoBehaviour
 
     void Start ()
     {
+        m_loadFailed = false;
+
         // Paths are set and profile and settings loaded only in the "Loading" scene; the fields
         // are static, so later scenes reuse what was loaded there.
         if (Application.loadedLevelName == "Loading")
@@ -95,7 +97,6 @@ public class SaveManager : MonoBehaviour
             m_initialising = false;
         }
 
-        m_loadFailed = false;
         m_device = SystemInfo.deviceModel;
     }
 	
