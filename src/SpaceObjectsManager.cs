@@ -70,6 +70,18 @@ public class SpaceObjectsManager : MonoBehaviour
 		m_knownObjects = SaveManager.ProfileData.spaceObjects;
 		m_deployedProbes = SaveManager.ProfileData.probeObjects;
 
+		// each loaded probe holds its own copy of its target: join it to the known object it stands for
+		foreach ( ProbeObject probe in m_deployedProbes )
+		{
+			foreach ( SpaceObject obj in m_knownObjects )
+			{
+				if ( obj.galaxyPosition == probe.targetObject.galaxyPosition )
+				{
+					probe.targetObject = obj;
+				}
+			}
+		}
+
 		m_firstProbeDeployed = SaveManager.ProfileData.firstProbeDeployed;
 	}
 

@@ -83,6 +83,24 @@ namespace Tests
 			CollectObjective(play, 575);
 		}
 
+		/// <summary>A probe sent before a pause and resume, or a restart, still takes its object off the radar and the save when it returns.</summary>
+		[Fact]
+		public void ProbeReloadedOnTheWayStillTakesItsObject()
+		{
+			foreach (bool restart in new[] { false, true })
+			{
+				Play play = Ship(Objects("0.5 0"));
+				play.Do("wait 15");
+				OpenNavigation(play);
+				play.Do("click " + Radar + "1", "click " + Nav + "ProbePopup/OKButton", "wait 1");
+				if (restart) { play.Do("quit"); play = new Play(play.Data, play.Cloud); play.Board(); }
+				else play.Do("pause", "resume", "wait 1");
+				Assert.Contains("Probe Returned", play.WaitFor("Probe Returned", 30));
+				play.Do("click UI Root/RewardPopup/CollectButton", "wait 6");
+				Assert.DoesNotContain("<x>0.5</x>", Saved(play, "profile.xml"));
+			}
+		}
+
 		/// <summary>Time away moves ship and probes on at load; returning probes start research in a free lab, else pay 50.</summary>
 		[Fact]
 		public void ReturningProbesStartResearchOrPay()
