@@ -2108,16 +2108,7 @@ public class ShipManager : MonoBehaviour
 				// Committed deck tiles sit at z = 1, the same depth as structure tiles.
 				m_activeTile.transform.position = new Vector3(m_activeTile.transform.position.x, m_activeTile.transform.position.y, 1.0f);
 
-				// Skips the save entry if one already exists at this cell, so a moved deck tile is
-				// not saved twice.
-				if(!SaveManager.ShipLayoutData.GetIsDeckTileAtGridPos(m_activeTile.gridCol, m_activeTile.gridRow))
-				{
-					TileData tileData = new TileData();
-					tileData.tilePos = m_activeTile.transform.position;
-					tileData.gridCol = m_activeTile.gridCol;
-					tileData.gridRow = m_activeTile.gridRow;
-					SaveManager.ShipLayoutData.deckTiles.Add(tileData);
-				}
+				UpdateDeckTilesInData();
 
 				TileBehaviour tileBelow = GetTileAtGridLocation(ShopManager.ShopID.TILE_STRUCTURE, m_activeTile.gridCol, m_activeTile.gridRow);
 				// A deck makes the structure tile under it walkable. AssignNeighboursToTile is
@@ -2272,8 +2263,9 @@ public class ShipManager : MonoBehaviour
 			//only used by PUT AWAY because when we raise a pick to move, we already destroy the fringe
 			if(destroyExisting)
 			{
-				// Removes only the in-memory deck tile; no save entry is removed here.
 				m_deckTiles.Remove(m_activeTile);
+				UpdateDeckTilesInData();
+				SaveManager.RequestSaveShip();
 			}
 			Destroy(m_activeTile.gameObject);
 			m_activeTile = null;
@@ -2633,6 +2625,22 @@ public class ShipManager : MonoBehaviour
 	}
 
 	#region Managing Data STORE
+
+	/// <summary>
+	/// Rewrites the saved deck tiles from those the ship holds, so a moved tile is saved at its new cell only
+	/// </summary>
+	private void UpdateDeckTilesInData()
+	{
+		SaveManager.ShipLayoutData.deckTiles.Clear();
+		foreach(TileBehaviour t in m_deckTiles)
+		{
+			TileData tileData = new TileData();
+			tileData.tilePos = t.transform.position;
+			tileData.gridCol = t.gridCol;
+			tileData.gridRow = t.gridRow;
+			SaveManager.ShipLayoutData.deckTiles.Add(tileData);
+		}
+	}
 
 	/// <summary>
 	/// Even though we store the data with every change now, this is a useful check in case there's been some sort of problem

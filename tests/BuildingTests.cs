@@ -140,6 +140,19 @@ namespace Tests
 			Assert.Contains("<deckTiles>\n    <TileData>", Saved(play));
 		}
 
+		/// <summary>A deck tile moved is saved at its new cell only; one salvaged is saved no more.</summary>
+		[Fact]
+		public void MovedOrSalvagedDeckTileIsSavedAsItStands()
+		{
+			Play play = Aboard(Saves.Layout(Saves.Tile(3, 0), Saves.Tile(0, -1)));
+			play.Do("tap RoomStasis(Clone)", "tap TileDeck(Clone)", "tap TileStructure(Clone)#11", "wait 0.5", OK, "wait 1");
+			string decks = Regex.Match(Saved(play), "<deckTiles>.*</deckTiles>", RegexOptions.Singleline).Value;
+			Assert.Equal(1, Count(decks, "<TileData>"));
+			Assert.Contains("<gridCol>3</gridCol>", decks);
+			play.Do("tap RoomStasis(Clone)", "tap TileDeck(Clone)", Second, "click UI Root/GenericPopup/OKButton");
+			Assert.Contains("<deckTiles />", Saved(play));
+		}
+
 		[Fact]
 		public void RoomStateIconsShowUnstaffedAndDisconnected()
 		{
