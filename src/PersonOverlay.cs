@@ -532,7 +532,7 @@ public class PersonOverlay : MonoBehaviour
 			if(m_activePerson != null)
 			{
 				// Display two past experiences, if they exist
-				if(m_activePerson.AssignedJob == PersonBehaviour.CrewJob.UNSPECIFIED)
+				if(m_activePerson.AssignedJob == PersonBehaviour.CrewJob.UNEMPLOYED)
 				{
 					// Explicitly show no experience
 					m_jobExperienceLabel.gameObject.SetActive(true);

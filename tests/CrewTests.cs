@@ -68,6 +68,7 @@ namespace Tests
 			shown = play.Show();
 			Assert.Matches("JobPanel/BestJobLabel: .*suited as ", shown);
 			Assert.DoesNotContain("Ex-", shown);		// nothing done before: no former job
+			Assert.Contains("ExperienceLabel: No current position\n", shown);
 
 			play.Do("click " + Panel + "CloseButton");
 			Assert.DoesNotContain("PersonOverlay", play.Show());
