@@ -20,8 +20,7 @@ public class PeopleManager : MonoBehaviour
 	private CharacterData			m_spawnThisCharacterFromStasis;
 	private PersonBehaviour			m_moveThisCharacterInStasis;
 	private PersonBehaviour			m_moveThisCharacterToQuarters;
-	private ChildBehaviour			m_moveThisChildToQuarters;
-	private bool					m_childWalksToQuarters;
+	private Dictionary<ChildBehaviour, bool>	m_moveTheseChildrenToQuarters = new Dictionary<ChildBehaviour, bool>();	// newborn, walks there
 
 
 	#region Startup
@@ -542,11 +541,11 @@ public class PeopleManager : MonoBehaviour
 		}
 
 		// a newborn moves once its Start has registered the animations that walking plays
-		if (m_moveThisChildToQuarters != null)
+		foreach (KeyValuePair<ChildBehaviour, bool> newborn in m_moveTheseChildrenToQuarters)
 		{
-			m_moveThisChildToQuarters.MoveToRoom(m_shipManager.GetNearestRoomToPos(m_moveThisChildToQuarters.transform.position, ShopManager.ShopID.ROOM_SLEEPING), m_childWalksToQuarters, true);
-			m_moveThisChildToQuarters = null;
+			newborn.Key.MoveToRoom(m_shipManager.GetNearestRoomToPos(newborn.Key.transform.position, ShopManager.ShopID.ROOM_SLEEPING), newborn.Value, true);
 		}
+		m_moveTheseChildrenToQuarters.Clear();
 
 		//if child becomes 16 years old, spawn them as a PersonBehaviour then remove them as a ChildBehaviour
 		ChildBehaviour childToRemove = null;
@@ -702,9 +701,8 @@ public class PeopleManager : MonoBehaviour
 		assignCharDat.lastTile.tilePos = birthTile.transform.position;
 		assignCharDat.lastTile.gridCol = birthTile.gridCol;
 		assignCharDat.lastTile.gridRow = birthTile.gridRow;
-		// The second flag is true only for children of about age 4 or less.
-		m_moveThisChildToQuarters = newChild;
-		m_childWalksToQuarters = (startingAge < 4.1f);
+		// It walks there only at about age 4 or less.
+		m_moveTheseChildrenToQuarters.Add(newChild, startingAge < 4.1f);
 		m_children.Add(newChild);
 		m_progressionManager.ProcessPopulationIncrease(GetTotalPopulation());
 		SaveManager.CharactersData.AddNewCharacterToList(assignCharDat);

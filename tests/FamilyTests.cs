@@ -113,6 +113,19 @@ namespace Tests
 			Assert.DoesNotContain("Exception", play.Log);
 		}
 
+		/// <summary>Two children born in one frame, both baby stages having ended while the game was closed, both go to the quarters.</summary>
+		[Fact]
+		public void TwoNewbornsInOneFrameBothGoToTheQuarters()
+		{
+			Play play = Ship(15, Adult(0, "Bob", "Hill", true, 36, "PARTNER", 1), Adult(1, "Ann", "Moss", false, 30, "WITH_BABY", 0, Minutes(490)),
+				Adult(2, "Tom", "Cole", true, 36, "PARTNER", 3), Adult(3, "Sue", "Park", false, 30, "WITH_BABY", 2, Minutes(490)));
+			foreach (string child in new[] { "Child(Clone)", "Child(Clone)#2" })
+			{
+				play.Do("tap " + child, "wait 0.5");
+				Assert.Contains(Overlay + "StatusPanel/StatusLabel: Status: Sleeping", play.WaitFor("Status: Sleeping", 60));
+			}
+		}
+
 		/// <summary>A newborn saved on its way to the quarters resumes its day when the game is closed at once and played again
 		/// a minute later, while it would be at school.</summary>
 		[Fact]
