@@ -16,8 +16,6 @@ public abstract class UITweener : MonoBehaviour
 	float m_factor;
 	bool m_forward = true;
 
-	/// <summary>How far the tween is from `from` (0) to `to` (1).</summary>
-	public float tweenFactor { get { return m_factor; } set { m_factor = Mathf.Clamp01(value); } }
 
 	void Update()
 	{

@@ -77,7 +77,6 @@ namespace UnityEngine
 		public bool loop;
 		float m_startTime = -1f;
 		public void Play() { m_startTime = Time.time; }
-		public void Stop() { m_startTime = -1f; }
 		public bool isPlaying { get { return clip != null && m_startTime >= 0f && (loop || Time.time - m_startTime < clip.length); } }
 	}
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
 
 		/// <summary>Set by Application.Quit: the start ends its run.</summary>
 		public static bool QuitRequested { get; internal set; }
-		public static int FrameCount { get; private set; }
 
 		/// <summary>The scene objects at the top of the hierarchy, in creation order (prefabs left out).</summary>
 		public static GameObject[] SceneRoots { get { return Roots.FindAll(g => !g.m_prefab && !g.m_destroyed).ToArray(); } }
@@ -69,7 +68,6 @@ namespace UnityEngine
 				if (b.m_started && Runs(b)) Send(b, "LateUpdate");
 			foreach (Object o in s_destroyQueue.ToArray()) DestroyNow(o);
 			s_destroyQueue.Clear();
-			FrameCount++;
 			Time.Advance();
 			Input.EndFrame();
 			if (s_pendingLevel.HasValue) LoadLevelNow(s_pendingLevel.Value);
@@ -195,7 +193,6 @@ namespace UnityEngine
 			GameObject go = new GameObject(from.m_gameObject.name);
 			go.m_activeSelf = from.m_gameObject.m_activeSelf;
 			go.layer = from.m_gameObject.layer;
-			go.tag = from.m_gameObject.tag;
 			map[from.m_gameObject] = go;
 			map[from] = go.transform;
 			if (parent != null) { Roots.Remove(go); go.transform.m_parent = parent; parent.m_children.Add(go.transform); }

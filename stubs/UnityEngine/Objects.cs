@@ -8,7 +8,6 @@ using System.Reflection;
 namespace UnityEngine
 {
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
@@ -72,7 +71,6 @@ namespace UnityEngine
 				if (m_gameObject != null) Engine.EnabledChanged(this);
 			}
 		}
-		public bool isActiveAndEnabled { get { return m_enabled && m_gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -87,7 +85,6 @@ namespace UnityEngine
 		internal bool m_activeSelf = true;
 		internal bool m_prefab;
 		public int layer;
-		public string tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
@@ -216,8 +213,6 @@ namespace UnityEngine
 				if (wasActive != m_gameObject.activeInHierarchy) Engine.ActivationChanged(m_gameObject);
 			}
 		}
-		public int childCount { get { return m_children.Count; } }
-		public Transform GetChild(int index) { return m_children[index]; }
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
 		public Vector3 lossyScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
@@ -231,7 +226,6 @@ namespace UnityEngine
 			get { return m_parent == null ? localRotation : m_parent.rotation * localRotation; }
 			set { localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }

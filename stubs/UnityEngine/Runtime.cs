@@ -25,8 +25,7 @@ namespace UnityEngine
 		public static float deltaTime { get { return FrameLength * timeScale; } }
 		public static float timeScale = 1f;
 		public static float time { get; private set; }
-		public static float realtimeSinceStartup { get; private set; }
-		internal static void Advance() { time += deltaTime; realtimeSinceStartup += FrameLength; }
+		internal static void Advance() { time += deltaTime; }
 	}
 
 	public static class Screen
@@ -52,17 +51,16 @@ namespace UnityEngine
 	{
 		static Vector3 s_mousePosition, s_lastMousePosition;
 		static readonly bool[] s_buttons = new bool[3];
-		static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>(), s_keysUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_keysUp = new HashSet<KeyCode>();
 		public static Touch[] touches = new Touch[0];
 		public static int touchCount { get { return touches.Length; } }
 
 		public static Vector3 mousePosition { get { return s_mousePosition; } set { s_mousePosition = value; } }
 		public static bool GetMouseButton(int button) { return s_buttons[button]; }
 		public static void SetMouseButton(int button, bool held) { s_buttons[button] = held; }
-		public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
 		/// <summary>A key pressed and released within the next frame.</summary>
-		public static void PressKey(KeyCode key) { s_keysDown.Add(key); s_keysUp.Add(key); }
+		public static void PressKey(KeyCode key) { s_keysUp.Add(key); }
 
 		/// <summary>"Mouse X" and "Mouse Y": the mouse's movement since the last frame.</summary>
 		public static float GetAxis(string axis)
@@ -75,7 +73,7 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			s_lastMousePosition = s_mousePosition;
-			s_keysDown.Clear(); s_keysUp.Clear();
+			s_keysUp.Clear();
 		}
 	}
 
@@ -83,7 +81,6 @@ namespace UnityEngine
 	{
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public Color backgroundColor;
 		public Rect rect = new Rect(0, 0, 1, 1);
 
 		/// <summary>The scene's main camera: the first active camera on an object named "Main Camera".</summary>
