@@ -230,11 +230,7 @@ namespace Tests
 			return play.Show();
 		}
 
-		static string Sprite(Play play, string path)
-		{
-			dynamic go = play.Find(path);
-			return go.transform.renderer.sprite.name;
-		}
+		static string Sprite(Play play, string path) { return play.Component(path, "UnityEngine.SpriteRenderer").sprite.name; }
 
 		/// <summary>One character's saved entry, with plain line ends.</summary>
 		static string Saved(Play play, string forename)

@@ -274,7 +274,7 @@ namespace Tests
 		{
 			bool[] mines = new bool[60];
 			for (int i = 0; i < 60; i++)
-				mines[i] = Component(play, "UI Root/StarcoinMinefieldScreen/BoardSprite/TileButton(Clone)#" + (i + 1), "MinefieldTile").IsMine;
+				mines[i] = play.Component("UI Root/StarcoinMinefieldScreen/BoardSprite/TileButton(Clone)#" + (i + 1), "MinefieldTile").IsMine;
 			return mines;
 		}
 
@@ -284,14 +284,7 @@ namespace Tests
 
 		// ---- what show cannot print: colours, sprites, positions ----
 
-
-		static dynamic Component(Play play, string path, string type)
-		{
-			object go = play.Find(path);
-			return go.GetType().GetMethod("GetComponent", Type.EmptyTypes).MakeGenericMethod(play.Type(type)).Invoke(go, null);
-		}
-
-		static dynamic Sprite(Play play, string path) { return Component(play, path, "UISprite"); }
+		static dynamic Sprite(Play play, string path) { return play.Component(path, "UISprite"); }
 
 		static dynamic Position(Play play, string path) { return play.Find(path).transform.localPosition; }
 

@@ -33,17 +33,10 @@ namespace Tests
 
 		static string AllTipsSeen { get { return "<tutorialsSeen>" + string.Concat(System.Linq.Enumerable.Repeat("<boolean>true</boolean>", 12)) + "</tutorialsSeen>"; } }
 
-		/// <summary>The sprite of a UI object.</summary>
-		static dynamic UISprite(Play play, string path)
-		{
-			object go = play.Find(path);
-			return go.GetType().GetMethod("GetComponent", System.Type.EmptyTypes).MakeGenericMethod(play.Type("UISprite")).Invoke(go, null);
-		}
-
 		/// <summary>The sprite name of a UI object, or "" while it is hidden.</summary>
 		static string Sprite(Play play, string path)
 		{
-			dynamic sprite = UISprite(play, path);
+			dynamic sprite = play.Component(path, "UISprite");
 			return sprite.gameObject.activeInHierarchy ? sprite.spriteName : "";
 		}
 
@@ -251,7 +244,7 @@ namespace Tests
 			Assert.Contains("GenericPopup/HeaderLabel: New Grade Achieved\n", shown);
 			Assert.Contains("RankSprite/RankLabel: 2\n", shown);
 			Assert.Contains("RankSprite/TargetsLabel: Population: 4\n", shown);
-			Assert.Equal(145, (int)UISprite(play, Osd + "RankSprite/ProgressSprite").width);
+			Assert.Equal(145, (int)play.Component(Osd + "RankSprite/ProgressSprite", "UISprite").width);
 			Assert.Contains("<populationGrade>1</populationGrade>", Profile(play));
 			Assert.Equal("tickIcon", Sprite(play, Button + "/StarSprite"));
 		}

@@ -56,6 +56,13 @@ namespace Tests
 		/// <summary>An object of this run's scenes by its path, for what show does not print (sprites, positions).</summary>
 		public dynamic Find(string path) { return Static("Host.Session", "Find", path); }
 
+		/// <summary>The object's component of the named type (GetComponent), for what show does not print (colours, sprites).</summary>
+		public dynamic Component(string path, string type)
+		{
+			object go = Find(path);
+			return go.GetType().GetMethod("GetComponent", System.Type.EmptyTypes).MakeGenericMethod(Type(type)).Invoke(go, null);
+		}
+
 		/// <summary>Runs frames until what show prints contains the text, or the seconds run out.</summary>
 		public string WaitFor(string text, float seconds = 10f)
 		{
