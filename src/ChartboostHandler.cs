@@ -46,6 +46,7 @@ public class ChartboostHandler : MonoBehaviour {
 		// Recorded before the coins are added, so the save that AddCoins forces includes it.
 		SaveManager.ProfileData.lastVideoSeen = TimeManager.GetCurrentTimeWithOffset();
 		CurrencyManager.AddCoins(reward);
+		// AddCoins saves nothing for a reward of 0; this request still saves when the video was seen.
 		SaveManager.RequestSaveProfile();
 	}
 	

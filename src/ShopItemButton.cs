@@ -79,7 +79,7 @@ public class ShopItemButton : MonoBehaviour {
 		ShopManager.Category cat = m_shopManager.GetCategoryOfItem(m_itemID);
 		// Upgrade items get no placement mode here; only buildable items enter it.
 		if(cat != ShopManager.Category.UPGRADE) {
-			// The structural tiles tutorial shows once, the first time flooring is bought.
+			// The structural tiles tutorial shows once, the first time a structural tile is bought.
 			if(m_itemID == ShopManager.ShopID.TILE_STRUCTURE && SaveManager.ProfileData.tutorialsSeen[(int)TutorialOverlay.TutorialType.STRUCTURAL_TILES] == false) {
 				m_uiManager.tutorialOverlay.Show(TutorialOverlay.TutorialType.STRUCTURAL_TILES);
 			}
