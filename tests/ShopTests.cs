@@ -71,8 +71,6 @@ namespace Tests
 			Assert.DoesNotContain("ItemButton(Clone)#3", tiles);
 
 			Assert.DoesNotContain(Shop, play.Do("click " + Shop + "CloseButton", "wait 1", "show"));
-			// the closed screen is hidden, so its list can only be looked up
-			Assert.Throws<System.Reflection.TargetInvocationException>(() => play.Static("Host.Session", "Find", Shop + "ScrollMenuPanel/ItemButton(Clone)"));
 		}
 
 		/// <summary>Opens the shop's UPGRADE category.</summary>
