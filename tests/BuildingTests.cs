@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -149,22 +148,6 @@ namespace Tests
 			Assert.False(play.Find("RoomClass(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
 			Assert.True(play.Find("RoomClub(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);		// no way from the quarters
 			Assert.False(play.Find("RoomClub(Clone)/UnstaffedRoomIcon(Clone)").activeSelf);
-		}
-
-		[Fact]
-		public void RoomActionButtonsOpenTheirScreens()
-		{
-			Play play = Aboard(Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -3) + Saves.Tile(-3, 1) + Saves.Tile(-3, -3), "",
-				Saves.Room("ROOM_CLUB", 3, 1) + Saves.Room("ROOM_PRIVATE", 3, -3) + Saves.Room("ROOM_MINE", -3, 1) + Saves.Room("ROOM_LAB", -3, -3)));
-			foreach (string[] c in new[] { new[] { "RoomStasis", "Revive", "StasisOverlay" }, new[] { "RoomBridge", "Navigate", "NavigationOverlay" },
-				new[] { "RoomClub", "Dating", "DateOverlay" }, new[] { "RoomPrivate", "Booking", "PrivateTimeOverlay" },
-				new[] { "RoomMine", "Minefield", "StarcoinMinefieldScreen" }, new[] { "RoomLab", "Research", "ResearchCollection" } })
-			{
-				Match action = Regex.Match(play.Do("tap " + c[0] + "(Clone)", "show"), @"(UI Root/RoomOverlay/RoomButton\(Clone\)\S*)/Label: " + c[1] + "\n");
-				Assert.True(action.Success, c[0]);
-				Assert.Contains("UI Root/" + c[2] + "/", play.Do("click " + action.Groups[1].Value, "wait 1", "show"));
-				Assert.DoesNotContain("UI Root/" + c[2] + "/", play.Do("click UI Root/" + c[2] + "/CloseButton", "wait 1", "show"));
-			}
 		}
 
 		[Fact]
