@@ -184,24 +184,31 @@ namespace Tests
 			Assert.Contains("CoinsLabel: 500", play.Show());
 			Assert.Contains("ship data loaded", play.Log);
 		}
-			/// <summary>Coins spent on a revival and the stasis room at work come back on a restart with the same folders, with the same crew.</summary>
+
+		/// <summary>A restart with the same folders loads the same cloud object; the coins spent on a revival, the stasis room at work
+		/// and the crew come back.</summary>
 		[Fact]
-		public void RestartKeepsCoinsRoomsAndCrew()
+		public void RestartKeepsTheSaveObjectCoinsRoomsAndCrew()
 		{
 			Play play = ShipWithCoins(500);
 			play.Do("tap RoomStasis(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "click UI Root/StasisOverlay/ReviveButton", "wait 6", "quit");
 			Assert.Contains("CoinsLabel: 470", play.Show());
 			string crew = Read(play, "characters.xml");
+			string id = ((dynamic)play.Static("SaveManager", "ProfileData")).parseObjectID;
 
 			Play next = new Play(play.Data, play.Cloud);
 			next.WaitFor("Connection successful");
 			next.Do("click " + Loading + "RadarButton");
 			string ship = next.WaitFor("CoinsLabel");
+			Assert.Contains("load parse cloud data in object " + id, next.Log);
+			Assert.Single(Directory.GetFiles(next.Cloud));
 			Assert.Contains("CoinsLabel: 470", ship);
 			Assert.Contains("label UI Root/OSD/BuildProgress(Clone)/Thumb/Label: 1m", ship);
 			foreach (string room in new[] { "RoomBridge", "RoomSleeping", "RoomStasis", "RoomEngine" })
 				Assert.Contains("world " + room + "(Clone)\n", ship);
-			foreach (Match name in Regex.Matches(crew, "<forename>.*?</forename>"))
+			MatchCollection names = Regex.Matches(crew, "<forename>.*?</forename>");
+			Assert.Equal(3, names.Count);
+			foreach (Match name in names)
 				Assert.Contains(name.Value, Read(next, "characters.xml"));
 		}
 	}

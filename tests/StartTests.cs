@@ -31,34 +31,5 @@ namespace Tests
 				Assert.True(File.Exists(Path.Combine(play.Data, file)), file);
 			Assert.Single(Directory.GetFiles(play.Cloud));
 		}
-
-		/// <summary>A second run with the same folders loads the same cloud object and the same crew.</summary>
-		[Fact]
-		public void SecondRunKeepsTheSaveObjectAndCrew()
-		{
-			Play first = new Play();
-			first.WaitFor("Connection successful");
-			first.Do("click UI Root/LoadingScreen/RadarButton", "wait 10", "quit");
-			string crew = File.ReadAllText(Path.Combine(first.Data, "characters.xml"));
-			object profile = first.Static("SaveManager", "ProfileData");
-			string id = (string)profile.GetType().GetField("parseObjectID").GetValue(profile);
-
-			Play second = new Play(first.Data, first.Cloud);
-			Assert.Contains("Connection successful", second.WaitFor("Connection successful"));
-			Assert.Contains("load parse cloud data in object " + id, second.Log);
-			second.Do("click UI Root/LoadingScreen/RadarButton", "wait 3");
-			Assert.Single(Directory.GetFiles(second.Cloud));
-			foreach (string forename in Forenames(crew))
-				Assert.Contains("<forename>" + forename + "</forename>", File.ReadAllText(Path.Combine(second.Data, "characters.xml")));
-		}
-
-		static string[] Forenames(string xml)
-		{
-			var names = new System.Collections.Generic.List<string>();
-			foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(xml, "<forename>(.*?)</forename>"))
-				names.Add(m.Groups[1].Value);
-			Assert.Equal(3, names.Count);
-			return names.ToArray();
-		}
 	}
 }
