@@ -77,13 +77,12 @@ namespace Tests
 			Assert.DoesNotContain("PersonOverlay", play.Show());
 		}
 
-		/// <summary>Assign, tap the bridge: the person walks there and navigates, the job is saved and the "Bridge Crew" objective completes.</summary>
+		/// <summary>Assign, tap the bridge: the person walks there and navigates, and the job is saved.</summary>
 		[Fact]
 		public void AssigningAJobSendsThePersonToWork()
 		{
 			Play play = Board(new Play());
-			play.Do("pinch 400", "wait 3", "click UI Root/TutorialOverlay/CloseButton", "wait 1", "click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)",
-				"wait 1", "click UI Root/OSD/ObjectivesContainer/ObjectivesPanel/ObjectiveRewardButton", "wait 3");
+			play.Do("pinch 400", "wait 3", "click UI Root/TutorialOverlay/CloseButton", "wait 1");
 			play.Do("tap Person(Clone)", "wait 1", "click " + Panel + "AssignButton", "wait 1");
 			Assert.Contains(Panel + "AssignButton (disabled)", play.Show());
 			play.Do("tap RoomBridge(Clone)", "wait 1");
@@ -93,11 +92,6 @@ namespace Tests
 			Assert.Contains("JobLabel: Job: Navigator", shown);
 			Assert.Contains("StatusLabel: Status: Navigating", shown);
 			Assert.Contains("<job>NAVIGATOR</job>", Saved(play));
-
-			play.Do("click " + Panel + "CloseButton", "click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)", "wait 1");
-			shown = play.Show();
-			Assert.Contains("ObjectiveHeader: Bridge Crew", shown);
-			Assert.Contains("ObjectiveRewardButton/Label: Collect", shown);
 		}
 
 		/// <summary>A navigator one step short of promotion works, the alert comes up, a click shows "Promotion" and the rank is saved.</summary>

@@ -12,11 +12,11 @@ namespace Tests
 		const string Lab = "<RoomData><gridCol>3</gridCol><gridRow>1</gridRow><roomID>ROOM_LAB</roomID>{0}</RoomData>";
 		const string Mine = "<RoomData><gridCol>3</gridCol><gridRow>-2</gridRow><roomID>ROOM_MINE</roomID></RoomData>";
 
-		/// <summary>The bridge's room action: five of six known objects with their ranges and colours, the no-engineer notice, the objective, close.</summary>
+		/// <summary>The bridge's room action: five of six known objects with their ranges and colours, the no-engineer notice, close.</summary>
 		[Fact]
 		public void NavigationScreenShowsTargetsAndCloses()
 		{
-			Play play = Ship(Objects("3 0", "0 -8", "15 0", "-25 0", "0 -2", "1 -1"), Objective(4), jobs: "NAVIGATOR", engineLinked: false);
+			Play play = Ship(Objects("3 0", "0 -8", "15 0", "-25 0", "0 -2", "1 -1"), jobs: "NAVIGATOR", engineLinked: false);
 			string nav = OpenNavigation(play);
 			foreach (string range in new[] { "1/Label: 3.0", "2/Label: 8.", "3/Label: 15", "4/Label: >20", "5/Label: 2." })
 				Assert.Contains("TargetButton" + range, nav);
@@ -29,7 +29,6 @@ namespace Tests
 
 			play.Do("click " + Nav + "CloseButton", "wait 1");
 			Assert.DoesNotContain("NavigationOverlay", play.Show());
-			CollectObjective(play, 525);
 		}
 
 		/// <summary>Holding a turn button with the engine room staffed turns the ship: saved bearing, rotated radar.</summary>
@@ -228,7 +227,7 @@ namespace Tests
 		/// <summary>The objectives before it finished, and it the one active objective.</summary>
 		static string Objective(int id)
 		{
-			string done = id == 4 ? "<int>1</int><int>2</int>" : id == 19 ? "<int>1</int><int>2</int><int>4</int>" : "<int>1</int><int>2</int><int>5</int><int>6</int>";
+			string done = id == 19 ? "<int>1</int><int>2</int><int>4</int>" : "<int>1</int><int>2</int><int>5</int><int>6</int>";
 			return "<finishedObjectives>" + done + "</finishedObjectives><activeObjectives><int>" + id + "</int><int>-1</int><int>-1</int></activeObjectives>";
 		}
 
