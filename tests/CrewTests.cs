@@ -137,7 +137,8 @@ namespace Tests
 			play.Do("click UI Root/GenericPopup/OKButton", "wait 10", "tap Person(Clone)#4", "wait 1");
 			shown = play.Show();
 			Assert.Contains("NameLabel: " + name, shown);
-			Assert.Contains("StatusLabel: Status: ", shown);
+			Assert.Contains("StatusLabel: Status: Idle", shown);		// out of stasis, standing in the stasis room
+			Assert.Contains(name.Split(' ')[0] + " enter room ROOM_STASIS", play.Log);
 			Assert.Contains("<forename>" + name.Split(' ')[0] + "</forename>", Saved(play));
 			Assert.DoesNotContain("Exception", play.Log);
 

@@ -72,6 +72,13 @@ namespace Tests
 
 		static string Profile(Play play) { return File.ReadAllText(Path.Combine(play.Data, "profile.xml")); }
 
+		/// <summary>The saved tutorialsSeen flag of that tip, "true" or "false".</summary>
+		static string TipSeen(Play play, int tip)
+		{
+			string seen = Profile(play).Split("<tutorialsSeen>")[1];
+			return System.Text.RegularExpressions.Regex.Matches(seen, "<boolean>(\\w+)</boolean>")[tip].Groups[1].Value;
+		}
+
 		/// <summary>Edits for Rebuilt: a structure tile and a room on it (extra: more RoomData, e.g. construction) added to the saved ship.</summary>
 		static string[] RoomOnNewTile(int col, int row, string room, string extra = "")
 		{
@@ -144,7 +151,7 @@ namespace Tests
 			Assert.DoesNotContain("ObjectiveHeader", tip);
 			Assert.DoesNotContain("TutorialOverlay", play.Do("click " + Tutorial + "CloseButton", "wait 1", "show"));
 			Assert.Contains("TutorialOverlay/HeaderLabel: Population\n", play.Do("click " + Button + "#2", "click " + Reward, "wait 1", "show"));
-			Assert.Contains("<boolean>true</boolean>", Profile(play));
+			Assert.Equal("true", TipSeen(play, 4));		// PLACING_ROOMS
 		}
 
 		/// <summary>A new profile shows the intro; Continue steps it, zooming in ends it with the objectives tip, saved as done.</summary>
@@ -177,8 +184,7 @@ namespace Tests
 			Assert.Contains("TutorialOverlay/HeaderLabel: Navigation\n", tip);
 			Assert.DoesNotContain("TutorialOverlay", play.Do("click " + Tutorial + "CloseButton", "wait 1", "show"));
 			Assert.DoesNotContain("TutorialOverlay", play.Do(CloseNav, "wait 1", "tap RoomBridge(Clone)", Navigate, "wait 1", "show"));
-			string seen = Profile(play).Split("<tutorialsSeen>")[1];
-			Assert.Equal("true", System.Text.RegularExpressions.Regex.Matches(seen, "<boolean>(\\w+)</boolean>")[8].Groups[1].Value);
+			Assert.Equal("true", TipSeen(play, 8));		// NAVIGATION
 
 			Play off = new Play();
 			off.WaitFor("Connection successful");
