@@ -207,21 +207,14 @@ namespace Tests
 			Assert.Contains("TimeLabel: 3001 Oct\n", play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3", "show"));
 		}
 
-		/// <summary>The minefield's reward popup: Collect pays the coins shown, Close pays nothing; the game end completes its objective.</summary>
+		/// <summary>The minefield's reward popup: Close pays nothing (the minefield test collects).</summary>
 		[Fact]
-		public void RewardPopupCollectPaysAndCloseDoesNot()
+		public void RewardPopupClosePaysNothing()
 		{
 			Play play = Rebuilt(Ship(Objectives("1 2 5 6", "7 -1 -1") + AllTipsSeen), "ROOM_STASIS", "ROOM_MINE");
 			play.Do("tap RoomMine(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "wait 1");
-			string popup = BankACoin(play);
-			Assert.Contains("RewardPopup/RewardLabel: x 1\n", popup);
-			Assert.Equal("tickIcon", Sprite(play, Button + "/StarSprite"));
+			Assert.Contains("RewardPopup/RewardLabel: x 1\n", BankACoin(play));
 			int coins = Coins(play);
-			play.Do("click UI Root/RewardPopup/CollectButton", "wait 1");
-			Assert.Equal(coins + 1, Coins(play));
-			Assert.Contains("<totalCoins>" + (coins + 1) + "</totalCoins>", Profile(play));
-			BankACoin(play);
-			coins = Coins(play);
 			Assert.DoesNotContain("RewardPopup", play.Do("click UI Root/RewardPopup/CloseButton", "wait 1", "show"));
 			Assert.Equal(coins, Coins(play));
 		}
