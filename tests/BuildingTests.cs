@@ -19,7 +19,7 @@ namespace Tests
 			first.WaitFor("Connection successful");
 			first.Do("quit");
 			string profile = Path.Combine(first.Data, "profile.xml");
-			File.WriteAllText(profile, File.ReadAllText(profile).Replace("<finishedObjectives />", "<finishedObjectives><int>1</int></finishedObjectives>")
+			File.WriteAllText(profile, first.Read("profile.xml").Replace("<finishedObjectives />", "<finishedObjectives><int>1</int></finishedObjectives>")
 				.Replace("<introEnabled>true", "<introEnabled>false").Replace("<totalCoins>500<", "<totalCoins>" + coins + "<").Replace(">false</boolean>", ">true</boolean>"));
 			File.WriteAllText(Path.Combine(first.Data, "ship_layout.xml"), layout);
 			Play play = new Play(first.Data, first.Cloud);
@@ -27,9 +27,7 @@ namespace Tests
 			return play;
 		}
 
-		static string Saved(Play play) { play.Do("wait 6"); return File.ReadAllText(Path.Combine(play.Data, "ship_layout.xml")); }
-
-		static int Count(string text, string part) { int n = 0; for (int i = text.IndexOf(part); i >= 0; i = text.IndexOf(part, i + 1)) n++; return n; }
+		static string Saved(Play play) { play.Do("wait 6"); return play.Read("ship_layout.xml"); }
 
 
 		[Fact]
@@ -37,7 +35,7 @@ namespace Tests
 		{
 			Play play = Aboard(Saves.Layout(Saves.Tile(3, 0), Saves.Tile(0, -1), Saves.Room("ROOM_CLASS", 3, 0, DateTime.Now)));
 			string ship = play.Show();
-			Assert.Equal(11, Count(ship, "world TileStructure(Clone)"));
+			Assert.Equal(11, Play.Count(ship, "world TileStructure(Clone)"));
 			Assert.Contains("world TileDeck(Clone)\n", ship);
 			foreach (string room in new[] { "RoomBridge", "RoomSleeping", "RoomStasis", "RoomEngine", "RoomClass" })
 				Assert.Contains("world " + room + "(Clone)\n", ship);
@@ -74,7 +72,7 @@ namespace Tests
 			string cancelled = play.Do(Item + "#3", "tap TileStructure(Clone)#11", Second, "wait 1", "show");
 			Assert.DoesNotContain("RoomSleeping(Clone)#2", cancelled);
 			Assert.Contains("CoinsLabel: 150", cancelled);
-			Assert.Equal(4, Count(Saved(play), "<RoomData>"));
+			Assert.Equal(4, Play.Count(Saved(play), "<RoomData>"));
 		}
 
 		[Fact]
@@ -91,8 +89,8 @@ namespace Tests
 		{
 			DateTime started = DateTime.Now.AddSeconds(-296);		// a classroom takes 300 s; the lab's time is long past
 			Play play = Aboard(Saves.Layout(Saves.Tile(3, 0) + Saves.Tile(3, -4), "", Saves.Room("ROOM_CLASS", 3, 0, started) + Saves.Room("ROOM_LAB", 3, -4, started.AddHours(-1))));
-			Assert.Equal(1, Count(play.Show(), "BuildProgress(Clone)/Thumb/Label"));
-			Assert.Equal(1, Count(Saved(play), "<underConstruction>true"));		// the lab finished at load
+			Assert.Equal(1, Play.Count(play.Show(), "BuildProgress(Clone)/Thumb/Label"));
+			Assert.Equal(1, Play.Count(Saved(play), "<underConstruction>true"));		// the lab finished at load
 			System.Threading.Thread.Sleep(started.AddSeconds(300.5) - DateTime.Now);
 			string done = play.Do("wait 1", "show");
 			Assert.DoesNotContain("BuildProgress", done);
@@ -115,15 +113,15 @@ namespace Tests
 		public void BuyStructureTileOnTheFringe()
 		{
 			Play play = Aboard(Saves.Layout());
-			int fringe = Count(play.Do(Shop, Tiles, Item, "show"), "world TileFringe(Clone)");
+			int fringe = Play.Count(play.Do(Shop, Tiles, Item, "show"), "world TileFringe(Clone)");
 			Assert.NotEqual(0, fringe);
 			play.Do(OK, Second, "wait 1");		// OK buys one and offers the next; Cancel stops
 			string ship = play.Show();
 			Assert.Contains("CoinsLabel: 4980", ship);		// twice the ten tiles
-			Assert.Equal(11, Count(ship, "world TileStructure(Clone)"));
-			Assert.Equal(11, Count(Saved(play), "<TileData>"));
+			Assert.Equal(11, Play.Count(ship, "world TileStructure(Clone)"));
+			Assert.Equal(11, Play.Count(Saved(play), "<TileData>"));
 			// it took the fringe cell (1,0) under the quarters, and its ring added (2,0)
-			Assert.Equal(fringe, Count(play.Do(Shop, Tiles, Item, "show"), "world TileFringe(Clone)"));
+			Assert.Equal(fringe, Play.Count(play.Do(Shop, Tiles, Item, "show"), "world TileFringe(Clone)"));
 		}
 
 		[Fact]

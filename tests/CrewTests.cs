@@ -16,7 +16,7 @@ namespace Tests
 		{
 			Play first = NewShip();
 			EditCharacter(first, 0, x => x.Replace("<job>UNEMPLOYED</job>", "<job>NAVIGATOR</job>"));
-			string crew = Characters(first);
+			string crew = first.Read("characters.xml");
 			string child = Regex.Matches(crew, "<CharacterData>.*?</CharacterData>", RegexOptions.Singleline)[2].Value;
 			child = Regex.Replace(Regex.Replace(Regex.Replace(child, "<id>\\d+</id>", "<id>7</id>"), "<birthDate>.*?</birthDate>", "<birthDate>" + Ago(10) + "</birthDate>"),
 				"<ageAttributesLastUpdated>\\d+", "<ageAttributesLastUpdated>5");		// a child of five
@@ -40,10 +40,8 @@ namespace Tests
 		public void NewCrewClosedAtOnceSleepsOnTheNextRun()
 		{
 			Play first = new Play();
-			first.WaitFor("Connection successful");
-			first.Do("click UI Root/LoadingScreen/RadarButton");
-			first.WaitFor("CoinsLabel");
-			Assert.DoesNotContain("<lastTile>", Characters(first));
+			first.Board();
+			Assert.DoesNotContain("<lastTile>", first.Read("characters.xml"));
 			for (int i = 0; i < 3; i++) EditCharacter(first, i, x => Regex.Replace(x, "<lastWokeTime>.*?</lastWokeTime>", "<lastWokeTime>" + Ago(0.085) + "</lastWokeTime>"));
 			Play play = Board(new Play(first.Data, first.Cloud));
 			play.Do("tap Person(Clone)", "wait 1");
@@ -126,11 +124,11 @@ namespace Tests
 			Assert.Contains("CoinsLabel: 470", shown);
 			Assert.Contains("BuildProgress(Clone)/Thumb/Label: 1m 29s", shown);
 			play.Do("pause", "quit");
-			string ship = File.ReadAllText(Path.Combine(play.Data, "ship_layout.xml"));
+			string ship = play.Read("ship_layout.xml");
 			Assert.Contains("<inProduction>true</inProduction>", ship);
 			File.WriteAllText(Path.Combine(play.Data, "ship_layout.xml"), Regex.Replace(ship, "<productionTime>[^0][^<]*</productionTime>", "<productionTime>" + Ago(0.1) + "</productionTime>"));
 			string profile = Path.Combine(play.Data, "profile.xml");
-			File.WriteAllText(profile, File.ReadAllText(profile).Replace("<totalCoins>470</totalCoins>", "<totalCoins>35</totalCoins>"));
+			File.WriteAllText(profile, play.Read("profile.xml").Replace("<totalCoins>470</totalCoins>", "<totalCoins>35</totalCoins>"));
 
 			play = Board(new Play(play.Data, play.Cloud));
 			Assert.Contains("world Person(Clone)#4\n", play.WaitFor("Population: 4"));
@@ -157,7 +155,7 @@ namespace Tests
 				"<lastWokeTime>.*?</lastWokeTime>", "<lastWokeTime>" + Ago(2) + "</lastWokeTime>"), "(<aptitudes>(\\s*<int>\\d+</int>){4}\\s*<int>)\\d+", "${1}0")
 				.Replace("<relationship>SINGLE</relationship>", "<relationship>PARTNER</relationship>").Replace("<partnerID>-1</partnerID>", "<partnerID>1</partnerID>"));
 			EditCharacter(first, 1, x => x.Replace("<relationship>SINGLE</relationship>", "<relationship>PARTNER</relationship>").Replace("<partnerID>-1</partnerID>", "<partnerID>0</partnerID>"));
-			string old = Regex.Match(Characters(first), "<forename>(.*?)</forename>\\s*<surname>(.*?)</surname>").Result("$1 $2");
+			string old = Regex.Match(first.Read("characters.xml"), "<forename>(.*?)</forename>\\s*<surname>(.*?)</surname>").Result("$1 $2");
 
 			Play play = Board(new Play(first.Data, first.Cloud));
 			string shown = play.Show();
@@ -218,15 +216,13 @@ namespace Tests
 		static void EditCharacter(Play play, int index, Func<string, string> edit)
 		{
 			string path = Path.Combine(play.Data, "characters.xml");
-			string xml = File.ReadAllText(path);
+			string xml = play.Read("characters.xml");
 			Match m = Regex.Matches(xml, "<CharacterData>.*?</CharacterData>", RegexOptions.Singleline)[index];
 			File.WriteAllText(path, xml.Substring(0, m.Index) + edit(m.Value) + xml.Substring(m.Index + m.Length));
 		}
 
-		static string Characters(Play play) { return File.ReadAllText(Path.Combine(play.Data, "characters.xml")); }
-
 		/// <summary>The app sent to the background, which saves everything; the saved crew.</summary>
-		static string Saved(Play play) { play.Do("pause", "wait 6"); return Characters(play); }
+		static string Saved(Play play) { play.Do("pause", "wait 6"); return play.Read("characters.xml"); }
 
 		static string Ago(double hours) { return DateTime.Now.AddHours(-hours).ToString("o"); }
 	}

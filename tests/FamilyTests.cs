@@ -11,7 +11,6 @@ namespace Tests
 	public class FamilyTests
 	{
 		const string Overlay = "label UI Root/PersonOverlay/CharacterContainer/";
-		static DateTime Now { get { return DateTime.Now; } }
 
 		/// <summary>Dating, at full compatibility, turns into a partnership after a quarter game year (30 real minutes).</summary>
 		[Fact]
@@ -22,7 +21,7 @@ namespace Tests
 			Assert.Contains(Overlay + "StatusPanel/RelationshipLabel: Dating: Eve Jones", play.Show());
 			Assert.Contains(Overlay + "StatusPanel/RelationshipLabel: Partner: Eve Jones", play.WaitFor("Partner: Eve", 1200));
 			play.Do("wait 6");
-			Assert.Equal(2, Regex.Matches(File.ReadAllText(Path.Combine(play.Data, "characters.xml")), "<relationship>PARTNER<").Count);
+			Assert.Equal(2, Regex.Matches(play.Read("characters.xml"), "<relationship>PARTNER<").Count);
 		}
 
 		/// <summary>The club's Dating action: adults listed, the performer on stage can't be picked, a poor match keeps
@@ -55,7 +54,7 @@ namespace Tests
 			shown = play.Show();
 			Assert.DoesNotContain("DateOverlay", shown);
 			Assert.Contains("ObjectiveRewardButton/Label: Collect", shown);
-			string saved = File.ReadAllText(Path.Combine(play.Data, "characters.xml"));
+			string saved = play.Read("characters.xml");
 			Assert.Contains("<relationship>DATING</relationship>\n      <partnerID>1</partnerID>", saved.Replace("\r", ""));
 			Assert.Contains("<relationship>DATING</relationship>\n      <partnerID>0</partnerID>", saved.Replace("\r", ""));
 
@@ -76,7 +75,7 @@ namespace Tests
 			play.Do("click UI Root/PrivateTimeOverlay/CloseButton", "wait 1", "click UI Root/OSD/ObjectivesContainer/ObjectiveButton(Clone)");
 			Assert.Contains("ObjectiveRewardButton/Label: Collect", play.Show());
 			play.Do("wait 300");
-			Assert.Contains("<relationship>PREGNANT</relationship>", File.ReadAllText(Path.Combine(play.Data, "characters.xml")));
+			Assert.Contains("<relationship>PREGNANT</relationship>", play.Read("characters.xml"));
 		}
 
 		/// <summary>Maternity clothes until the baby comes (three quarters of a game year), then the baby is carried and
@@ -109,7 +108,7 @@ namespace Tests
 			Assert.Matches(Overlay + "NameLabel: \\w+ Hill\n", shown);
 			Assert.Contains(Overlay + "AgeLabel: Age: 4\n", shown);
 			Assert.Contains(Overlay + "StatusPanel/StatusLabel: Status: Sleeping", shown);
-			Assert.Equal(2, Regex.Matches(File.ReadAllText(Path.Combine(play.Data, "characters.xml")), "<surname>Hill<").Count);
+			Assert.Equal(2, Regex.Matches(play.Read("characters.xml"), "<surname>Hill<").Count);
 			Assert.DoesNotContain("Exception", play.Log);
 		}
 
@@ -121,10 +120,10 @@ namespace Tests
 			Play play = Ship(15, Adult(0, "Bob", "Hill", true, 36, "PARTNER", 1), Adult(1, "Ann", "Moss", false, 30, "WITH_BABY", 0, Minutes(480)));
 			play.WaitFor("Child(Clone)", 1200);
 			string path = Path.Combine(play.Data, "characters.xml");
-			File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "<(lastWokeTime|lastSavedTime)>(.*?)<", m => $"<{m.Groups[1]}>{Time(DateTime.Parse(m.Groups[2].Value).AddMinutes(-1))}<"));
+			File.WriteAllText(path, Regex.Replace(play.Read("characters.xml"), "<(lastWokeTime|lastSavedTime)>(.*?)<", m => $"<{m.Groups[1]}>{Saves.Time(DateTime.Parse(m.Groups[2].Value).AddMinutes(-1))}<"));
 			play = new Play(play.Data, play.Cloud);
-			play.WaitFor("Connection successful");
-			play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3", "tap Child(Clone)", "wait 0.5");
+			play.Board();
+			play.Do("wait 3", "tap Child(Clone)", "wait 0.5");
 			Assert.Contains(Overlay + "StatusPanel/StatusLabel: Status: Idle", play.Show());
 			Assert.Contains(": resume studying", play.Log);
 			Assert.DoesNotContain("Exception", play.Log);
@@ -179,44 +178,26 @@ namespace Tests
 			string data = Play.NewFolder();
 			string done = "";
 			for (int i = 1; i < objective; i++) done += "<int>" + i + "</int>";
-			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled><populationGrade>9</populationGrade><tutorialsSeen>"
-				+ string.Concat(System.Linq.Enumerable.Repeat("<boolean>true</boolean>", 12)) + "</tutorialsSeen><finishedObjectives>" + done
-				+ "</finishedObjectives><activeObjectives><int>" + objective + "</int><int>-1</int><int>-1</int></activeObjectives></Profile>");
+			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled><populationGrade>9</populationGrade>" + Saves.AllTipsSeen
+				+ "<finishedObjectives>" + done + "</finishedObjectives><activeObjectives><int>" + objective + "</int><int>-1</int><int>-1</int></activeObjectives></Profile>");
 			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -3) + Saves.Tile(3, 4) + Saves.Tile(3, -1),
 				Saves.Tile(0, -1) + Saves.Tile(3, -1), Saves.Room("ROOM_CLUB", 3, 1) + Saves.Room("ROOM_PRIVATE", 3, -3) + Saves.Room("ROOM_CLASS", 3, 4)));
-			File.WriteAllText(Path.Combine(data, "characters.xml"), "<Characters><characterList>" + string.Concat(crew)
-				+ "</characterList><lastSavedTime>" + Time(Now) + "</lastSavedTime></Characters>");
+			File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters(crew));
 			Play play = new Play(data);
 			play.Board();
 			return play;
 		}
 
 		/// <summary>A stage begun that many real minutes ago, less a few seconds for the start to load.</summary>
-		static DateTime Minutes(double minutes) { return Now.AddMinutes(-minutes).AddSeconds(10); }
+		static DateTime Minutes(double minutes) { return DateTime.Now.AddMinutes(-minutes).AddSeconds(10); }
 
 		static string Adult(int id, string forename, string surname, bool male, double age, string relationship = "SINGLE", int partner = -1,
-			DateTime stage = default, string job = "UNEMPLOYED")
+			DateTime? stage = null, string job = "UNEMPLOYED")
 		{
-			return Character(id, forename, surname, male, age, job, relationship, partner, stage == default ? Now : stage, 0);
+			return Saves.Character(id, forename, surname, male, age, job, relationship, partner, stage);
 		}
 
-		static string Child(int id, string forename, double age, float study = 0) { return Character(id, forename, "Lee", false, age, "UNEMPLOYED", "SINGLE", -1, Now, study); }
-
-		/// <summary>A character as CharacterData saves it; age in game years (two real hours each).</summary>
-		static string Character(int id, string forename, string surname, bool male, double age, string job, string relationship, int partner, DateTime stage, float study)
-		{
-			string floats = "", ints = "";
-			for (int i = 0; i < 6; i++) { floats += "<float>0</float>"; ints += "<int>0</int>"; }
-			return FormattableString.Invariant($@"<CharacterData><id>{id}</id><forename>{forename}</forename><surname>{surname}</surname>
-<birthDate>{Time(Now.AddHours(-2 * age))}</birthDate><isMale>{(male ? "true" : "false")}</isMale><hairColour><r>1</r><g>0</g><b>0</b><a>1</a></hairColour>
-<hairStyle>1</hairStyle><skinLightness>0.8</skinLightness><job>{job}</job><jobExperience><float>{study}</float>{floats}</jobExperience>
-<jobRank><int>0</int>{ints}</jobRank><wasOnDate>false</wasOnDate><relationship>{relationship}</relationship><partnerID>{partner}</partnerID>
-<relationshipStageStartedTime>{Time(stage)}</relationshipStageStartedTime><agePregnancyLastChecked>0</agePregnancyLastChecked>
-<ageAttributesLastUpdated>{(int)age}</ageAttributesLastUpdated><sexuality>{(male ? 0 : 1)}</sexuality><mood>0</mood><lastWokeTime>{Time(Now)}</lastWokeTime>
-<atStasis>false</atStasis><aptitudes><int>5</int><int>5</int><int>5</int><int>5</int><int>18</int></aptitudes></CharacterData>");
-		}
-
-		static string Time(DateTime t) { return t.ToString("o"); }
+		static string Child(int id, string forename, double age, float study = 0) { return Saves.Character(id, forename, "Lee", false, age, study: study); }
 
 		// ---- reading the screen and the saves ----
 
@@ -235,7 +216,7 @@ namespace Tests
 		/// <summary>One character's saved entry, with plain line ends.</summary>
 		static string Saved(Play play, string forename)
 		{
-			string xml = File.ReadAllText(Path.Combine(play.Data, "characters.xml")).Replace("\r", "");
+			string xml = play.Read("characters.xml").Replace("\r", "");
 			int start = xml.IndexOf("<forename>" + forename + "<");
 			return xml.Substring(start, xml.IndexOf("</CharacterData>", start) - start);
 		}

@@ -20,7 +20,7 @@ namespace Tests
 			string nav = OpenNavigation(play);
 			foreach (string range in new[] { "1/Label: 3.0", "2/Label: 8.", "3/Label: 15", "4/Label: >20", "5/Label: 2." })
 				Assert.Contains("TargetButton" + range, nav);
-			Assert.Equal(5, Count(nav, "button " + Radar));
+			Assert.Equal(5, Play.Count(nav, "button " + Radar));
 			Assert.Equal(Color(play, "green"), Sprite(play, Radar + "1").color);
 			Assert.Equal(Color(play, "yellow"), Sprite(play, Radar + "2").color);
 			Assert.Equal(Color(play, "red"), Sprite(play, Radar + "3").color);
@@ -41,7 +41,7 @@ namespace Tests
 			Assert.InRange((float)Position(play, Radar + "1").y, -10f, 10f);
 
 			play.Do("hold " + Nav + "TurnLeftButton 2", "wait 6");
-			Assert.Matches("<shipBearing>-(1|0.99)", Saved(play, "profile.xml"));
+			Assert.Matches("<shipBearing>-(1|0.99)", play.Read("profile.xml"));
 			Assert.True((float)Position(play, Radar + "1").y < -25f);
 		}
 
@@ -75,7 +75,7 @@ namespace Tests
 
 			play.Do("click " + Nav + "ProbePopup/OKButton", "wait 1");
 			Assert.True(play.Find(Nav + "RadarSprite/ProbeSprite(Clone)").activeSelf);
-			Assert.Matches("<probeObjects>\\s*<ProbeObject>\\s*<id>0</id>", Saved(play, "profile.xml"));
+			Assert.Matches("<probeObjects>\\s*<ProbeObject>\\s*<id>0</id>", play.Read("profile.xml"));
 			play.Do("click " + Radar + "1");
 			Assert.Contains("HeaderLabel: Probe in Transit", play.Show());
 			play.Do("click UI Root/GenericPopup/OKButton", "click " + Nav + "CloseButton", "wait 1");
@@ -114,7 +114,7 @@ namespace Tests
 			Assert.Contains("DiscoveryPopup/ItemNameLabel: An Animal Specimen", found);
 			Assert.Contains("DiscoveryPopup/DescLabel: We can confirm the latest discovery was of the remains of a small animal", found);
 			Assert.Equal("lifeBeast", Sprite(play, "UI Root/DiscoveryPopup/ItemSprite").spriteName);
-			Assert.Equal(15, Count(Saved(play, "profile.xml"), "<boolean>true</boolean>") - 12);
+			Assert.Equal(15, Play.Count(play.Read("profile.xml"), "<boolean>true</boolean>") - 12);
 
 			play.Do("click UI Root/DiscoveryPopup/CloseButton", "wait 1");
 			string complete = play.Show();
@@ -185,18 +185,11 @@ namespace Tests
 		{
 			string data = Play.NewFolder();
 			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -2), engineLinked ? Saves.Tile(0, -1) : "", rooms));
-			StringBuilder crew = new StringBuilder();
 			string[] job = jobs.Split(' ');
-			for (int id = 0; id < job.Length; id++)
-				crew.Append("<CharacterData><id>" + id + "</id><forename>Crew" + id + "</forename><surname>Ship</surname><birthDate>" + Time(-40 * 3600)
-					+ "</birthDate><isMale>true</isMale><hairStyle>1</hairStyle><job>" + job[id] + "</job><jobExperience>" + Repeat("<float>0</float>", 7)
-					+ "</jobExperience><jobRank>" + Repeat("<int>0</int>", 7) + "</jobRank><relationship>SINGLE</relationship><partnerID>-1</partnerID>"
-					+ "<ageAttributesLastUpdated>20</ageAttributesLastUpdated><lastWokeTime>" + Time(0) + "</lastWokeTime><aptitudes>"
-					+ Repeat("<int>5</int>", 5) + "</aptitudes></CharacterData>");
-			File.WriteAllText(Path.Combine(data, "characters.xml"), "<Characters><characterList>" + crew + "</characterList><lastSavedTime>"
-				+ Time(0) + "</lastSavedTime></Characters>");
-			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled><tutorialsSeen>"
-				+ Repeat("<boolean>true</boolean>", 12) + "</tutorialsSeen>" + profile + profileMore + "</Profile>");
+			string[] crew = new string[job.Length];
+			for (int id = 0; id < job.Length; id++) crew[id] = Saves.Character(id, "Crew" + id, "Ship", true, 20, job[id]);
+			File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters(crew));
+			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + profile + profileMore + "</Profile>");
 			Play play = new Play(data);
 			play.Board();
 			return play;
@@ -244,8 +237,6 @@ namespace Tests
 
 		static string Time(int seconds) { return DateTime.UtcNow.AddSeconds(seconds).ToString("o"); }
 
-		static string Repeat(string s, int n) { return new StringBuilder().Insert(0, s, n).ToString(); }
-
 		// ---- playing ----
 
 		static string RoomAction(Play play, string room, string action)
@@ -276,10 +267,6 @@ namespace Tests
 				mines[i] = play.Component("UI Root/StarcoinMinefieldScreen/BoardSprite/TileButton(Clone)#" + (i + 1), "MinefieldTile").IsMine;
 			return mines;
 		}
-
-		static string Saved(Play play, string file) { return File.ReadAllText(Path.Combine(play.Data, file)); }
-
-		static int Count(string text, string part) { return text.Split(part).Length - 1; }
 
 		// ---- what show cannot print: colours, sprites, positions ----
 

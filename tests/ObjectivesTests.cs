@@ -14,8 +14,8 @@ namespace Tests
 			data ??= Play.NewFolder();
 			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile>" + profile + "<introEnabled>false</introEnabled></Profile>");
 			Play play = new Play(data);
-			play.WaitFor("Connection successful");
-			play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3");
+			play.Board();
+			play.Do("wait 3");
 			return play;
 		}
 
@@ -31,8 +31,6 @@ namespace Tests
 			return xml;
 		}
 
-		static string AllTipsSeen { get { return "<tutorialsSeen>" + string.Concat(System.Linq.Enumerable.Repeat("<boolean>true</boolean>", 12)) + "</tutorialsSeen>"; } }
-
 		/// <summary>The sprite name of a UI object, or "" while it is hidden.</summary>
 		static string Sprite(Play play, string path)
 		{
@@ -46,10 +44,10 @@ namespace Tests
 			first.Do("quit");
 			string layout = Path.Combine(first.Data, "ship_layout.xml");
 			for (int i = 0; i < edits.Length; i += 2)
-				File.WriteAllText(layout, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(layout), edits[i], edits[i + 1]));
+				File.WriteAllText(layout, System.Text.RegularExpressions.Regex.Replace(first.Read("ship_layout.xml"), edits[i], edits[i + 1]));
 			Play play = new Play(first.Data, first.Cloud);
-			play.WaitFor("Connection successful");
-			play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3");
+			play.Board();
+			play.Do("wait 3");
 			return play;
 		}
 
@@ -70,12 +68,11 @@ namespace Tests
 			return int.Parse(System.Text.RegularExpressions.Regex.Match(play.Show(), "CoinsLabel: (\\d+)").Groups[1].Value);
 		}
 
-		static string Profile(Play play) { return File.ReadAllText(Path.Combine(play.Data, "profile.xml")); }
-
-		/// <summary>The saved tutorialsSeen flag of that tip, "true" or "false".</summary>
+		/// <summary>The saved tutorialsSeen flag of that tip, "true" or "false", once the profile's save (at most every 5 s) has run.</summary>
 		static string TipSeen(Play play, int tip)
 		{
-			string seen = Profile(play).Split("<tutorialsSeen>")[1];
+			play.Do("wait 6");
+			string seen = play.Read("profile.xml").Split("<tutorialsSeen>")[1];
 			return System.Text.RegularExpressions.Regex.Matches(seen, "<boolean>(\\w+)</boolean>")[tip].Groups[1].Value;
 		}
 
@@ -135,7 +132,7 @@ namespace Tests
 			Assert.Contains("button " + Button + "#2\n", shown);
 			Assert.DoesNotContain("button " + Button + "#3\n", shown);
 			Assert.Contains("ObjectiveHeader: Engine Room\n", play.Do("click " + Button + "#2", "show"));
-			string profile = Profile(play);
+			string profile = play.Read("profile.xml");
 			Assert.Contains("<totalCoins>550</totalCoins>", profile);
 			Assert.Contains("<finishedObjectives>\n    <int>1</int>\n  </finishedObjectives>", profile);
 			Assert.Contains("<activeObjectives>\n    <int>2</int>\n    <int>3</int>\n    <int>-1</int>", profile);
@@ -159,8 +156,8 @@ namespace Tests
 		public void IntroStepsAndEndsWhenZoomingIn()
 		{
 			Play play = new Play();
-			play.WaitFor("Connection successful");
-			string intro = play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3", "show");
+			play.Board();
+			string intro = play.Do("wait 3", "show");
 			Assert.Contains("IntroOverlay/TextPanel/MainLabel: It is time to forget about Earth.", intro);
 			Assert.DoesNotContain(Button, intro);
 			Assert.Contains("MainLabel: You are responsible", play.Do("click UI Root/IntroOverlay/TextPanel/ContinueButton", "show"));
@@ -171,7 +168,8 @@ namespace Tests
 			Assert.DoesNotContain("IntroOverlay", after);
 			Assert.Contains("TutorialOverlay/HeaderLabel: Getting Started\n", after);
 			Assert.Contains("button " + Button + "\n", after);
-			Assert.Contains("<introEnabled>false</introEnabled>", Profile(play));
+			play.Do("wait 6");		// the profile saves at most every 5 s
+			Assert.Contains("<introEnabled>false</introEnabled>", play.Read("profile.xml"));
 		}
 
 		/// <summary>A tip shows once and is saved as seen; Close hides it; with tutorials off in the settings none shows.</summary>
@@ -189,7 +187,7 @@ namespace Tests
 			Play off = new Play();
 			off.WaitFor("Connection successful");
 			off.Do("click UI Root/LoadingScreen/SettingsButton", "click UI Root/SettingsScreen/BoxSprite/TutorialCheckbox", "click UI Root/SettingsScreen/CloseButton", "wait 1");
-			Assert.Contains("<tutorialsEnabled>false</tutorialsEnabled>", File.ReadAllText(Path.Combine(off.Data, "settings.xml")));
+			Assert.Contains("<tutorialsEnabled>false</tutorialsEnabled>", off.Read("settings.xml"));
 			off.Do("click UI Root/LoadingScreen/RadarButton", "wait 3", "click UI Root/IntroOverlay/TextPanel/ContinueButton", "click UI Root/IntroOverlay/TextPanel/ContinueButton", "pinch 400", "wait 2");
 			Assert.DoesNotContain("TutorialOverlay", off.Do("tap RoomBridge(Clone)", "wait 1", Navigate, "wait 1", "show"));
 		}
@@ -203,15 +201,15 @@ namespace Tests
 			File.WriteAllText(Path.Combine(cloud, "SaveObject.42.json"), "{\"CreatedAt\":\"" + made + "\",\"UpdatedAt\":\"" + made + "\",\"Values\":{}}");
 			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled><parseObjectID>42</parseObjectID></Profile>");
 			Play play = new Play(data, cloud);
-			play.WaitFor("Connection successful");
-			Assert.Contains("TimeLabel: 3001 Oct\n", play.Do("click UI Root/LoadingScreen/RadarButton", "wait 3", "show"));
+			play.Board();
+			Assert.Contains("TimeLabel: 3001 Oct\n", play.Do("wait 3", "show"));
 		}
 
 		/// <summary>The minefield's reward popup: Close pays nothing (the minefield test collects).</summary>
 		[Fact]
 		public void RewardPopupClosePaysNothing()
 		{
-			Play play = Rebuilt(Ship(Objectives("1 2 5 6", "7 -1 -1") + AllTipsSeen), "ROOM_STASIS", "ROOM_MINE");
+			Play play = Rebuilt(Ship(Objectives("1 2 5 6", "7 -1 -1") + Saves.AllTipsSeen), "ROOM_STASIS", "ROOM_MINE");
 			play.Do("tap RoomMine(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "wait 1");
 			Assert.Contains("RewardPopup/RewardLabel: x 1\n", BankACoin(play));
 			int coins = Coins(play);
@@ -223,7 +221,7 @@ namespace Tests
 		[Fact]
 		public void PlayCompletesTheObjectivesItsEventsName()
 		{
-			Play play = Ship(Objectives("1", "2 4 3") + AllTipsSeen);
+			Play play = Ship(Objectives("1", "2 4 3") + Saves.AllTipsSeen);
 			play.Do("tap Person(Clone)", "click UI Root/PersonOverlay/AssignButton", "tap RoomBridge(Clone)", "wait 20");
 			Assert.Equal(new[] { "tickIcon", "newIcon", "newIcon" }, new[] { Sprite(play, Button + "/StarSprite"), Sprite(play, Button + "#2/StarSprite"), Sprite(play, Button + "#3/StarSprite") });
 			play.Do("click UI Root/PersonOverlay/CloseButton", "tap RoomBridge(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "wait 1");
@@ -236,7 +234,7 @@ namespace Tests
 		[Fact]
 		public void PopulationOfFourRaisesTheShipGrade()
 		{
-			Play first = Ship(Objectives("1 2 3", "8 -1 -1") + AllTipsSeen);
+			Play first = Ship(Objectives("1 2 3", "8 -1 -1") + Saves.AllTipsSeen);
 			Assert.DoesNotContain("RankLabel", first.Do("tap RoomStasis(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "wait 1", "click UI Root/StasisOverlay/ReviveButton", "wait 6", "show"));
 			Play play = Rebuilt(first, "<productionTime>[^<]*</productionTime>\\s*<inProduction>true", "<productionTime>2000-01-01T00:00:00</productionTime><inProduction>true");
 			string shown = play.Show();
@@ -244,7 +242,7 @@ namespace Tests
 			Assert.Contains("RankSprite/RankLabel: 2\n", shown);
 			Assert.Contains("RankSprite/TargetsLabel: Population: 4\n", shown);
 			Assert.Equal(145, (int)play.Component(Osd + "RankSprite/ProgressSprite", "UISprite").width);
-			Assert.Contains("<populationGrade>1</populationGrade>", Profile(play));
+			Assert.Contains("<populationGrade>1</populationGrade>", play.Read("profile.xml"));
 			Assert.Equal("tickIcon", Sprite(play, Button + "/StarSprite"));
 		}
 
@@ -254,7 +252,7 @@ namespace Tests
 		public void BuildingAndStaffingCompleteTheirObjectives()
 		{
 			System.DateTime started = System.DateTime.Now.AddSeconds(-190);		// a club takes 200 s
-			Play play = Rebuilt(Ship(Objectives("1 2 4 5 6 7 8", "3 10 -1") + AllTipsSeen),
+			Play play = Rebuilt(Ship(Objectives("1 2 4 5 6 7 8", "3 10 -1") + Saves.AllTipsSeen),
 				RoomOnNewTile(3, 1, "ROOM_CLUB", "<constructionTime>" + started.ToString("o") + "</constructionTime><underConstruction>true</underConstruction>"));
 			Assert.Contains("ObjectiveHeader: Idle Hands\n", play.Do("click " + Button + "#3", "show"));		// seen now: no star
 			play.Do("click " + Button + "#3");
@@ -277,7 +275,7 @@ namespace Tests
 		public void GradeBringsTheLabAndTwoProbesCompleteTheNetwork()
 		{
 			string space = "<spaceObjects><SpaceObject><galaxyPosition><x>3</x><y>1</y></galaxyPosition></SpaceObject><SpaceObject><galaxyPosition><x>1</x><y>3</y></galaxyPosition></SpaceObject></spaceObjects>";
-			Play first = Ship(Objectives("2 3 4 5 6 7 8 9 10 11 12 13 14 15 16 17 19", "1 -1 -1") + AllTipsSeen + space + "<firstProbeDeployed>true</firstProbeDeployed>");
+			Play first = Ship(Objectives("2 3 4 5 6 7 8 9 10 11 12 13 14 15 16 17 19", "1 -1 -1") + Saves.AllTipsSeen + space + "<firstProbeDeployed>true</firstProbeDeployed>");
 			first.Do("tap RoomStasis(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "wait 1", "click UI Root/StasisOverlay/ReviveButton", "wait 6");
 			System.DateTime started = System.DateTime.Now.AddSeconds(-95);		// the revive resumes as 100 s
 			string[] edits = RoomOnNewTile(3, 1, "ROOM_LAB");

@@ -45,12 +45,13 @@ namespace Tests
 
 		public string Show() { return Do("show"); }
 
-		/// <summary>From the loading screen onto the ship: waits for the connection, touches the radar, waits for the HUD.</summary>
-		public string Board()
+		/// <summary>From the loading screen onto the ship: waits for the connection, touches the radar, waits for the HUD
+		/// (looking every step seconds) and returns that screen.</summary>
+		public string Board(float step = 0.5f)
 		{
 			WaitFor("Connection successful");
 			Do("click UI Root/LoadingScreen/RadarButton");
-			return WaitFor("CoinsLabel");
+			return WaitFor("CoinsLabel", 10f, step);
 		}
 
 		/// <summary>An object of this run's scenes by its path, for what show does not print (sprites, positions).</summary>
@@ -63,11 +64,17 @@ namespace Tests
 			return go.GetType().GetMethod("GetComponent", System.Type.EmptyTypes).MakeGenericMethod(Type(type)).Invoke(go, null);
 		}
 
-		/// <summary>Runs frames until what show prints contains the text, or the seconds run out.</summary>
-		public string WaitFor(string text, float seconds = 10f)
+		/// <summary>A save file of this run's data folder (profile.xml, ship_layout.xml, characters.xml, settings.xml).</summary>
+		public string Read(string file) { return File.ReadAllText(Path.Combine(Data, file)); }
+
+		/// <summary>How many times the part stands in the text.</summary>
+		public static int Count(string text, string part) { return text.Split(part).Length - 1; }
+
+		/// <summary>Runs frames until what show prints contains the text (looking every step seconds), or the seconds run out.</summary>
+		public string WaitFor(string text, float seconds = 10f, float step = 0.5f)
 		{
 			string shown = Show();
-			for (float t = 0; t < seconds && !shown.Contains(text); t += 0.5f) { Do("wait 0.5"); shown = Show(); }
+			for (float t = 0; t < seconds && !shown.Contains(text); t += step) { Do(FormattableString.Invariant($"wait {step}")); shown = Show(); }
 			return shown;
 		}
 

@@ -17,21 +17,17 @@ namespace Tests
 			return Path.Combine(file, "cloud");
 		}
 
-		static string Read(Play play, string file) { return File.ReadAllText(Path.Combine(play.Data, file)); }
-
 		/// <summary>A first run that reaches the ship and quits, then a profile edited to the given coins with the intro done and an objective finished (the HUD shows settings).</summary>
 		static Play ShipWithCoins(int coins)
 		{
 			Play first = new Play();
-			first.WaitFor("Connection successful");
-			first.Do("click " + Loading + "RadarButton", "wait 6", "quit");
-			string profile = Read(first, "profile.xml").Replace("<totalCoins>500<", "<totalCoins>" + coins + "<")
+			first.Board();
+			first.Do("wait 6", "quit");
+			string profile = first.Read("profile.xml").Replace("<totalCoins>500<", "<totalCoins>" + coins + "<")
 				.Replace("<finishedObjectives />", "<finishedObjectives><int>0</int></finishedObjectives>").Replace("<introEnabled>true<", "<introEnabled>false<");
 			File.WriteAllText(Path.Combine(first.Data, "profile.xml"), profile);
 			Play play = new Play(first.Data, first.Cloud);
-			play.WaitFor("Connection successful");
-			play.Do("click " + Loading + "RadarButton");
-			play.WaitFor("CoinsLabel");
+			play.Board();
 			return play;
 		}
 
@@ -69,7 +65,7 @@ namespace Tests
 			Assert.Contains("Connection successful / Touch above to play", play.WaitFor("Connection successful", 15));
 			play.Do("wait 6");
 			string id = Path.GetFileName(Assert.Single(Directory.GetFiles(cloud))).Split('.')[1];
-			Assert.Contains("<parseObjectID>" + id + "</parseObjectID>", Read(play, "profile.xml"));
+			Assert.Contains("<parseObjectID>" + id + "</parseObjectID>", play.Read("profile.xml"));
 		}
 
 		/// <summary>Sliders and toggle are saved on close and shown again on the next run's open; music at 0 stops the next track.</summary>
@@ -81,7 +77,7 @@ namespace Tests
 			play.Do("click " + Loading + "SettingsButton", "set " + Settings + "BoxSprite/MusicSlider 0", "set " + Settings + "BoxSprite/SFXSlider 0.7",
 				"click " + Settings + "BoxSprite/TutorialCheckbox", "wait 11", "click " + Settings + "CloseButton", "wait 1", "quit");
 			Assert.DoesNotContain("Music: play track", play.Log);
-			string saved = Read(play, "settings.xml");
+			string saved = play.Read("settings.xml");
 			Assert.Contains("<musicVolume>0</musicVolume>", saved);
 			Assert.Contains("<sfxVolume>0.7</sfxVolume>", saved);
 			Assert.Contains("<tutorialsEnabled>false</tutorialsEnabled>", saved);
@@ -89,7 +85,7 @@ namespace Tests
 			Play next = new Play(play.Data, play.Cloud);
 			next.WaitFor("Connection successful");
 			next.Do("click " + Loading + "SettingsButton", "wait 1", "click " + Settings + "CloseButton", "wait 1");
-			Assert.Equal(saved, Read(next, "settings.xml"));
+			Assert.Equal(saved, next.Read("settings.xml"));
 		}
 
 		[Fact]
@@ -111,23 +107,22 @@ namespace Tests
 		{
 			Play play = ShipWithCoins(1234);
 			Assert.Contains("CoinsLabel: 1234", play.Show());
-			string oldObject = Assert.Single(Directory.GetFiles(play.Cloud)), oldCrew = Read(play, "characters.xml");
+			string oldObject = Assert.Single(Directory.GetFiles(play.Cloud)), oldCrew = play.Read("characters.xml");
 			play.Do("click UI Root/OSD/SettingsButton", "click " + Settings + "ResetDataButton");
 			Assert.Contains("TextLabel: All game progress will be lost. Proceed?", play.Show());
 			play.Do("click " + Popup + "CloseButton", "wait 1");
 			Assert.DoesNotContain("GenericPopup", play.Show());
 			Assert.True(File.Exists(oldObject));
-			Assert.Contains("<totalCoins>1234<", Read(play, "profile.xml"));
+			Assert.Contains("<totalCoins>1234<", play.Read("profile.xml"));
 
 			play.Do("click " + Settings + "ResetDataButton", "click " + Popup + "OKButton");
 			Assert.Contains("Connection successful", play.WaitFor("Connection successful", 15));
 			Assert.False(File.Exists(oldObject));
-			play.Do("click " + Loading + "RadarButton");
-			string ship = play.WaitFor("CoinsLabel");
+			string ship = play.Board();
 			Assert.Contains("CoinsLabel: 500", ship);
 			Assert.Contains("world Person(Clone)#3\n", ship);
 			Assert.DoesNotContain("world Person(Clone)#4\n", ship);
-			Assert.NotEqual(oldCrew, Read(play, "characters.xml"));
+			Assert.NotEqual(oldCrew, play.Read("characters.xml"));
 		}
 
 		/// <summary>A transition, then a track when it ends; a saved music volume of 0 plays nothing.</summary>
@@ -168,9 +163,7 @@ namespace Tests
 		public void PauseSavesAndResumeGoesStraightBack()
 		{
 			Play play = new Play();
-			play.WaitFor("Connection successful");
-			play.Do("click " + Loading + "RadarButton");
-			play.WaitFor("CoinsLabel");
+			play.Board();
 			foreach (string file in new[] { "profile.xml", "ship_layout.xml", "characters.xml" })
 				File.Delete(Path.Combine(play.Data, file));
 			play.Do("pause");
@@ -193,13 +186,11 @@ namespace Tests
 			Play play = ShipWithCoins(500);
 			play.Do("tap RoomStasis(Clone)", "click UI Root/RoomOverlay/RoomButton(Clone)#2", "click UI Root/StasisOverlay/ReviveButton", "wait 6", "quit");
 			Assert.Contains("CoinsLabel: 470", play.Show());
-			string crew = Read(play, "characters.xml");
+			string crew = play.Read("characters.xml");
 			string id = ((dynamic)play.Static("SaveManager", "ProfileData")).parseObjectID;
 
 			Play next = new Play(play.Data, play.Cloud);
-			next.WaitFor("Connection successful");
-			next.Do("click " + Loading + "RadarButton");
-			string ship = next.WaitFor("CoinsLabel");
+			string ship = next.Board();
 			Assert.Contains("load parse cloud data in object " + id, next.Log);
 			Assert.Single(Directory.GetFiles(next.Cloud));
 			Assert.Contains("CoinsLabel: 470", ship);
@@ -209,7 +200,7 @@ namespace Tests
 			MatchCollection names = Regex.Matches(crew, "<forename>.*?</forename>");
 			Assert.Equal(3, names.Count);
 			foreach (Match name in names)
-				Assert.Contains(name.Value, Read(next, "characters.xml"));
+				Assert.Contains(name.Value, next.Read("characters.xml"));
 		}
 	}
 }

@@ -7,6 +7,7 @@ namespace Tests
 	public class ShopTests
 	{
 		const string Shop = "UI Root/ShopScreen/", Categories = Shop + "CategoriesContainer/", Blocker = "button UI Root/BlockerPanel\n";
+		const float Frame = 1 / 30f;		// boarding looks at every frame: the interstitial's blocker shows for three
 
 		/// <summary>A data folder whose profile has the first objective done (so the shop button shows)
 		/// and its last interstitial the given minutes ago.</summary>
@@ -18,20 +19,10 @@ namespace Tests
 			return data;
 		}
 
-		/// <summary>Plays from the loading screen onto the ship; returns the first screen on which the ship's HUD is up.</summary>
-		static string Board(Play play)
-		{
-			play.WaitFor("Connection successful");
-			play.Do("click UI Root/LoadingScreen/RadarButton");
-			string shown = play.Show();
-			for (int i = 0; i < 150 && !shown.Contains("OSD/CurrencyPanel/CoinsLabel"); i++) shown = play.Do("wait 0.0333", "show");
-			return shown;
-		}
-
 		/// <summary>A value in the saved profile.</summary>
 		static string Saved(Play play, string tag)
 		{
-			string xml = File.ReadAllText(Path.Combine(play.Data, "profile.xml"));
+			string xml = play.Read("profile.xml");
 			int start = xml.IndexOf("<" + tag + ">") + tag.Length + 2;
 			return xml.Substring(start, xml.IndexOf("</" + tag + ">") - start);
 		}
@@ -43,7 +34,7 @@ namespace Tests
 		public void ShopListsRoomsAndTilesAndCloses()
 		{
 			Play play = new Play(Profile(1));
-			Board(play);
+			play.Board();
 			string shop = play.Do("click UI Root/OSD/ShopButton", "wait 0.5", "show");
 			foreach (string category in new[] { "CategoryButton1/Label: Rooms", "CategoryButton2/Label: Tiles", "CategoryButton3/Label: Upgrade" })
 				Assert.Contains(Categories + category, shop);
@@ -87,7 +78,7 @@ namespace Tests
 		public void UpgradeStaysUnpaidUntilATestMarksItPaid()
 		{
 			Play play = new Play(Profile(1));
-			Board(play);
+			play.Board();
 			foreach (bool paid in new[] { false, true })
 			{
 				OpenUpgrade(play);
@@ -107,7 +98,7 @@ namespace Tests
 		public void RewardedVideoPaysCoins()
 		{
 			Play play = new Play(Profile(1));
-			Board(play);
+			play.Board();
 			string seen = Saved(play, "lastVideoSeen");
 			Assert.Contains("button " + Categories + "VideoAdButton\n", play.Do("click UI Root/OSD/ShopButton", "wait 6", "show"));
 			Assert.Contains(Blocker, play.Do("click " + Categories + "VideoAdButton", "show"));
@@ -122,7 +113,7 @@ namespace Tests
 		public void InterstitialShowsOnBoardingUnderTheBlocker()
 		{
 			Play play = new Play(Profile(3));
-			Assert.Contains(Blocker, Board(play));
+			Assert.Contains(Blocker, play.Board(Frame));
 			Assert.DoesNotContain(Blocker, play.Do("wait 0.5", "show"));
 			play.Do("wait 6"); // the profile saves at most every 5 s
 			Assert.Contains("CHARTBOOST: show interstitial", play.Log);
@@ -139,7 +130,7 @@ namespace Tests
 			Assert.DoesNotContain("show interstitial", loading.Log);
 
 			Play recent = new Play(Profile(1));
-			Assert.DoesNotContain(Blocker, Board(recent));
+			Assert.DoesNotContain(Blocker, recent.Board(Frame));
 			recent.Do("wait 6");
 			Assert.DoesNotContain("CHARTBOOST: show interstitial", recent.Log);
 			Assert.True(LastAdSeen(recent) < DateTime.Now.AddSeconds(-50));
