@@ -70,31 +70,25 @@ namespace Host
 		/// <summary>Settings, credits and the generic popup.</summary>
 		public static void Screens(UIManager ui, GameObject root)
 		{
-			GameObject settings = Scene.Obj("SettingsScreen", root);
-			ui.settingsScreen = Scene.Add<SettingsScreen>(settings);
-			Scene.Slide(settings);
+			ui.settingsScreen = Scene.Screen<SettingsScreen>(root, "SettingsScreen", out GameObject settings);
 			Scene.Add<ResetDataButton>(Scene.Button(settings, "ResetDataButton", null, null, "Reset Data").gameObject);
-			Scene.Button(settings, "CloseButton", ui.settingsScreen, "OnCloseButton");
+			Scene.Close(ui.settingsScreen);
 			Scene.Button(settings, "CreditsButton", ui.settingsScreen, "OnCreditsButton", "Credits");
 			Scene.Add<UISlider>(settings, "BoxSprite/MusicSlider");
 			Scene.Add<UISlider>(settings, "BoxSprite/SFXSlider").onChange.Add(new EventDelegate(ui.settingsScreen, "UpdateSFXVolume"));
 			Scene.Add<UIToggle>(settings, "BoxSprite/TutorialCheckbox");
 
-			GameObject credits = Scene.Obj("CreditsScreen", root);
-			CreditsScreen creditsScreen = Scene.Add<CreditsScreen>(credits);
+			CreditsScreen creditsScreen = Scene.Screen<CreditsScreen>(root, "CreditsScreen", out GameObject credits);
 			ui.creditsScreen = creditsScreen;
-			Scene.Slide(credits);
-			Scene.Button(credits, "CloseButton", creditsScreen, "OnCloseButton");
+			Scene.Close(creditsScreen);
 			Scene.Button(credits, "MeWebButton", creditsScreen, "OnMeWebButton");
 			Scene.Button(credits, "MeTwitterButton", creditsScreen, "OnMeTwitterButton");
 			Scene.Button(credits, "DanWebButton", creditsScreen, "OnDanWebButton");
 			Scene.Button(credits, "StargazingButton", creditsScreen, "OnStargazingButton");
 
-			GameObject popup = Scene.Obj("GenericPopup", root);
-			ui.genericPopup = Scene.Add<GenericPopup>(popup);
-			Scene.Slide(popup);
+			ui.genericPopup = Scene.Screen<GenericPopup>(root, "GenericPopup", out GameObject popup);
 			Scene.Button(popup, "OKButton", ui.genericPopup, "OnOKButton", "OK");
-			Scene.Button(popup, "CloseButton", ui.genericPopup, "OnCloseButton");
+			Scene.Close(ui.genericPopup);
 		}
 	}
 }

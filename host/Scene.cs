@@ -60,6 +60,21 @@ namespace Host
 			return UnityEngine.Sprite.Create(tex, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
 		}
 
+		/// <summary>A screen under the UI root: its object with the script that runs it, the slide in and the backdrop fade.</summary>
+		public static T Screen<T>(GameObject root, string name, out GameObject screen) where T : MonoBehaviour
+		{
+			screen = Obj(name, root);
+			T script = screen.AddComponent<T>();
+			Slide(screen);
+			return script;
+		}
+
+		/// <summary>A screen's CloseButton, calling its script's OnCloseButton.</summary>
+		public static UIButton Close(MonoBehaviour screen, string caption = null)
+		{
+			return Button(screen.gameObject, "CloseButton", screen, "OnCloseButton", caption);
+		}
+
 		/// <summary>A popup's slide in from below and its backdrop fade (the scripts play them forward and back).</summary>
 		public static void Slide(GameObject screen)
 		{

@@ -140,7 +140,7 @@ namespace Host
 			Scene.Button(categories, "VideoAdButton", shop, "OnVideoButton", "Free coins");
 
 			Scene.Add<UISprite>(screen, "BackingSprite");
-			Scene.Button(screen, "CloseButton", shop, "OnCloseButton");
+			Scene.Close(shop);
 			Scene.Button(screen, "BackButton", shop, "OnBackButton");
 			Scene.Label(screen, "CoinsLabel", "");
 			Scene.Add<UISprite>(screen, "UpgradeBox");
@@ -157,10 +157,8 @@ namespace Host
 
 		static StasisOverlay Stasis(GameObject root)
 		{
-			GameObject screen = Scene.Obj("StasisOverlay", root);
-			StasisOverlay stasis = Scene.Add<StasisOverlay>(screen);
-			Scene.Slide(screen);
-			Scene.Button(screen, "CloseButton", stasis, "OnCloseButton");
+			StasisOverlay stasis = Scene.Screen<StasisOverlay>(root, "StasisOverlay", out GameObject screen);
+			Scene.Close(stasis);
 			Scene.Label(screen, "CostLabel", "");
 
 			GameObject revive = Scene.Button(screen, "ReviveButton", null, null, "Revive").gameObject;
@@ -173,9 +171,7 @@ namespace Host
 
 		static CustomisationScreen Customisation(GameObject root)
 		{
-			GameObject screen = Scene.Obj("CustomisationScreen", root);
-			CustomisationScreen custom = Scene.Add<CustomisationScreen>(screen);
-			Scene.Slide(screen);
+			CustomisationScreen custom = Scene.Screen<CustomisationScreen>(root, "CustomisationScreen", out GameObject screen);
 
 			GameObject box = Scene.Child(screen, "BoxSprite");
 			Scene.Add<UISprite>(box);
@@ -204,7 +200,7 @@ namespace Host
 
 			Scene.Add<UISprite>(screen, "HeadSprite");
 			Scene.Add<UISprite>(screen, "HairSprite");
-			Scene.Button(screen, "CloseButton", custom, "OnCloseButton");
+			Scene.Close(custom);
 			Scene.Button(screen, "ApplyButton", custom, "OnApplyButton", "Apply");
 			return custom;
 		}

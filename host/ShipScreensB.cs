@@ -32,9 +32,7 @@ namespace Host
 
 		static NavigationOverlay Navigation(GameObject root)
 		{
-			GameObject screen = Scene.Obj("NavigationOverlay", root);
-			NavigationOverlay nav = Scene.Add<NavigationOverlay>(screen);
-			Scene.Slide(screen);
+			NavigationOverlay nav = Scene.Screen<NavigationOverlay>(root, "NavigationOverlay", out GameObject screen);
 
 			UISprite radar = Scene.Add<UISprite>(screen, "RadarSprite");
 			radar.width = 256;
@@ -75,15 +73,13 @@ namespace Host
 			Scene.Button(popupObj, "CloseButton", popup, "OnCloseButton");
 			popupObj.SetActive(false);
 
-			Scene.Button(screen, "CloseButton", nav, "OnCloseButton");
+			Scene.Close(nav);
 			return nav;
 		}
 
 		static DateOverlay Date(GameObject root)
 		{
-			GameObject screen = Scene.Obj("DateOverlay", root);
-			DateOverlay date = Scene.Add<DateOverlay>(screen);
-			Scene.Slide(screen);
+			DateOverlay date = Scene.Screen<DateOverlay>(root, "DateOverlay", out GameObject screen);
 
 			GameObject list = Scene.Child(screen, "ListContainer");
 			Scene.Add<UIWidget>(list);
@@ -103,7 +99,7 @@ namespace Host
 			item2.SetActive(false);
 
 			Scene.Button(screen, "OKButton", date, "OnOKButton", "Arrange Date");
-			Scene.Button(screen, "CloseButton", date, "OnCloseButton");
+			Scene.Close(date);
 
 			Scene.Add<UISprite>(screen, "Heart").spriteName = "heart";
 			Scene.Label(screen, "Heart/Label", "");
@@ -114,9 +110,7 @@ namespace Host
 
 		static PrivateTimeOverlay PrivateTime(GameObject root)
 		{
-			GameObject screen = Scene.Obj("PrivateTimeOverlay", root);
-			PrivateTimeOverlay priv = Scene.Add<PrivateTimeOverlay>(screen);
-			Scene.Slide(screen);
+			PrivateTimeOverlay priv = Scene.Screen<PrivateTimeOverlay>(root, "PrivateTimeOverlay", out GameObject screen);
 
 			Scene.Add<UIScrollView>(screen, "ScrollView");
 			// couple entry template, cloned per couple
@@ -126,7 +120,7 @@ namespace Host
 			item.SetActive(false);
 
 			Scene.Button(screen, "OKButton", priv, "OnOKButton", "OK");
-			Scene.Button(screen, "CloseButton", priv, "OnCloseButton");
+			Scene.Close(priv);
 			Scene.Label(screen, "NoCouplesLabel", "There are no couples on board");
 			Scene.Label(screen, "UnavailableLabel", "This room is already in use");
 			return priv;
@@ -134,47 +128,39 @@ namespace Host
 
 		static TutorialOverlay Tutorial(GameObject root)
 		{
-			GameObject screen = Scene.Obj("TutorialOverlay", root);
-			TutorialOverlay tutorial = Scene.Add<TutorialOverlay>(screen);
-			Scene.Slide(screen);
+			TutorialOverlay tutorial = Scene.Screen<TutorialOverlay>(root, "TutorialOverlay", out GameObject screen);
 			Scene.Label(screen, "HeaderLabel", "");
 			Scene.Label(screen, "TipLabel", "");
 			Scene.Add<UISprite>(screen, "BoxSprite");
 			Scene.Add<UISprite>(screen, "BoxSprite/ImageSprite");
-			Scene.Button(screen, "CloseButton", tutorial, "OnCloseButton", "OK");
+			Scene.Close(tutorial, "OK");
 			return tutorial;
 		}
 
 		static RewardPopup Reward(GameObject root)
 		{
-			GameObject screen = Scene.Obj("RewardPopup", root);
-			RewardPopup reward = Scene.Add<RewardPopup>(screen);
-			Scene.Slide(screen);
+			RewardPopup reward = Scene.Screen<RewardPopup>(root, "RewardPopup", out GameObject screen);
 			Scene.Label(screen, "HeaderLabel", "");
 			Scene.Label(screen, "TextLabel", "");
 			Scene.Label(screen, "RewardLabel", "");
 			Scene.Button(screen, "CollectButton", reward, "OnCollectButton", "Collect");
-			Scene.Button(screen, "CloseButton", reward, "OnCloseButton");
+			Scene.Close(reward);
 			return reward;
 		}
 
 		static DiscoveryPopup Discovery(GameObject root)
 		{
-			GameObject screen = Scene.Obj("DiscoveryPopup", root);
-			DiscoveryPopup discovery = Scene.Add<DiscoveryPopup>(screen);
-			Scene.Slide(screen);
+			DiscoveryPopup discovery = Scene.Screen<DiscoveryPopup>(root, "DiscoveryPopup", out GameObject screen);
 			Scene.Add<UISprite>(screen, "ItemSprite");
 			Scene.Label(screen, "ItemNameLabel", "");
 			Scene.Label(screen, "DescLabel", "");
-			Scene.Button(screen, "CloseButton", discovery, "OnCloseButton", "OK");
+			Scene.Close(discovery, "OK");
 			return discovery;
 		}
 
 		static ResearchCollection Research(GameObject root)
 		{
-			GameObject screen = Scene.Obj("ResearchCollection", root);
-			ResearchCollection research = Scene.Add<ResearchCollection>(screen);
-			Scene.Slide(screen);
+			ResearchCollection research = Scene.Screen<ResearchCollection>(root, "ResearchCollection", out GameObject screen);
 			Scene.Add<UIScrollView>(screen, "ScrollView");
 			// three containers of five slots, in ResearchObject order
 			for (int i = 0; i < 3; i++)
@@ -188,7 +174,7 @@ namespace Host
 					Scene.Label(container, "Item" + (j + 1) + "Label", SpaceObjectsManager.GetItemNameFromResearchObject(item));
 				}
 			}
-			Scene.Button(screen, "CloseButton", research, "OnCloseButton");
+			Scene.Close(research);
 			return research;
 		}
 
@@ -214,9 +200,7 @@ namespace Host
 
 		static StarcoinMinefieldScreen Minefield(GameObject root)
 		{
-			GameObject screen = Scene.Obj("StarcoinMinefieldScreen", root);
-			StarcoinMinefieldScreen minefield = Scene.Add<StarcoinMinefieldScreen>(screen);
-			Scene.Slide(screen);
+			StarcoinMinefieldScreen minefield = Scene.Screen<StarcoinMinefieldScreen>(root, "StarcoinMinefieldScreen", out GameObject screen);
 
 			GameObject confirm = Scene.Child(screen, "ConfirmSprite");
 			Scene.Add<UISprite>(confirm);
@@ -256,7 +240,7 @@ namespace Host
 
 			Scene.Label(screen, "RemainingLabel", "");
 			Scene.Button(screen, "CollectButton", minefield, "OnCollectButton", "Collect");
-			Scene.Button(screen, "CloseButton", minefield, "OnCloseButton");
+			Scene.Close(minefield);
 			return minefield;
 		}
 	}
