@@ -91,8 +91,7 @@ namespace Host
 			highlight.from = Color.white;
 			highlight.to = new Color(0.6f, 1f, 0.6f);
 			highlight.style = UITweener.Style.PingPong;
-			highlight.duration = 0.5f;
-			highlight.enabled = false;
+			Scene.Idle(highlight, 0.5f);
 
 			RoomBehaviour room = Scene.Add<RoomBehaviour>(root);
 			room.shopID = id;
