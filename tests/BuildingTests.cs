@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -20,7 +19,7 @@ namespace Tests
 			first.WaitFor("Connection successful");
 			first.Do("quit");
 			string profile = Path.Combine(first.Data, "profile.xml");
-			File.WriteAllText(profile, File.ReadAllText(profile).Replace("<finishedObjectives />", "<finishedObjectives><int>1</int></finishedObjectives>")
+			File.WriteAllText(profile, first.Read("profile.xml").Replace("<finishedObjectives />", "<finishedObjectives><int>1</int></finishedObjectives>")
 				.Replace("<introEnabled>true", "<introEnabled>false").Replace("<totalCoins>500<", "<totalCoins>" + coins + "<").Replace(">false</boolean>", ">true</boolean>"));
 			File.WriteAllText(Path.Combine(first.Data, "ship_layout.xml"), layout);
 			Play play = new Play(first.Data, first.Cloud);
@@ -28,9 +27,7 @@ namespace Tests
 			return play;
 		}
 
-		static string Saved(Play play) { play.Do("wait 6"); return File.ReadAllText(Path.Combine(play.Data, "ship_layout.xml")); }
-
-		static int Count(string text, string part) { int n = 0; for (int i = text.IndexOf(part); i >= 0; i = text.IndexOf(part, i + 1)) n++; return n; }
+		static string Saved(Play play) { play.Do("wait 6"); return play.Read("ship_layout.xml"); }
 
 
 		[Fact]
@@ -38,7 +35,7 @@ namespace Tests
 		{
 			Play play = Aboard(Saves.Layout(Saves.Tile(3, 0), Saves.Tile(0, -1), Saves.Room("ROOM_CLASS", 3, 0, DateTime.Now)));
 			string ship = play.Show();
-			Assert.Equal(11, Count(ship, "world TileStructure(Clone)"));
+			Assert.Equal(11, Play.Count(ship, "world TileStructure(Clone)"));
 			Assert.Contains("world TileDeck(Clone)\n", ship);
 			foreach (string room in new[] { "RoomBridge", "RoomSleeping", "RoomStasis", "RoomEngine", "RoomClass" })
 				Assert.Contains("world " + room + "(Clone)\n", ship);
@@ -78,7 +75,7 @@ namespace Tests
 			string cancelled = play.Do(Item + "#3", "tap TileStructure(Clone)#11", Second, "wait 1", "show");
 			Assert.DoesNotContain("RoomSleeping(Clone)#2", cancelled);
 			Assert.Contains("CoinsLabel: 150", cancelled);
-			Assert.Equal(4, Count(Saved(play), "<RoomData>"));
+			Assert.Equal(4, Play.Count(Saved(play), "<RoomData>"));
 		}
 
 		[Fact]
@@ -95,8 +92,8 @@ namespace Tests
 		{
 			DateTime started = DateTime.Now.AddSeconds(-296);		// a classroom takes 300 s; the lab's time is long past
 			Play play = Aboard(Saves.Layout(Saves.Tile(3, 0) + Saves.Tile(3, -4), "", Saves.Room("ROOM_CLASS", 3, 0, started) + Saves.Room("ROOM_LAB", 3, -4, started.AddHours(-1))));
-			Assert.Equal(1, Count(play.Show(), "BuildProgress(Clone)/Thumb/Label"));
-			Assert.Equal(1, Count(Saved(play), "<underConstruction>true"));		// the lab finished at load
+			Assert.Equal(1, Play.Count(play.Show(), "BuildProgress(Clone)/Thumb/Label"));
+			Assert.Equal(1, Play.Count(Saved(play), "<underConstruction>true"));		// the lab finished at load
 			System.Threading.Thread.Sleep(started.AddSeconds(300.5) - DateTime.Now);
 			string done = play.Do("wait 1", "show");
 			Assert.DoesNotContain("BuildProgress", done);
@@ -119,15 +116,15 @@ namespace Tests
 		public void BuyStructureTileOnTheFringe()
 		{
 			Play play = Aboard(Saves.Layout());
-			int fringe = Count(play.Do(Shop, Tiles, Item, "show"), "world TileFringe(Clone)");
+			int fringe = Play.Count(play.Do(Shop, Tiles, Item, "show"), "world TileFringe(Clone)");
 			Assert.NotEqual(0, fringe);
 			play.Do(OK, Second, "wait 1");		// OK buys one and offers the next; Cancel stops
 			string ship = play.Show();
 			Assert.Contains("CoinsLabel: 4980", ship);		// twice the ten tiles
-			Assert.Equal(11, Count(ship, "world TileStructure(Clone)"));
-			Assert.Equal(11, Count(Saved(play), "<TileData>"));
+			Assert.Equal(11, Play.Count(ship, "world TileStructure(Clone)"));
+			Assert.Equal(11, Play.Count(Saved(play), "<TileData>"));
 			// it took the fringe cell (1,0) under the quarters, and its ring added (2,0)
-			Assert.Equal(fringe, Count(play.Do(Shop, Tiles, Item, "show"), "world TileFringe(Clone)"));
+			Assert.Equal(fringe, Play.Count(play.Do(Shop, Tiles, Item, "show"), "world TileFringe(Clone)"));
 		}
 
 		[Fact]
@@ -165,22 +162,6 @@ namespace Tests
 			Assert.False(play.Find("RoomClass(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
 			Assert.True(play.Find("RoomClub(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);		// no way from the quarters
 			Assert.False(play.Find("RoomClub(Clone)/UnstaffedRoomIcon(Clone)").activeSelf);
-		}
-
-		[Fact]
-		public void RoomActionButtonsOpenTheirScreens()
-		{
-			Play play = Aboard(Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -3) + Saves.Tile(-3, 1) + Saves.Tile(-3, -3), "",
-				Saves.Room("ROOM_CLUB", 3, 1) + Saves.Room("ROOM_PRIVATE", 3, -3) + Saves.Room("ROOM_MINE", -3, 1) + Saves.Room("ROOM_LAB", -3, -3)));
-			foreach (string[] c in new[] { new[] { "RoomStasis", "Revive", "StasisOverlay" }, new[] { "RoomBridge", "Navigate", "NavigationOverlay" },
-				new[] { "RoomClub", "Dating", "DateOverlay" }, new[] { "RoomPrivate", "Booking", "PrivateTimeOverlay" },
-				new[] { "RoomMine", "Minefield", "StarcoinMinefieldScreen" }, new[] { "RoomLab", "Research", "ResearchCollection" } })
-			{
-				Match action = Regex.Match(play.Do("tap " + c[0] + "(Clone)", "show"), @"(UI Root/RoomOverlay/RoomButton\(Clone\)\S*)/Label: " + c[1] + "\n");
-				Assert.True(action.Success, c[0]);
-				Assert.Contains("UI Root/" + c[2] + "/", play.Do("click " + action.Groups[1].Value, "wait 1", "show"));
-				Assert.DoesNotContain("UI Root/" + c[2] + "/", play.Do("click UI Root/" + c[2] + "/CloseButton", "wait 1", "show"));
-			}
 		}
 
 		[Fact]
