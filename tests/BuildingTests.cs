@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -147,7 +148,7 @@ namespace Tests
 			Play play = Aboard(Saves.Layout(Saves.Tile(3, 0), Saves.Tile(0, -1)));
 			play.Do("tap RoomStasis(Clone)", "tap TileDeck(Clone)", "tap TileStructure(Clone)#11", "wait 0.5", OK, "wait 1");
 			string decks = Regex.Match(Saved(play), "<deckTiles>.*</deckTiles>", RegexOptions.Singleline).Value;
-			Assert.Equal(1, Count(decks, "<TileData>"));
+			Assert.Equal(1, Play.Count(decks, "<TileData>"));
 			Assert.Contains("<gridCol>3</gridCol>", decks);
 			play.Do("tap RoomStasis(Clone)", "tap TileDeck(Clone)", Second, "click UI Root/GenericPopup/OKButton");
 			Assert.Contains("<deckTiles />", Saved(play));

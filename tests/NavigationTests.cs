@@ -96,7 +96,7 @@ namespace Tests
 				else play.Do("pause", "resume", "wait 1");
 				Assert.Contains("Probe Returned", play.WaitFor("Probe Returned", 30));
 				play.Do("click UI Root/RewardPopup/CollectButton", "wait 6");
-				Assert.DoesNotContain("<x>0.5</x>", Saved(play, "profile.xml"));
+				Assert.DoesNotContain("<x>0.5</x>", play.Read("profile.xml"));
 			}
 		}
 
