@@ -54,6 +54,7 @@ namespace Host
 			string[] words = line.Trim().Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) return true;
 			Engine.output = Output;
+			if (words[0] != "show") Engine.StartNew(); // a frame starts what the last one made before its input arrives
 			string arg = words.Length > 1 ? words[1].Trim() : "";
 			try
 			{

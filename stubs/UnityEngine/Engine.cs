@@ -56,12 +56,18 @@ namespace UnityEngine
 				if (!b.m_destroyed && b.m_gameObject.activeInHierarchy) Send(b, "OnLevelWasLoaded", index);
 		}
 
+		/// <summary>Start for the behaviours that have not had it: the first step of a frame, before its input events.</summary>
+		public static void StartNew()
+		{
+			foreach (MonoBehaviour b in s_behaviours.ToArray())
+				if (!b.m_started && Runs(b)) { b.m_started = true; Send(b, "Start"); }
+		}
+
 		/// <summary>Runs one frame: Start for new behaviours, Update, LateUpdate, then destroys and level loads.</summary>
 		public static void Frame()
 		{
+			StartNew();
 			MonoBehaviour[] list = s_behaviours.ToArray();
-			foreach (MonoBehaviour b in list)
-				if (!b.m_started && Runs(b)) { b.m_started = true; Send(b, "Start"); }
 			foreach (MonoBehaviour b in list)
 				if (b.m_started && Runs(b)) Send(b, "Update");
 			foreach (MonoBehaviour b in list)
