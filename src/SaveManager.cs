@@ -261,7 +261,7 @@ public class SaveManager : MonoBehaviour
             {
                 if (stream.CanRead && stream.Length > 0)
                 {
-                    s_profileData = serializer.Deserialize(stream) as Profile;
+                    s_profileData = Deserialize<Profile>(serializer, stream);
                     if (s_profileData == null)
                     {
                         SaveProfileData();
@@ -283,6 +283,22 @@ public class SaveManager : MonoBehaviour
         {
             Debug.Log("no profile save file found");
             SaveProfileData();
+        }
+    }
+
+    /// <summary>
+    /// A truncated or corrupt file (e.g. the app killed while writing it) reads as null, so the
+    /// caller saves defaults in its place.
+    /// </summary>
+    private static T Deserialize<T>(XmlSerializer serializer, Stream stream) where T : class
+    {
+        try
+        {
+            return serializer.Deserialize(stream) as T;
+        }
+        catch (InvalidOperationException)
+        {
+            return null;
         }
     }
 
@@ -350,7 +366,7 @@ public class SaveManager : MonoBehaviour
             {
                 if (stream.CanRead && stream.Length > 0)
                 {
-                    s_shipLayout = serializer.Deserialize(stream) as ShipLayout;
+                    s_shipLayout = Deserialize<ShipLayout>(serializer, stream);
                     if (s_shipLayout == null)
                     {
                         SaveShipData();
@@ -432,7 +448,7 @@ public class SaveManager : MonoBehaviour
             {
                 if (stream.CanRead && stream.Length > 0)
                 {
-                    s_charactersData = serializer.Deserialize(stream) as Characters;
+                    s_charactersData = Deserialize<Characters>(serializer, stream);
                     if (s_charactersData == null)
                     {
                         SaveCharacterData();
@@ -512,7 +528,7 @@ public class SaveManager : MonoBehaviour
             {
                 if (stream.CanRead && stream.Length > 0)
                 {
-                    s_settingsData = serializer.Deserialize(stream) as SettingsData;
+                    s_settingsData = Deserialize<SettingsData>(serializer, stream);
                     if (s_settingsData == null)
                     {
                         SaveSettingsData();

@@ -88,6 +88,26 @@ namespace Tests
 			Assert.Equal(saved, next.Read("settings.xml"));
 		}
 
+		/// <summary>Save files cut short (the app killed while writing them) give way to a new game's, saved anew.</summary>
+		[Fact]
+		public void CutSaveFilesStartANewGame()
+		{
+			Play first = new Play();
+			first.Board();
+			first.Do("wait 6", "quit");
+			string[] files = { "profile.xml", "ship_layout.xml", "characters.xml", "settings.xml" };
+			foreach (string file in files)
+				File.WriteAllText(Path.Combine(first.Data, file), first.Read(file).Substring(0, 100));
+			Play play = new Play(first.Data, first.Cloud);
+			string ship = play.Board();
+			Assert.Contains("CoinsLabel: 500", ship);
+			Assert.Contains("world Person(Clone)#3\n", ship);
+			Assert.DoesNotContain("Exception", play.Log);
+			play.Do("wait 6", "quit");
+			foreach (string file in files)
+				Assert.EndsWith(">", play.Read(file).Trim());
+		}
+
 		[Fact]
 		public void CreditsLinksPrintTheirAddresses()
 		{
