@@ -54,6 +54,11 @@ public class ObjectivesManager : MonoBehaviour {
             GetObjectiveFromID(id).completed = true;
         }
 
+        // A profile with no active list gets three empty slots, which AwardObjectiveReward writes.
+        if (SaveManager.ProfileData.activeObjectives == null) {
+            SaveManager.ProfileData.activeObjectives = new int[]{-1, -1, -1};
+        }
+
         // take all active ones from profile and activate those
         foreach (int id in SaveManager.ProfileData.activeObjectives) {
             if (id > -1) {
@@ -64,8 +69,8 @@ public class ObjectivesManager : MonoBehaviour {
         // for each active objective
         for (int i = 0; i < MAX_ACTIVE_QUESTS; i++) {
             int id = -1;
-            // The saved array may be null or shorter than three entries; missing entries count as
-            // -1 and the slot gets a fresh objective.
+            // The saved array may be shorter than three entries; missing entries count as -1 and
+            // the slot gets a fresh objective.
             if (SaveManager.ProfileData.activeObjectives != null && SaveManager.ProfileData.activeObjectives.Length > i) {
                 id = SaveManager.ProfileData.activeObjectives[i];
             }
