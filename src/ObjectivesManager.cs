@@ -416,9 +416,6 @@ public class ObjectivesManager : MonoBehaviour {
                             else {
                                 thisObjective.completionCriteria.Add(newCriterion);
                             }
-                            // This break leaves the criteria loop, so any criterion listed after
-                            // unemployment in the same block is never read.
-                            break;
                         }
                         else if (crit.Name == "haveStudents") {
 
@@ -431,9 +428,6 @@ public class ObjectivesManager : MonoBehaviour {
                             else {
                                 thisObjective.completionCriteria.Add(newCriterion);
                             }
-                            // As with unemployment, any criterion after haveStudents in the same
-                            // block is skipped.
-                            break;
                         }
                     }
                 }
