@@ -22,6 +22,7 @@ public class MusicManager : MonoBehaviour
 	private int m_currentTrack;
 
 	private float m_fadingOutTimer;
+	private float m_fadingOutDuration;
 	private float m_peakVolume;
 
 
@@ -62,7 +63,7 @@ public class MusicManager : MonoBehaviour
 			// The fade runs linearly from m_peakVolume to 0 over the duration; new tracks don't
 			// start while it is active.
 			if (m_fadingOutTimer > 0.0f) {
-				SetVolume(m_peakVolume * m_fadingOutTimer);
+				SetVolume(m_peakVolume * m_fadingOutTimer / m_fadingOutDuration);
 				m_fadingOutTimer -= Time.deltaTime;
 			} else if (!m_audioSource.isPlaying && m_audioSource.volume > 0.0f) {
 				//once a track ends, but the volume hasn't been set to 0 by SettingsWindow
@@ -113,5 +114,6 @@ public class MusicManager : MonoBehaviour
 	public void FadeOut(float duration) {
 		m_peakVolume = GetVolume();
 		m_fadingOutTimer = duration;
+		m_fadingOutDuration = duration;
 	}
 }
