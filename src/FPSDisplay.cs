@@ -42,7 +42,7 @@ public class FPSDisplay : MonoBehaviour
             // Each frame adds its instantaneous rate scaled by timeScale, so a paused game adds
             // zero. The displayed value is the mean of these samples, not frames divided by
             // elapsed time.
-            m_accum += Time.timeScale / Time.deltaTime;
+            m_accum += Time.deltaTime > 0.0f ? Time.timeScale / Time.deltaTime : 0.0f;
             ++m_frames;
 
             //time to do an update?
