@@ -46,16 +46,15 @@ public class GenericPopup : MonoBehaviour
 	// ================================================================================================================
 	public void OnOKButton()
 	{
+		// Hide!
+		gameObject.SetActive(false);
+		
 		// If we have a callback, perform it!
 		if(m_callback != null)
 		{
-			// The callback runs before the popup hides, so it may call Show again; the hide that
-			// follows would then close that new popup.
+			// The callback runs after the popup hides, so it may call Show again for a new popup.
 			m_callback();
 		}
-		
-		// Hide!
-		gameObject.SetActive(false);
 	}
 	
 	// ================================================================================================================
