@@ -236,7 +236,7 @@ public class OSD : MonoBehaviour
 			for (int i = m_showingObjectiveSlot; i < m_objectiveButtons.Count; i++)
 			{
 				Debug.Log("Move objective button " + i + " up");
-				m_objectiveButtons[i].transform.localPosition	+= new Vector3(0, m_objectiveButtons[i].GetComponent<UISprite>().height * 1.5f, 0);
+				m_objectiveButtons[i].transform.localPosition	+= new Vector3(0, m_objectiveButtons[i].GetComponent<UISprite>().height * 1.25f, 0);
 			}
 
 
