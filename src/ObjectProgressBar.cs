@@ -48,12 +48,12 @@ public class ObjectProgressBar : MonoBehaviour
             else
             {
                 // Once finished, both times are set to zero, which stops later updates. This frame
-                // then divides 0 by 0, giving NaN for the bar value.
+                // shows the bar full.
                 currentTime = totalTime = 0;
                 m_complete = true;
             }
 
-            m_baseProgressBar.value = currentTime / totalTime;
+            m_baseProgressBar.value = totalTime > 0 ? currentTime / totalTime : 1f;
 
             int timeLeft = (int)(totalTime - currentTime);
 
