@@ -71,7 +71,7 @@ public class ObjectiveButton : MonoBehaviour
                 m_starSprite.spriteName = "tickIcon";
                 m_starSprite.color = new Color(0, 1, 0.25f);
             }
-            else
+            else if (!m_starShownForCompleted)
             {
                 m_starSprite.spriteName = "newIcon";
             }
