@@ -221,14 +221,13 @@ public class SaveManager : MonoBehaviour
                             ProfileData.gameStartTime = ParseData.GetGameStartTime();
                             ProfileData.lastSaveTime = parseSaveTime;
 
-                            m_parseSavePending = false;
                             m_parseSaveTimer = PARSE_SAVE_INTERVAL;
                         }
                     });
 
-                    // Cleared and rearmed right after starting the request, not only on success,
-                    // so a failing backend is retried at most once per PARSE_SAVE_INTERVAL seconds
-                    // rather than every frame.
+                    // Cleared and rearmed right after starting the request, so a failing backend
+                    // is retried at most once per PARSE_SAVE_INTERVAL seconds rather than every
+                    // frame; a profile saved while it runs stays pending for the next request.
                     m_parseSavePending = false;
                     m_parseSaveTimer = PARSE_SAVE_INTERVAL;
             }
