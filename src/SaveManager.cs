@@ -161,6 +161,11 @@ public class SaveManager : MonoBehaviour
         }
         else if (m_reenterScreen)
         {
+            // Cleared only once the cloud object is gone, so a failed deletion keeps the data.
+            s_charactersData = null;
+            s_shipLayout = null;
+            s_profileData = null;
+
             SaveCharacterData();
             SaveShipData();
             SaveProfileData();
@@ -629,15 +634,12 @@ public class SaveManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the in-memory data first; files are overwritten with defaults only after the cloud
-    /// object is deleted, and a failed deletion leaves the old files and sets LoadFailed.
+    /// The in-memory data is cleared and the files overwritten with defaults (in Update) only after
+    /// the cloud object is deleted; a failed deletion leaves the old data and files and sets
+    /// LoadFailed.
     /// </summary>
     public static void ResetAllSaveData()
     {
-        s_charactersData = null;
-        s_shipLayout = null;
-        s_profileData = null;
-
         if (s_parseSaveObj != null)
         {
             s_parseSaveObj.DeleteAsync().ContinueWith(task =>
