@@ -161,6 +161,11 @@ public class SaveManager : MonoBehaviour
         }
         else if (m_reenterScreen)
         {
+            // Cleared only once the cloud object is gone, so a failed deletion keeps the data.
+            s_charactersData = null;
+            s_shipLayout = null;
+            s_profileData = null;
+
             SaveCharacterData();
             SaveShipData();
             SaveProfileData();
@@ -221,14 +226,13 @@ public class SaveManager : MonoBehaviour
                             ProfileData.gameStartTime = ParseData.GetGameStartTime();
                             ProfileData.lastSaveTime = parseSaveTime;
 
-                            m_parseSavePending = false;
                             m_parseSaveTimer = PARSE_SAVE_INTERVAL;
                         }
                     });
 
-                    // Cleared and rearmed right after starting the request, not only on success,
-                    // so a failing backend is retried at most once per PARSE_SAVE_INTERVAL seconds
-                    // rather than every frame.
+                    // Cleared and rearmed right after starting the request, so a failing backend
+                    // is retried at most once per PARSE_SAVE_INTERVAL seconds rather than every
+                    // frame; a profile saved while it runs stays pending for the next request.
                     m_parseSavePending = false;
                     m_parseSaveTimer = PARSE_SAVE_INTERVAL;
             }
@@ -261,7 +265,7 @@ public class SaveManager : MonoBehaviour
             {
                 if (stream.CanRead && stream.Length > 0)
                 {
-                    s_profileData = serializer.Deserialize(stream) as Profile;
+                    s_profileData = Deserialize<Profile>(serializer, stream);
                     if (s_profileData == null)
                     {
                         SaveProfileData();
@@ -283,6 +287,22 @@ public class SaveManager : MonoBehaviour
         {
             Debug.Log("no profile save file found");
             SaveProfileData();
+        }
+    }
+
+    /// <summary>
+    /// A truncated or corrupt file (e.g. the app killed while writing it) reads as null, so the
+    /// caller saves defaults in its place.
+    /// </summary>
+    private static T Deserialize<T>(XmlSerializer serializer, Stream stream) where T : class
+    {
+        try
+        {
+            return serializer.Deserialize(stream) as T;
+        }
+        catch (InvalidOperationException)
+        {
+            return null;
         }
     }
 
@@ -350,7 +370,7 @@ public class SaveManager : MonoBehaviour
             {
                 if (stream.CanRead && stream.Length > 0)
                 {
-                    s_shipLayout = serializer.Deserialize(stream) as ShipLayout;
+                    s_shipLayout = Deserialize<ShipLayout>(serializer, stream);
                     if (s_shipLayout == null)
                     {
                         SaveShipData();
@@ -432,7 +452,7 @@ public class SaveManager : MonoBehaviour
             {
                 if (stream.CanRead && stream.Length > 0)
                 {
-                    s_charactersData = serializer.Deserialize(stream) as Characters;
+                    s_charactersData = Deserialize<Characters>(serializer, stream);
                     if (s_charactersData == null)
                     {
                         SaveCharacterData();
@@ -512,7 +532,7 @@ public class SaveManager : MonoBehaviour
             {
                 if (stream.CanRead && stream.Length > 0)
                 {
-                    s_settingsData = serializer.Deserialize(stream) as SettingsData;
+                    s_settingsData = Deserialize<SettingsData>(serializer, stream);
                     if (s_settingsData == null)
                     {
                         SaveSettingsData();
@@ -614,15 +634,12 @@ public class SaveManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the in-memory data first; files are overwritten with defaults only after the cloud
-    /// object is deleted, and a failed deletion leaves the old files and sets LoadFailed.
+    /// The in-memory data is cleared and the files overwritten with defaults (in Update) only after
+    /// the cloud object is deleted; a failed deletion leaves the old data and files and sets
+    /// LoadFailed.
     /// </summary>
     public static void ResetAllSaveData()
     {
-        s_charactersData = null;
-        s_shipLayout = null;
-        s_profileData = null;
-
         if (s_parseSaveObj != null)
         {
             s_parseSaveObj.DeleteAsync().ContinueWith(task =>
