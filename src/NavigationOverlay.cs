@@ -315,7 +315,12 @@ public class NavigationOverlay : MonoBehaviour
                 }
             }
 
-            // Update ship probes
+            // Update ship probes, dropping the icons of the last opening first
+            foreach (NavProbeIcon oldIcon in m_probes)
+            {
+                NGUITools.Destroy(oldIcon.gameObject);
+            }
+            m_probes.Clear();
             for (int i = 0; i < m_spaceObjectsManager.DeployedProbes.Count; i++)
             {
                 NavProbeIcon probeIcon = NGUITools.AddChild(m_radarSprite.gameObject, m_probeSprite.gameObject).GetComponent<NavProbeIcon>();

@@ -63,7 +63,7 @@ namespace Tests
 			Assert.DoesNotContain("ProbePopup/OKButton", far);
 		}
 
-		/// <summary>Deploying a probe to an object in range: icon, saved probe, the objective; a second ask finds it in transit.</summary>
+		/// <summary>Deploying a probe to an object in range: icon, saved probe, the objective; a second ask finds it in transit; reopened, one icon.</summary>
 		[Fact]
 		public void DeployProbeSavesItAndShowsTheIcon()
 		{
@@ -80,6 +80,9 @@ namespace Tests
 			Assert.Contains("HeaderLabel: Probe in Transit", play.Show());
 			play.Do("click UI Root/GenericPopup/OKButton", "click " + Nav + "CloseButton", "wait 1");
 			CollectObjective(play, 575);
+			OpenNavigation(play);
+			Assert.True(play.Find(Nav + "RadarSprite/ProbeSprite(Clone)").activeSelf);
+			Assert.ThrowsAny<Exception>(() => play.Find(Nav + "RadarSprite/ProbeSprite(Clone)#2"));
 		}
 
 		/// <summary>A probe sent before a pause and resume, or a restart, still takes its object off the radar and the save when it returns.</summary>
