@@ -32,7 +32,8 @@ public class SpaceBehaviour : MonoBehaviour {
 			if(timeSinceLastNebulaCheck.TotalHours > NEBULA_CHANGE_INTERVAL_HOURS) {
 				// Range with ints excludes the upper bound, so this picks index 0 to 3;
 				// SetNebulaColour ignores indices beyond the list.
-				SetNebulaColour(UnityEngine.Random.Range(0, 4));
+				SaveManager.ProfileData.nebulaColourIndex = UnityEngine.Random.Range(0, 4);
+				SetNebulaColour(SaveManager.ProfileData.nebulaColourIndex);
 			} else {
 				SetNebulaColour(SaveManager.ProfileData.nebulaColourIndex);
 			}	

@@ -124,6 +124,20 @@ namespace Tests
 			Assert.Empty(profile.probeObjects);
 		}
 
+		/// <summary>The backdrop tint rolled after more than two hours away is kept when the game is started again soon after.</summary>
+		[Fact]
+		public void RolledBackdropTintStaysOnRelaunch()
+		{
+			Play play;
+			do play = Ship("<lastNebulaCheck>" + Time(-3 * 3600) + "</lastNebulaCheck>");
+			while (Tint(play) == play.Component("Background", "SpaceBehaviour").colours[0].ToString());
+			string tint = Tint(play);
+			play.Do("wait 6", "quit");
+			play = new Play(play.Data, play.Cloud);
+			play.Board();
+			Assert.Equal(tint, Tint(play));
+		}
+
 		/// <summary>The lab's finished research: a new item is shown and saved; the fifteenth pays the collection reward.</summary>
 		[Fact]
 		public void FinishedResearchShowsTheDiscovery()
@@ -294,6 +308,8 @@ namespace Tests
 		static dynamic Sprite(Play play, string path) { return play.Component(path, "UISprite"); }
 
 		static dynamic Position(Play play, string path) { return play.Find(path).transform.localPosition; }
+
+		static string Tint(Play play) { return play.Component("Background", "UnityEngine.Renderer").material.color.ToString(); }
 
 		static object Color(Play play, string name) { return play.Static("UnityEngine.Color", name); }
 	}
