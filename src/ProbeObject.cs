@@ -64,19 +64,19 @@ public class ProbeObject {
 				|| (vecToDest.x < 0 && newVecToDest.x > 0) || (vecToDest.y > 0 && newVecToDest.y < 0)
 				|| (vecToDest.y < 0 && newVecToDest.y > 0)) { //if the movement has overshot the target, we've arrived
 				galaxyPosition = shipPos;
-				isReturning = false;
 				removeProbe = true;
 
 				//work out how much progress was made during last frame before destination was reached
 				Vector2 movementThisFrame = (vecToDest.normalized * actualProbeSpeed);
 				float distMovedThisFrame = movementThisFrame.magnitude;
-				float fractionThroughFrame = distMovedThisFrame / actualProbeSpeed;
+				float fractionThroughFrame = vecToDest.magnitude / (distMovedThisFrame * updateTime);
 
 				//update the remaining part of the frame with the same code (by recursively calling the Update method with the shorter duration)
-				float remainingFrameTime = updateTime - fractionThroughFrame;
-				// Reruns Update with the leftover time; isReturning is false by now, so that call
-				// takes the outbound branch toward targetObject.
+				float remainingFrameTime = updateTime * (1 - fractionThroughFrame);
+				// Reruns Update with the leftover time; isReturning is still true, so that call
+				// finds the probe at the ship and ends its trip through the arrival check.
 				Update(shipPos, remainingFrameTime);
+				isReturning = false;
 			}
 		} else {
 			Vector2 newVecToDest = (targetObject.galaxyPosition-galaxyPosition);
