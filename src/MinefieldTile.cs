@@ -89,9 +89,10 @@ public class MinefieldTile : MonoBehaviour
         m_contentSprite.gameObject.SetActive(false);
         m_numberLabel.gameObject.SetActive(false);
 
-        // Only adjacent neighbours are cleared here. Diagonal neighbours keep building up across
-        // repeated Init calls, which would double-count them in RecalcAdjacentMines.
+        // Both neighbour lists are cleared, so repeated Init calls don't double-count them in
+        // RecalcAdjacentMines.
         m_adjacentNeighbours.Clear();
+        m_diagonalNeighbours.Clear();
 
         m_numSurroundingMines = 0;
     }
