@@ -145,11 +145,11 @@ public class SpaceObjectsManager : MonoBehaviour
 				
 				do
 				{
-					// create a random position at least 20 units from the ship
+					// create a random position 20 to 30 units from the ship (beyond 30 it would be dropped below)
 					spawnPos = new Vector2(	UnityEngine.Random.Range( m_shipGalaxyPosition.x - 25.0f, m_shipGalaxyPosition.x + 25.0f ),
 											UnityEngine.Random.Range( m_shipGalaxyPosition.y - 25.0f, m_shipGalaxyPosition.y + 25.0f ) );
 				}
-				while ( Vector2.Distance( spawnPos, m_shipGalaxyPosition ) < 20.0f );
+				while ( Vector2.Distance( spawnPos, m_shipGalaxyPosition ) < 20.0f || Vector2.Distance( spawnPos, m_shipGalaxyPosition ) > 30.0f );
 
 				m_knownObjects.Add( new SpaceObject(spawnPos.x, spawnPos.y) );
 				SaveManager.ProfileData.spaceObjects = m_knownObjects;
