@@ -63,7 +63,7 @@ namespace Tests
 			Assert.DoesNotContain("ProbePopup/OKButton", far);
 		}
 
-		/// <summary>Deploying a probe to an object in range: icon, saved probe, the objective; a second ask finds it in transit.</summary>
+		/// <summary>Deploying a probe to an object in range: icon, saved probe, the objective; a second ask finds it in transit; reopened, one icon.</summary>
 		[Fact]
 		public void DeployProbeSavesItAndShowsTheIcon()
 		{
@@ -80,6 +80,9 @@ namespace Tests
 			Assert.Contains("HeaderLabel: Probe in Transit", play.Show());
 			play.Do("click UI Root/GenericPopup/OKButton", "click " + Nav + "CloseButton", "wait 1");
 			CollectObjective(play, 575);
+			OpenNavigation(play);
+			Assert.True(play.Find(Nav + "RadarSprite/ProbeSprite(Clone)").activeSelf);
+			Assert.ThrowsAny<Exception>(() => play.Find(Nav + "RadarSprite/ProbeSprite(Clone)#2"));
 		}
 
 		/// <summary>A probe sent before a pause and resume, or a restart, still takes its object off the radar and the save when it returns.</summary>
@@ -119,6 +122,20 @@ namespace Tests
 			play.Do("click UI Root/RewardPopup/CollectButton", "wait 1");
 			Coins(play, 550);
 			Assert.Empty(profile.probeObjects);
+		}
+
+		/// <summary>The backdrop tint rolled after more than two hours away is kept when the game is started again soon after.</summary>
+		[Fact]
+		public void RolledBackdropTintStaysOnRelaunch()
+		{
+			Play play;
+			do play = Ship("<lastNebulaCheck>" + Time(-3 * 3600) + "</lastNebulaCheck>");
+			while (Tint(play) == play.Component("Background", "SpaceBehaviour").colours[0].ToString());
+			string tint = Tint(play);
+			play.Do("wait 6", "quit");
+			play = new Play(play.Data, play.Cloud);
+			play.Board();
+			Assert.Equal(tint, Tint(play));
 		}
 
 		/// <summary>The lab's finished research: a new item is shown and saved; the fifteenth pays the collection reward.</summary>
@@ -291,6 +308,8 @@ namespace Tests
 		static dynamic Sprite(Play play, string path) { return play.Component(path, "UISprite"); }
 
 		static dynamic Position(Play play, string path) { return play.Find(path).transform.localPosition; }
+
+		static string Tint(Play play) { return play.Component("Background", "UnityEngine.Renderer").material.color.ToString(); }
 
 		static object Color(Play play, string name) { return play.Static("UnityEngine.Color", name); }
 	}
