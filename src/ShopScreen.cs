@@ -45,7 +45,11 @@ public class ShopScreen : MonoBehaviour
 		m_uiManager = Camera.main.GetComponent<UIManager>();
 		m_shopManager = Camera.main.GetComponent<ShopManager>();
 		var masterDataObject = GameObject.Find("OnlineDataObject");
-		m_videoAds = masterDataObject.GetComponent<VideoAd>();
+		// Show looks again when the online data object does not exist yet.
+		if (masterDataObject != null)
+		{
+			m_videoAds = masterDataObject.GetComponent<VideoAd>();
+		}
 
 		m_menuPanelObj = transform.Find("ScrollMenuPanel").gameObject;
 		m_menuPanelObj.SetActive(false);
@@ -293,6 +297,7 @@ public class ShopScreen : MonoBehaviour
 		m_videoButton.gameObject.SetActive(m_videoAds.CanShowVideo());
 
 		m_backButton.gameObject.SetActive(false);
+		m_coinsLabel.gameObject.SetActive(true);
 		m_coinsLabel.text = CurrencyManager.Coins.ToString();
 
 		m_alert.gameObject.SetActive(false);
