@@ -713,7 +713,7 @@ public class ShipManager : MonoBehaviour
 		int endingLocationRow = centralRoom.AnchorTile.gridRow + centralRoom.roomHeight/2;
 
 		//Left hand side
-		for(int i = 0; i < centralRoom.roomWidth; i++)
+		for(int i = 0; i < centralRoom.roomHeight; i++)
 		{
 			RoomBehaviour leftRoom = GetRoomAtGridLocation(ShopManager.ShopID.NO_ITEM, startingLocationCol - 1, startingLocationRow + i, true);
 			if(leftRoom != null)
@@ -754,12 +754,11 @@ public class ShipManager : MonoBehaviour
 		}
 
 		//Bottom hand side
-		//starts at width and not at 0, so for a 3x3 tile, the first tile will be 0, 0, then 1, 0, then 2, 0, then 0, 1 etc.
-		for(int i = centralRoom.roomWidth; i < (centralRoom.roomWidth + centralRoom.roomHeight); i++)
+		//starts at height and not at 0, so for a 3x3 tile, the first tile will be 0, 0, then 1, 0, then 2, 0, then 0, 1 etc.
+		for(int i = centralRoom.roomHeight; i < (centralRoom.roomHeight + centralRoom.roomWidth); i++)
 		{
-			// i - roomWidth counts 0 to roomHeight-1 across the columns of the bottom edge, so the
-			// loop length is the room's height even though it walks columns.
-			RoomBehaviour bottomRoom = GetRoomAtGridLocation(ShopManager.ShopID.NO_ITEM, startingLocationCol + (i - centralRoom.roomWidth), endingLocationRow + 1, true);
+			// i - roomHeight counts 0 to roomWidth-1 across the columns of the bottom edge.
+			RoomBehaviour bottomRoom = GetRoomAtGridLocation(ShopManager.ShopID.NO_ITEM, startingLocationCol + (i - centralRoom.roomHeight), endingLocationRow + 1, true);
 			if(bottomRoom != null)
 			{
 				bool bFoundAlready = false;
@@ -777,7 +776,7 @@ public class ShipManager : MonoBehaviour
 			}
 			else
 			{
-				TileBehaviour deckTile = GetTileAtGridLocation(ShopManager.ShopID.TILE_DECK, startingLocationCol + (i - centralRoom.roomWidth), endingLocationRow + 1);
+				TileBehaviour deckTile = GetTileAtGridLocation(ShopManager.ShopID.TILE_DECK, startingLocationCol + (i - centralRoom.roomHeight), endingLocationRow + 1);
 				if(deckTile != null)
 				{
 					bool bFoundAlready = false;
@@ -1143,16 +1142,17 @@ public class ShipManager : MonoBehaviour
 				List<RoomBehaviour> roomEngines = m_rooms;
 				foreach(RoomBehaviour roomEngine in roomEngines)
 				{
-					int otherLeftSide = roomEngine.AnchorTile.gridCol - m_activeRoom.roomWidth/2;
-					int thisRightSide = leftSide + m_activeRoom.roomWidth - 1;
+					int otherLeftSide = roomEngine.AnchorTile.gridCol - roomEngine.roomWidth/2;
+					int otherRightSide = otherLeftSide + roomEngine.roomWidth - 1;
 					int lowerSide2 = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
 					//Other rooms need to come before the active engine room which we're positioning
 					if((roomEngine != m_activeRoom) 
 					   && //must be given the vertical positioning
 					   (lowerSide2 > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
 					{
-						if((thisRightSide >= (leftSide - 2)) && (otherLeftSide < roomEngine.AnchorTile.gridCol) 
-						   || ((otherLeftSide <= (rightSide + 2)) && (thisRightSide > roomEngine.AnchorTile.gridCol)))
+						//the other room may not overlap the columns from two left to two right of the engine's anchor, as for an engine already placed
+						if((otherRightSide >= (tileLocation.gridCol - 2)) && (otherLeftSide <= tileLocation.gridCol)
+						   || ((otherLeftSide <= (tileLocation.gridCol + 2)) && (otherRightSide >= tileLocation.gridCol)))
 						{
 							overlapFound = true;
 							break;
@@ -1340,9 +1340,7 @@ public class ShipManager : MonoBehaviour
 		{
 			foreach(TileBehaviour deck in m_deckTiles)
 			{
-				// This compares m_activeTile's own cell, not tileLocation, against existing deck
-				// tiles.
-				if(deck.gridCol == m_activeTile.gridCol && deck.gridRow == m_activeTile.gridRow)
+				if(deck.gridCol == tileLocation.gridCol && deck.gridRow == tileLocation.gridRow)
 				{
 					overlapFound = true;
 					break;
@@ -1591,12 +1589,10 @@ public class ShipManager : MonoBehaviour
 				//Add tile to structure tiles, add fringe around, remove old fringe
 				m_structureTiles.Add(newTileScript);
 
-				// Fringe is added around the new tile before the fringe underneath is destroyed.
-				// The Remove call targets the new structure tile, which is not in the fringe list,
-				// so the old fringe script stays in m_fringeTiles after its GameObject is
+				// Fringe is added around the new tile before the fringe underneath is removed and
 				// destroyed.
 				AddFringeAroundTile(newTileScript);
-				m_fringeTiles.Remove(newTileScript);
+				m_fringeTiles.Remove(tileLocation);
 				Destroy(tileLocation.gameObject);
 				
 				MakeRoomsTransparent(false);
@@ -1659,16 +1655,17 @@ public class ShipManager : MonoBehaviour
 					List<RoomBehaviour> roomEngines = m_rooms;
 					foreach(RoomBehaviour roomEngine in roomEngines)
 					{
-						int otherLeftSide = roomEngine.AnchorTile.gridCol - m_activeRoom.roomWidth/2;
-						int thisRightSide = leftSide + m_activeRoom.roomWidth - 1;
+						int otherLeftSide = roomEngine.AnchorTile.gridCol - roomEngine.roomWidth/2;
+						int otherRightSide = otherLeftSide + roomEngine.roomWidth - 1;
 						int lowerSide2 = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
 						//Other rooms need to come before the active engine room which we're positioning
 						if((roomEngine != m_activeRoom) 
 							&& //must be given the vertical positioning
 							   (lowerSide2 > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
 						{
-							if((thisRightSide >= (leftSide - 2)) && (otherLeftSide < roomEngine.AnchorTile.gridCol) 
-							   || ((otherLeftSide <= (rightSide + 2)) && (thisRightSide > roomEngine.AnchorTile.gridCol)))
+							//the other room may not overlap the columns from two left to two right of the engine's anchor, as for an engine already placed
+							if((otherRightSide >= (tileLocation.gridCol - 2)) && (otherLeftSide <= tileLocation.gridCol)
+							   || ((otherLeftSide <= (tileLocation.gridCol + 2)) && (otherRightSide >= tileLocation.gridCol)))
 							{
 								overlapFound = true;
 								break;

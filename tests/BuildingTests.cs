@@ -88,6 +88,18 @@ namespace Tests
 			Assert.Contains("<gridCol>3</gridCol>\n      <gridRow>-4</gridRow>\n      <roomID>ROOM_STASIS</roomID>", Saved(play));
 		}
 
+		/// <summary>A new engine may stand in the rows of other rooms when far from them; it opens the door of the deck tile below its right end.</summary>
+		[Fact]
+		public void NewEngineFarFromOtherRoomsOpensTheDeckBelow()
+		{
+			Play play = Aboard(Saves.Layout(Saves.Tile(10, 2) + Saves.Tile(11, 3), Saves.Tile(11, 3)));
+			Assert.True(play.Find("TileDeck(Clone)/wallTop").activeSelf);
+			string engine = play.Do(Shop, Rooms, Item + "#2", "tap TileStructure(Clone)#11", "wait 0.5", "show");	// in the quarters' rows, eight columns away
+			Assert.Contains("button UI Root/RoomOverlay/RoomButton(Clone)\n", engine);
+			play.Do(OK, "wait 1");
+			Assert.False(play.Find("TileDeck(Clone)/wallTop").activeSelf);
+		}
+
 		[Fact]
 		public void ConstructionFinishesInPlayAndAtLoad()
 		{
@@ -139,6 +151,15 @@ namespace Tests
 			Assert.Contains("world TileDeck(Clone)\n", ship);
 			Assert.False(play.Find("RoomEngine(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
 			Assert.Contains("<deckTiles>\n    <TileData>", Saved(play));
+		}
+
+		/// <summary>A deck tile bought while the view is centred on a deck tile starts there, refused.</summary>
+		[Fact]
+		public void BuyDeckTileOnADeckTileIsRefused()
+		{
+			Play play = Aboard(Saves.Layout(Saves.Tile(4, 0) + Saves.Tile(3, -1), Saves.Tile(3, -1)));
+			string bought = play.Do("drag TileStructure(Clone)#11 RoomSleeping(Clone)", "wait 1", Shop, Tiles, Item + "#2", "wait 0.5", "show");	// the view pans onto (3,-1)
+			Assert.Contains("button UI Root/RoomOverlay/RoomButton(Clone) (disabled)\n", bought);
 		}
 
 		/// <summary>A deck tile moved is saved at its new cell only; one salvaged is saved no more.</summary>
