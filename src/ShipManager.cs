@@ -989,6 +989,10 @@ public class ShipManager : MonoBehaviour
 				// arrows go around it instead of spawning a copy.
 				if(!createNewObjInstance)
 				{
+					// Lifting a deck tile makes the structure tile under it unwalkable until the
+					// tile is put down again, as for a room's floor.
+					m_activeTile.TileBelow.Pathable = false;
+					AssignNeighbours();
 					ReplaceTile(m_activeTile);
 				}
 				else if(m_activeTile == null)
@@ -1067,6 +1071,7 @@ public class ShipManager : MonoBehaviour
 							}
 						}
 					}
+					AssignNeighbours();
 		
 					// The room is already at its anchor, so this call only places the arrows and
 					// shows the overlay; the placement check inside is skipped.
@@ -1984,9 +1989,6 @@ public class ShipManager : MonoBehaviour
 					//3. Set tiles to pathable
 					existingTile.Pathable = true;
 					m_activeRoom.AddBaseTile(existingTile);
-					// Only the new tile's own links are refreshed. Neighbours keep their links
-					// until AssignNeighbours runs again.
-					AssignNeighboursToTile(existingTile);
 					//Figure out if deck tile is there, so we need to update the doors in the walls and do fewer things
 					TileBehaviour deckTileAtSameLocation = GetTileAtGridLocation(ShopManager.ShopID.TILE_DECK, newTileCol, newTileRow);
 					if(deckTileAtSameLocation != null)
@@ -2001,6 +2003,9 @@ public class ShipManager : MonoBehaviour
 			{
 				m_activeRoom.AnchorTile.Pathable = false;
 			}
+			// Relinks every pathable tile, so the new floor is linked and no tile keeps a link to a
+			// released one.
+			AssignNeighbours();
 
 			m_activeRoom.UpdateDoorsInWalls();
 			UpdateAdjacentDoorPlacements(m_activeRoom);
@@ -2108,10 +2113,10 @@ public class ShipManager : MonoBehaviour
 				UpdateDeckTilesInData();
 
 				TileBehaviour tileBelow = GetTileAtGridLocation(ShopManager.ShopID.TILE_STRUCTURE, m_activeTile.gridCol, m_activeTile.gridRow);
-				// A deck makes the structure tile under it walkable. AssignNeighboursToTile is
-				// needed because neighbours link only pathable tiles.
+				// A deck makes the structure tile under it walkable. AssignNeighbours is needed
+				// because neighbours link only pathable tiles, and a moved deck left its old cell.
 				tileBelow.Pathable = true;
-				AssignNeighboursToTile(tileBelow); //technically we should do this, to whatever extent is not handled automagically e.g. by AssignNeighbors() 
+				AssignNeighbours();
 				m_activeTile.TileBelow = tileBelow;
 
 				m_activeTile.UpdateDoorsInWalls();

@@ -83,7 +83,8 @@ public class TileBehaviour : MonoBehaviour {
 		m_uiManager.BreakUICancel();
 		
 		// if we're starting the click need to make sure we don't have something blocking it like a menu
-		if(!m_uiManager.IsUIBlocking() && m_uiManager.roomOverlay.gameObject.activeSelf) {
+		// (with nothing active, only an empty deck tile takes the click, to be selected)
+		if(!m_uiManager.IsUIBlocking() && (m_uiManager.roomOverlay.gameObject.activeSelf || (m_shipManager.ActiveRoom == null && m_shipManager.ActiveTile == null))) {
 			
 			// if we clicked on the currently selected room, need to enter mode to move it around
 			if(m_shipManager.ActiveTile == this) {
@@ -93,8 +94,8 @@ public class TileBehaviour : MonoBehaviour {
 			// otherwise click to select a new tile
 			else if(!m_shipManager.MovingObjectNow && shopID == ShopManager.ShopID.TILE_DECK && m_shipManager.GetRoomAtGridLocation(ShopManager.ShopID.NO_ITEM, gridCol, gridRow, true) == null) {
 				
-				// Set when an active item in the ship has invalid placement, or when nothing is
-				// active, so the new selection is skipped.
+				// Set when an active item in the ship has invalid placement, so the new selection is
+				// skipped.
 				bool rejectClick = false;
 				
 				// with no object being moved, need to finish the placement of the active room thats currently selected
@@ -132,10 +133,6 @@ public class TileBehaviour : MonoBehaviour {
 					else {
 						m_shipManager.CancelRoomPositioning(false);
 					}
-				}
-				// need to ignore the click if there was some invalid ship placement pending
-				else {
-					rejectClick = true;
 				}
 				
 				

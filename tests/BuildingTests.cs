@@ -86,6 +86,8 @@ namespace Tests
 			play.Do("tap RoomStasis(Clone)", "drag RoomStasis(Clone) TileStructure(Clone)#11", OK, "wait 1");
 			Assert.Contains("CoinsLabel: 5000", play.Show());
 			Assert.Contains("<gridCol>3</gridCol>\n      <gridRow>-4</gridRow>\n      <roomID>ROOM_STASIS</roomID>", Saved(play));
+			// the engine's floor (0,-5) no longer leads onto the stasis room's old floor (0,-4)
+			Assert.True(play.Component("TileStructure(Clone)", "TileBehaviour").Neighbours[1] == null);
 		}
 
 		/// <summary>A new engine may stand in the rows of other rooms when far from them; it opens the door of the deck tile below its right end.</summary>
@@ -151,6 +153,9 @@ namespace Tests
 			Assert.Contains("world TileDeck(Clone)\n", ship);
 			Assert.False(play.Find("RoomEngine(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
 			Assert.Contains("<deckTiles>\n    <TileData>", Saved(play));
+			// salvaged (a deck tile is selected with nothing else in hand), it leaves bare hull: the engine is cut off again
+			play.Do("tap TileDeck(Clone)", Second, "click UI Root/GenericPopup/OKButton", "wait 1", "tap RoomStasis(Clone)", OK, "wait 1");
+			Assert.True(play.Find("RoomEngine(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);
 		}
 
 		/// <summary>A deck tile bought while the view is centred on a deck tile starts there, refused.</summary>
@@ -171,6 +176,7 @@ namespace Tests
 			string decks = Regex.Match(Saved(play), "<deckTiles>.*</deckTiles>", RegexOptions.Singleline).Value;
 			Assert.Equal(1, Play.Count(decks, "<TileData>"));
 			Assert.Contains("<gridCol>3</gridCol>", decks);
+			Assert.True(play.Find("RoomEngine(Clone)/DisconnectedRoomsIcon(Clone)").activeSelf);	// the deck left (0,-1) between quarters and stasis
 			play.Do("tap RoomStasis(Clone)", "tap TileDeck(Clone)", Second, "click UI Root/GenericPopup/OKButton");
 			Assert.Contains("<deckTiles />", Saved(play));
 		}
