@@ -713,7 +713,7 @@ public class ShipManager : MonoBehaviour
 		int endingLocationRow = centralRoom.AnchorTile.gridRow + centralRoom.roomHeight/2;
 
 		//Left hand side
-		for(int i = 0; i < centralRoom.roomWidth; i++)
+		for(int i = 0; i < centralRoom.roomHeight; i++)
 		{
 			RoomBehaviour leftRoom = GetRoomAtGridLocation(ShopManager.ShopID.NO_ITEM, startingLocationCol - 1, startingLocationRow + i, true);
 			if(leftRoom != null)
@@ -754,12 +754,11 @@ public class ShipManager : MonoBehaviour
 		}
 
 		//Bottom hand side
-		//starts at width and not at 0, so for a 3x3 tile, the first tile will be 0, 0, then 1, 0, then 2, 0, then 0, 1 etc.
-		for(int i = centralRoom.roomWidth; i < (centralRoom.roomWidth + centralRoom.roomHeight); i++)
+		//starts at height and not at 0, so for a 3x3 tile, the first tile will be 0, 0, then 1, 0, then 2, 0, then 0, 1 etc.
+		for(int i = centralRoom.roomHeight; i < (centralRoom.roomHeight + centralRoom.roomWidth); i++)
 		{
-			// i - roomWidth counts 0 to roomHeight-1 across the columns of the bottom edge, so the
-			// loop length is the room's height even though it walks columns.
-			RoomBehaviour bottomRoom = GetRoomAtGridLocation(ShopManager.ShopID.NO_ITEM, startingLocationCol + (i - centralRoom.roomWidth), endingLocationRow + 1, true);
+			// i - roomHeight counts 0 to roomWidth-1 across the columns of the bottom edge.
+			RoomBehaviour bottomRoom = GetRoomAtGridLocation(ShopManager.ShopID.NO_ITEM, startingLocationCol + (i - centralRoom.roomHeight), endingLocationRow + 1, true);
 			if(bottomRoom != null)
 			{
 				bool bFoundAlready = false;
@@ -777,7 +776,7 @@ public class ShipManager : MonoBehaviour
 			}
 			else
 			{
-				TileBehaviour deckTile = GetTileAtGridLocation(ShopManager.ShopID.TILE_DECK, startingLocationCol + (i - centralRoom.roomWidth), endingLocationRow + 1);
+				TileBehaviour deckTile = GetTileAtGridLocation(ShopManager.ShopID.TILE_DECK, startingLocationCol + (i - centralRoom.roomHeight), endingLocationRow + 1);
 				if(deckTile != null)
 				{
 					bool bFoundAlready = false;
@@ -990,6 +989,10 @@ public class ShipManager : MonoBehaviour
 				// arrows go around it instead of spawning a copy.
 				if(!createNewObjInstance)
 				{
+					// Lifting a deck tile makes the structure tile under it unwalkable until the
+					// tile is put down again, as for a room's floor.
+					m_activeTile.TileBelow.Pathable = false;
+					AssignNeighbours();
 					ReplaceTile(m_activeTile);
 				}
 				else if(m_activeTile == null)
@@ -1068,6 +1071,7 @@ public class ShipManager : MonoBehaviour
 							}
 						}
 					}
+					AssignNeighbours();
 		
 					// The room is already at its anchor, so this call only places the arrows and
 					// shows the overlay; the placement check inside is skipped.
@@ -1143,16 +1147,17 @@ public class ShipManager : MonoBehaviour
 				List<RoomBehaviour> roomEngines = m_rooms;
 				foreach(RoomBehaviour roomEngine in roomEngines)
 				{
-					int otherLeftSide = roomEngine.AnchorTile.gridCol - m_activeRoom.roomWidth/2;
-					int thisRightSide = leftSide + m_activeRoom.roomWidth - 1;
+					int otherLeftSide = roomEngine.AnchorTile.gridCol - roomEngine.roomWidth/2;
+					int otherRightSide = otherLeftSide + roomEngine.roomWidth - 1;
 					int lowerSide2 = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
 					//Other rooms need to come before the active engine room which we're positioning
 					if((roomEngine != m_activeRoom) 
 					   && //must be given the vertical positioning
 					   (lowerSide2 > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
 					{
-						if((thisRightSide >= (leftSide - 2)) && (otherLeftSide < roomEngine.AnchorTile.gridCol) 
-						   || ((otherLeftSide <= (rightSide + 2)) && (thisRightSide > roomEngine.AnchorTile.gridCol)))
+						//the other room may not overlap the columns from two left to two right of the engine's anchor, as for an engine already placed
+						if((otherRightSide >= (tileLocation.gridCol - 2)) && (otherLeftSide <= tileLocation.gridCol)
+						   || ((otherLeftSide <= (tileLocation.gridCol + 2)) && (otherRightSide >= tileLocation.gridCol)))
 						{
 							overlapFound = true;
 							break;
@@ -1340,9 +1345,7 @@ public class ShipManager : MonoBehaviour
 		{
 			foreach(TileBehaviour deck in m_deckTiles)
 			{
-				// This compares m_activeTile's own cell, not tileLocation, against existing deck
-				// tiles.
-				if(deck.gridCol == m_activeTile.gridCol && deck.gridRow == m_activeTile.gridRow)
+				if(deck.gridCol == tileLocation.gridCol && deck.gridRow == tileLocation.gridRow)
 				{
 					overlapFound = true;
 					break;
@@ -1591,12 +1594,10 @@ public class ShipManager : MonoBehaviour
 				//Add tile to structure tiles, add fringe around, remove old fringe
 				m_structureTiles.Add(newTileScript);
 
-				// Fringe is added around the new tile before the fringe underneath is destroyed.
-				// The Remove call targets the new structure tile, which is not in the fringe list,
-				// so the old fringe script stays in m_fringeTiles after its GameObject is
+				// Fringe is added around the new tile before the fringe underneath is removed and
 				// destroyed.
 				AddFringeAroundTile(newTileScript);
-				m_fringeTiles.Remove(newTileScript);
+				m_fringeTiles.Remove(tileLocation);
 				Destroy(tileLocation.gameObject);
 				
 				MakeRoomsTransparent(false);
@@ -1659,16 +1660,17 @@ public class ShipManager : MonoBehaviour
 					List<RoomBehaviour> roomEngines = m_rooms;
 					foreach(RoomBehaviour roomEngine in roomEngines)
 					{
-						int otherLeftSide = roomEngine.AnchorTile.gridCol - m_activeRoom.roomWidth/2;
-						int thisRightSide = leftSide + m_activeRoom.roomWidth - 1;
+						int otherLeftSide = roomEngine.AnchorTile.gridCol - roomEngine.roomWidth/2;
+						int otherRightSide = otherLeftSide + roomEngine.roomWidth - 1;
 						int lowerSide2 = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
 						//Other rooms need to come before the active engine room which we're positioning
 						if((roomEngine != m_activeRoom) 
 							&& //must be given the vertical positioning
 							   (lowerSide2 > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
 						{
-							if((thisRightSide >= (leftSide - 2)) && (otherLeftSide < roomEngine.AnchorTile.gridCol) 
-							   || ((otherLeftSide <= (rightSide + 2)) && (thisRightSide > roomEngine.AnchorTile.gridCol)))
+							//the other room may not overlap the columns from two left to two right of the engine's anchor, as for an engine already placed
+							if((otherRightSide >= (tileLocation.gridCol - 2)) && (otherLeftSide <= tileLocation.gridCol)
+							   || ((otherLeftSide <= (tileLocation.gridCol + 2)) && (otherRightSide >= tileLocation.gridCol)))
 							{
 								overlapFound = true;
 								break;
@@ -1987,9 +1989,6 @@ public class ShipManager : MonoBehaviour
 					//3. Set tiles to pathable
 					existingTile.Pathable = true;
 					m_activeRoom.AddBaseTile(existingTile);
-					// Only the new tile's own links are refreshed. Neighbours keep their links
-					// until AssignNeighbours runs again.
-					AssignNeighboursToTile(existingTile);
 					//Figure out if deck tile is there, so we need to update the doors in the walls and do fewer things
 					TileBehaviour deckTileAtSameLocation = GetTileAtGridLocation(ShopManager.ShopID.TILE_DECK, newTileCol, newTileRow);
 					if(deckTileAtSameLocation != null)
@@ -2004,6 +2003,9 @@ public class ShipManager : MonoBehaviour
 			{
 				m_activeRoom.AnchorTile.Pathable = false;
 			}
+			// Relinks every pathable tile, so the new floor is linked and no tile keeps a link to a
+			// released one.
+			AssignNeighbours();
 
 			m_activeRoom.UpdateDoorsInWalls();
 			UpdateAdjacentDoorPlacements(m_activeRoom);
@@ -2111,10 +2113,10 @@ public class ShipManager : MonoBehaviour
 				UpdateDeckTilesInData();
 
 				TileBehaviour tileBelow = GetTileAtGridLocation(ShopManager.ShopID.TILE_STRUCTURE, m_activeTile.gridCol, m_activeTile.gridRow);
-				// A deck makes the structure tile under it walkable. AssignNeighboursToTile is
-				// needed because neighbours link only pathable tiles.
+				// A deck makes the structure tile under it walkable. AssignNeighbours is needed
+				// because neighbours link only pathable tiles, and a moved deck left its old cell.
 				tileBelow.Pathable = true;
-				AssignNeighboursToTile(tileBelow); //technically we should do this, to whatever extent is not handled automagically e.g. by AssignNeighbors() 
+				AssignNeighbours();
 				m_activeTile.TileBelow = tileBelow;
 
 				m_activeTile.UpdateDoorsInWalls();
