@@ -104,7 +104,7 @@ public class CharacterData {
 		relationship = PersonBehaviour.Relationship.SINGLE;
 		relationshipStageStartedTime = TimeManager.GetCurrentTimeWithOffset();
 		agePregnancyLastChecked = 0;
-		// Set before AgeAttributes runs so the aging loop counts from the character's current age.
+		// A child counts its aging on from its current age; an adult is aged from 16 below.
 		ageAttributesLastUpdated = (int)TimeManager.GetGameFractionalYearsSinceTimestamp(birthDate);
 		lastWokeTime = TimeManager.GetCurrentTimeWithOffset();
 		atStasis = false;
@@ -126,8 +126,8 @@ public class CharacterData {
 
 			//calculate how many years considered as aged
 			int yearsYounger = (int)TimeManager.GetGameFractionalYearsSinceTimestamp(birthDate) - 16;
-			// AgeAttributes is called with yearsOlder from 16 only, but it uses
-			// ageAttributesLastUpdated, already the full age, as its starting point.
+			// The points above stand for the years to 16, so aging counts on from 16 to the full age.
+			ageAttributesLastUpdated = 16;
 			AgeAttributes(yearsYounger);
 		}
 	}
@@ -169,12 +169,12 @@ public class CharacterData {
 		//mood goes from 50 (normal) to 100 (happy) to 200 (very happy) to 300+ (euphoric)
 		string result="Normal";
 
-		// Any mood below 50 also falls through to "Normal".
-		if (mood >= 50.0f && mood < 100.0f) {
+		// Any mood below 100 stays "Normal".
+		if (mood >= 100.0f && mood < 200.0f) {
 			result = ("Happy");
-		} else if (mood >= 100.0f && mood < 200.0f) {
+		} else if (mood >= 200.0f && mood < 300.0f) {
 			result = ("Very happy");
-		} else if (mood >= 200.0f) {
+		} else if (mood >= 300.0f) {
 			result = ("Euphoric");
 		}
 

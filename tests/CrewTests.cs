@@ -42,6 +42,7 @@ namespace Tests
 			Play first = new Play();
 			first.Board();
 			Assert.DoesNotContain("<lastTile>", first.Read("characters.xml"));
+			Assert.Equal(3, Regex.Matches(first.Read("characters.xml"), "<ageAttributesLastUpdated>(18|19|20)<").Count);		// aged up to their age (18 to 20), no further
 			for (int i = 0; i < 3; i++) EditCharacter(first, i, x => Regex.Replace(x, "<lastWokeTime>.*?</lastWokeTime>", "<lastWokeTime>" + Ago(0.085) + "</lastWokeTime>"));
 			Play play = Board(new Play(first.Data, first.Cloud));
 			play.Do("tap Person(Clone)", "wait 1");
