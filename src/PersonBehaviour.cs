@@ -1053,9 +1053,9 @@ public class PersonBehaviour : MonoBehaviour
 			foreach( RoomBehaviour recRoom in recRooms )
 			{
 				// Nearest is measured in path tiles, not straight-line distance. An unreachable
-				// room gives an empty path of count 0, which then counts as the nearest.
+				// room gives an empty path of count 0 and is passed over.
 				int recPath = m_shipManager.GetPathFromTileToTile( m_currentTile, recRoom.AnchorTile ).Count;
-				if ( recPath < minPath )
+				if ( recPath > 0 && recPath < minPath )
 				{
 					nearestRec = recRoom;
 					minPath = recPath;
@@ -2275,7 +2275,7 @@ public class PersonBehaviour : MonoBehaviour
 				foreach( RoomBehaviour recRoom in recRooms )
 				{
 					int recPath = m_shipManager.GetPathFromTileToTile( m_currentTile, recRoom.AnchorTile ).Count;
-					if ( recPath < minPath )
+					if ( recPath > 0 && recPath < minPath )
 					{
 						nearestRec = recRoom;
 						minPath = recPath;

@@ -77,6 +77,21 @@ namespace Tests
 			Assert.DoesNotContain("PersonOverlay", play.Show());
 		}
 
+		/// <summary>An idle colonist looking for recreation walks to the club joined to the ship, not to one that no path reaches.</summary>
+		[Fact]
+		public void IdleColonistGoesToTheClubItCanReach()
+		{
+			string data = Play.NewFolder();
+			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + "</Profile>");
+			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), Saves.Layout(Saves.Tile(9, 1) + Saves.Tile(3, 1) + Saves.Tile(3, -1), Saves.Tile(0, -1) + Saves.Tile(3, -1),
+				Saves.Room("ROOM_CLUB", 9, 1) + Saves.Room("ROOM_CLUB", 3, 1)));
+			File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters(Saves.Character(0, "Adam", "Smith", true, 36)));
+			Play play = new Play(data);
+			play.Board();
+			play.Do("wait 30");
+			Assert.Contains("Adam enter room ROOM_CLUB", play.Log);
+		}
+
 		/// <summary>Assign, tap the bridge: the person walks there and navigates, and the job is saved.</summary>
 		[Fact]
 		public void AssigningAJobSendsThePersonToWork()
