@@ -473,6 +473,10 @@ public class PeopleManager : MonoBehaviour
 					}
 				}
 			}
+			if (bedroom != null)
+			{
+				m_moveThisCharacterToQuarters.MoveToRoom(bedroom);
+			}
 
 			m_moveThisCharacterToQuarters = null;
 
@@ -500,7 +504,7 @@ public class PeopleManager : MonoBehaviour
 
 			RoomBehaviour nearestBedroom = m_shipManager.GetNearestRoomToPos(newPerson.transform.position, ShopManager.ShopID.ROOM_SLEEPING);
 			// if there isn't a bedroom that the new person can get to, find the nearest one
-			if (m_shipManager.GetPathFromTileToTile(stasisRoom.AnchorTile, nearestBedroom.AnchorTile).Count == 0)
+			if (nearestBedroom != null && m_shipManager.GetPathFromTileToTile(stasisRoom.AnchorTile, nearestBedroom.AnchorTile).Count == 0)
 			{
 				nearestBedroom = null;
 				int bestDist = int.MaxValue;

@@ -163,6 +163,29 @@ namespace Tests
 			Assert.Contains("StasisOverlay/ReviveButton (disabled)", shown);
 		}
 
+		/// <summary>A revive that ends between runs: the colonist walks from the stasis room to the quarters, not to the club on the way;
+		/// with the quarters put away they come out into the stasis room and are saved.</summary>
+		[Fact]
+		public void RevivedColonistGoesToTheQuarters()
+		{
+			foreach (bool quarters in new[] { true, false })
+			{
+				string data = Play.NewFolder();
+				string layout = Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -1), Saves.Tile(0, -1) + Saves.Tile(3, -1), Saves.Room("ROOM_CLUB", 3, 1));
+				if (!quarters) layout = layout.Replace(Saves.Room("ROOM_SLEEPING", 0, 1), "");
+				string held = Saves.Character(5, "Ida", "Wren", false, 20).Replace("CharacterData>", "holdingCharacter>");
+				File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + "</Profile>");
+				File.WriteAllText(Path.Combine(data, "ship_layout.xml"), layout.Replace(Saves.Room("ROOM_STASIS", 0, -3), Saves.Room("ROOM_STASIS", 0, -3, extra: "<productionTime>" + Ago(0.1) + "</productionTime><inProduction>true</inProduction>" + held)));
+				File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters());
+				Play play = new Play(data);
+				play.Board();
+				play.Do("wait 10");
+				Assert.Contains("<forename>Ida</forename>", play.Read("characters.xml"));
+				Assert.DoesNotContain("Exception", play.Log);
+				if (quarters) Assert.Matches("Ida enter room ROOM_STASIS[\\s\\S]*Ida enter room ROOM_SLEEPING", play.Log);
+			}
+		}
+
 		/// <summary>A very old colonist dies in the time away: removed and saved, the partner single, a marker left, and the obituary shown.</summary>
 		[Fact]
 		public void AnOldColonistDiesWhileAway()
