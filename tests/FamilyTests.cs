@@ -62,6 +62,20 @@ namespace Tests
 			Assert.Contains("DateOverlay/UnstaffedPanel/Label: There is currently no show playing at this venue", Dialog(play, "RoomClub(Clone)", "Dating"));
 		}
 
+		/// <summary>The performer leaves the stage while a good match is picked: the list gives way to the notice and OK is disabled.</summary>
+		[Fact]
+		public void DateCannotBeArrangedOnceTheShowEnds()
+		{
+			Play play = Ship(11, Adult(0, "Adam", "Smith", true, 36), Adult(1, "Eve", "Jones", false, 30), Adult(2, "Pat", "Doe", true, 40, job: "PERFORMER"));
+			play.Do("wait 30");
+			Dialog(play, "RoomClub(Clone)", "Dating");
+			play.Do("click UI Root/DateOverlay/ListContainer/ScrollView2/Item2Button(Clone)#2");
+			Assert.Contains("button UI Root/DateOverlay/OKButton\n", play.Show());
+			string shown = play.WaitFor("no show playing", 600);
+			Assert.Contains("DateOverlay/UnstaffedPanel/Label: There is currently no show playing at this venue", shown);
+			Assert.Contains("button UI Root/DateOverlay/OKButton (disabled)", shown);
+		}
+
 		/// <summary>The private room's Booking lists couples; OK sends them there, and the woman comes back pregnant.</summary>
 		[Fact]
 		public void PrivateTimeLeadsToPregnancy()
