@@ -271,11 +271,11 @@ public class ChildBehaviour : MonoBehaviour
                         {
                             m_nextTile = null;
                             // In a room whose activity is sleeping, the saved sleep tile is picked
-                            // first. The loop below still runs, and it replaces that pick with the
-                            // first free occupiable tile.
+                            // first when it lies in this room and is free. The loop below looks for
+                            // the first free occupiable tile only when there is no such pick.
                             if(m_destinationRoom.otherActivity == PersonBehaviour.CrewActivity.SLEEPING)
                             {
-                                if(m_sleepTile != null)
+                                if(m_sleepTile != null && m_destinationRoom.IsGridLocationWithinRoom(m_sleepTile.gridCol, m_sleepTile.gridRow))
                                 {
                                     if(!m_sleepTile.AnyOccupant() || m_sleepTile.OccupiedByChild == this)
                                     {
@@ -283,7 +283,7 @@ public class ChildBehaviour : MonoBehaviour
                                     }
                                 }
                             }
-                            for (int i = 0; i < m_destinationRoom.BaseTiles.Count; ++i)
+                            for (int i = 0; m_nextTile == null && i < m_destinationRoom.BaseTiles.Count; ++i)
                             {
                                 TileBehaviour tile = m_destinationRoom.BaseTiles[i];
                                 if (m_destinationRoom.IsTileOccupiable(tile))
@@ -322,7 +322,13 @@ public class ChildBehaviour : MonoBehaviour
                             }
                         }
 
-                        // m_nextTile can still be null here if MoveToRoom found no path.
+                        // m_nextTile is still null here if MoveToRoom found no path; the child
+                        // then stops where it is.
+                        if (m_nextTile == null)
+                        {
+                            SetActivity(ChildActivity.IDLE);
+                            break;
+                        }
                         if (m_nextTile.transform.position.y < transform.position.y)
                         {
                             SetUpDown(false);
@@ -587,7 +593,7 @@ public class ChildBehaviour : MonoBehaviour
             m_inRoom.RemoveOccupant(this);
         }
 
-        if (m_currentTile)
+        if (m_currentTile && m_currentTile.OccupiedByChild == this)
         {
             m_currentTile.OccupiedByChild = null;
         }
@@ -900,6 +906,10 @@ public class ChildBehaviour : MonoBehaviour
             // 4, and clubs and classrooms skip index 5.
             if(m_currentTile == null || m_shipManager.GetRoomAtGridLocation(ShopManager.ShopID.NO_ITEM, m_currentTile.gridCol, m_currentTile.gridRow, true) != newRoom)
             {
+                if (occupyDestination && m_currentTile != null && m_currentTile.OccupiedByChild == this)
+                {
+                    m_currentTile.OccupiedByChild = null;
+                }
                 m_currentTile = newRoom.AnchorTile;
                 for (int i = 0; i < newRoom.BaseTiles.Count; ++i)
                 {
