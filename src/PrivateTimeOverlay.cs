@@ -129,6 +129,7 @@ public class PrivateTimeOverlay : MonoBehaviour
                 if (m_associatedRoom.Occupants.Count > 0)
                 {
                     m_unavailableLabel.gameObject.SetActive(true);
+                    m_noCouplesLabel.gameObject.SetActive(false);
                 }
                 else
                 {                
