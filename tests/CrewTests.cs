@@ -42,6 +42,7 @@ namespace Tests
 			Play first = new Play();
 			first.Board();
 			Assert.DoesNotContain("<lastTile>", first.Read("characters.xml"));
+			Assert.Equal(3, Regex.Matches(first.Read("characters.xml"), "<ageAttributesLastUpdated>(18|19|20)<").Count);		// aged up to their age (18 to 20), no further
 			for (int i = 0; i < 3; i++) EditCharacter(first, i, x => Regex.Replace(x, "<lastWokeTime>.*?</lastWokeTime>", "<lastWokeTime>" + Ago(0.085) + "</lastWokeTime>"));
 			Play play = Board(new Play(first.Data, first.Cloud));
 			play.Do("tap Person(Clone)", "wait 1");
@@ -74,6 +75,21 @@ namespace Tests
 			Assert.Contains("PersonOverlay", play.Show());
 			play.Do("tap Background", "wait 1");
 			Assert.DoesNotContain("PersonOverlay", play.Show());
+		}
+
+		/// <summary>An idle colonist looking for recreation walks to the club joined to the ship, not to one that no path reaches.</summary>
+		[Fact]
+		public void IdleColonistGoesToTheClubItCanReach()
+		{
+			string data = Play.NewFolder();
+			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + "</Profile>");
+			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), Saves.Layout(Saves.Tile(9, 1) + Saves.Tile(3, 1) + Saves.Tile(3, -1), Saves.Tile(0, -1) + Saves.Tile(3, -1),
+				Saves.Room("ROOM_CLUB", 9, 1) + Saves.Room("ROOM_CLUB", 3, 1)));
+			File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters(Saves.Character(0, "Adam", "Smith", true, 36)));
+			Play play = new Play(data);
+			play.Board();
+			play.Do("wait 30");
+			Assert.Contains("Adam enter room ROOM_CLUB", play.Log);
 		}
 
 		/// <summary>Assign, tap the bridge: the person walks there and navigates, and the job is saved.</summary>
@@ -145,6 +161,29 @@ namespace Tests
 			shown = play.Show();
 			Assert.Contains("StasisOverlay/CostLabel: 40", shown);
 			Assert.Contains("StasisOverlay/ReviveButton (disabled)", shown);
+		}
+
+		/// <summary>A revive that ends between runs: the colonist walks from the stasis room to the quarters, not to the club on the way;
+		/// with the quarters put away they come out into the stasis room and are saved.</summary>
+		[Fact]
+		public void RevivedColonistGoesToTheQuarters()
+		{
+			foreach (bool quarters in new[] { true, false })
+			{
+				string data = Play.NewFolder();
+				string layout = Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -1), Saves.Tile(0, -1) + Saves.Tile(3, -1), Saves.Room("ROOM_CLUB", 3, 1));
+				if (!quarters) layout = layout.Replace(Saves.Room("ROOM_SLEEPING", 0, 1), "");
+				string held = Saves.Character(5, "Ida", "Wren", false, 20).Replace("CharacterData>", "holdingCharacter>");
+				File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + "</Profile>");
+				File.WriteAllText(Path.Combine(data, "ship_layout.xml"), layout.Replace(Saves.Room("ROOM_STASIS", 0, -3), Saves.Room("ROOM_STASIS", 0, -3, extra: "<productionTime>" + Ago(0.1) + "</productionTime><inProduction>true</inProduction>" + held)));
+				File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters());
+				Play play = new Play(data);
+				play.Board();
+				play.Do("wait 10");
+				Assert.Contains("<forename>Ida</forename>", play.Read("characters.xml"));
+				Assert.DoesNotContain("Exception", play.Log);
+				if (quarters) Assert.Matches("Ida enter room ROOM_STASIS[\\s\\S]*Ida enter room ROOM_SLEEPING", play.Log);
+			}
 		}
 
 		/// <summary>A very old colonist dies in the time away: removed and saved, the partner single, a marker left, and the obituary shown.</summary>
