@@ -81,13 +81,8 @@ namespace Tests
 		[Fact]
 		public void IdleColonistGoesToTheClubItCanReach()
 		{
-			string data = Play.NewFolder();
-			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + "</Profile>");
-			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), Saves.Layout(Saves.Tile(9, 1) + Saves.Tile(3, 1) + Saves.Tile(3, -1), Saves.Tile(0, -1) + Saves.Tile(3, -1),
-				Saves.Room("ROOM_CLUB", 9, 1) + Saves.Room("ROOM_CLUB", 3, 1)));
-			File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters(Saves.Character(0, "Adam", "Smith", true, 36)));
-			Play play = new Play(data);
-			play.Board();
+			Play play = Ship(Saves.Layout(Saves.Tile(9, 1) + Saves.Tile(3, 1) + Saves.Tile(3, -1), Saves.Tile(0, -1) + Saves.Tile(3, -1),
+				Saves.Room("ROOM_CLUB", 9, 1) + Saves.Room("ROOM_CLUB", 3, 1)), Saves.Character(0, "Adam", "Smith", true, 36));
 			play.Do("wait 30");
 			Assert.Contains("Adam enter room ROOM_CLUB", play.Log);
 		}
@@ -170,15 +165,10 @@ namespace Tests
 		{
 			foreach (bool quarters in new[] { true, false })
 			{
-				string data = Play.NewFolder();
 				string layout = Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -1), Saves.Tile(0, -1) + Saves.Tile(3, -1), Saves.Room("ROOM_CLUB", 3, 1));
 				if (!quarters) layout = layout.Replace(Saves.Room("ROOM_SLEEPING", 0, 1), "");
 				string held = Saves.Character(5, "Ida", "Wren", false, 20).Replace("CharacterData>", "holdingCharacter>");
-				File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + "</Profile>");
-				File.WriteAllText(Path.Combine(data, "ship_layout.xml"), layout.Replace(Saves.Room("ROOM_STASIS", 0, -3), Saves.Room("ROOM_STASIS", 0, -3, extra: "<productionTime>" + Ago(0.1) + "</productionTime><inProduction>true</inProduction>" + held)));
-				File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters());
-				Play play = new Play(data);
-				play.Board();
+				Play play = Ship(layout.Replace(Saves.Room("ROOM_STASIS", 0, -3), Saves.Room("ROOM_STASIS", 0, -3, extra: "<productionTime>" + Ago(0.1) + "</productionTime><inProduction>true</inProduction>" + held)));
 				play.Do("wait 10");
 				Assert.Contains("<forename>Ida</forename>", play.Read("characters.xml"));
 				Assert.DoesNotContain("Exception", play.Log);
@@ -251,6 +241,18 @@ namespace Tests
 			Play first = Board(new Play());
 			first.Do("pause", "wait 6", "quit");
 			return first;
+		}
+
+		/// <summary>Plays a hand-made ship and crew, intro over and every tip seen.</summary>
+		static Play Ship(string layout, params string[] crew)
+		{
+			string data = Play.NewFolder();
+			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + "</Profile>");
+			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), layout);
+			File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters(crew));
+			Play play = new Play(data);
+			play.Board();
+			return play;
 		}
 
 		static void EditCharacter(Play play, int index, Func<string, string> edit)
