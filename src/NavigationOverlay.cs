@@ -184,7 +184,7 @@ public class NavigationOverlay : MonoBehaviour
         }
 
         // Update ship probes
-        NavProbeIcon repeatIcon = null;
+        NavProbeIcon finishedIcon = null;
         // Removing from m_probes inside this foreach would invalidate the enumerator. So the loop
         // only records one finished probe, and it is removed after the loop. At most one icon is
         // destroyed per frame, and any others go on later frames.
@@ -195,7 +195,7 @@ public class NavigationOverlay : MonoBehaviour
             // after it in the list are not refreshed this frame.
             if (p == null || p.removeProbe == true)
             {
-                repeatIcon = probe;
+                finishedIcon = probe;
                 break;
             }
             else
@@ -203,10 +203,10 @@ public class NavigationOverlay : MonoBehaviour
                 probe.transform.localPosition = GetRadarPosFromGalaxyPos(p.galaxyPosition);
             }
         }
-        if (repeatIcon != null)
+        if (finishedIcon != null)
         {
-            m_probes.Remove(repeatIcon);
-            NGUITools.Destroy(repeatIcon.gameObject);
+            m_probes.Remove(finishedIcon);
+            NGUITools.Destroy(finishedIcon.gameObject);
         }
     }
 
@@ -416,8 +416,8 @@ public class NavigationOverlay : MonoBehaviour
     public void DeployProbe(SpaceObject targetObject)
     {
         // Add the icon
-        UISprite probeObj = NGUITools.AddChild(m_radarSprite.gameObject, m_probeSprite.gameObject).GetComponent<UISprite>();
-        NavProbeIcon probeIcon = probeObj.GetComponent<NavProbeIcon>();
+        UISprite iconSprite = NGUITools.AddChild(m_radarSprite.gameObject, m_probeSprite.gameObject).GetComponent<UISprite>();
+        NavProbeIcon probeIcon = iconSprite.GetComponent<NavProbeIcon>();
         // The template probe sprite is inactive, so each copy must be activated.
         probeIcon.gameObject.SetActive(true);
         m_probes.Add(probeIcon);
@@ -435,10 +435,10 @@ public class NavigationOverlay : MonoBehaviour
                 }
             }
         }
-        // Rank 0 gives 0.5 and rank 4 gives 1.5. With no engineers, travel time is 0.5.
-        float travelTime = bestEngineRank * 0.25f + 0.5f;
+        // Rank 0 gives 0.5 and rank 4 gives 1.5. With no engineers, the speed modifier is 0.5.
+        float probeSpeedMod = bestEngineRank * 0.25f + 0.5f;
 
-        ProbeObject probe = new ProbeObject(m_spaceObjectsManager.ShipGalaxyPosition.x, m_spaceObjectsManager.ShipGalaxyPosition.y, travelTime);
+        ProbeObject probe = new ProbeObject(m_spaceObjectsManager.ShipGalaxyPosition.x, m_spaceObjectsManager.ShipGalaxyPosition.y, probeSpeedMod);
         int counter = 0;
         int lastCounter = -1;
         // Finds the smallest non-negative id not used by any deployed probe. Each match bumps the
