@@ -339,7 +339,7 @@ public class NavigationOverlay : MonoBehaviour
             m_objectivesManager.ProcessObjectiveEvent(ObjectivesManager.ObjectiveEvent.ACCESS_NAVIGATION);
 
             // Has tutorial been seen?
-            if (!SaveManager.ProfileData.tutorialsSeen[8])
+            if (!SaveManager.ProfileData.tutorialsSeen[(int)TutorialOverlay.TutorialType.NAVIGATION])
             {
                 m_uiManager.tutorialOverlay.Show(TutorialOverlay.TutorialType.NAVIGATION);
             }
@@ -362,7 +362,7 @@ public class NavigationOverlay : MonoBehaviour
             {
                 // Index 1 of jobRank is read as the navigating rank. With no navigators, the rank
                 // stays 0 and the base range still applies.
-                int navigatingAbility = data.jobRank[1];
+                int navigatingAbility = data.jobRank[(int)PersonBehaviour.CrewJob.NAVIGATOR];
                 if (navigatingAbility > bestNavigatorRank)
                 {
                     bestNavigatorRank = navigatingAbility;
@@ -428,7 +428,7 @@ public class NavigationOverlay : MonoBehaviour
             if (data.job == PersonBehaviour.CrewJob.ENGINEER)
             {
                 // Index 2 of jobRank is read as the engineering rank.
-                int engineerAbility = data.jobRank[2];
+                int engineerAbility = data.jobRank[(int)PersonBehaviour.CrewJob.ENGINEER];
                 if (engineerAbility > bestEngineRank)
                 {
                     bestEngineRank = engineerAbility;

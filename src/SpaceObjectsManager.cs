@@ -100,7 +100,7 @@ public class SpaceObjectsManager : MonoBehaviour
 			if ( charData.job == PersonBehaviour.CrewJob.ENGINEER )
 			{
 				// Index 2 is read as the engineer slot of jobRank.
-				int rank = charData.jobRank[2];
+				int rank = charData.jobRank[(int)PersonBehaviour.CrewJob.ENGINEER];
 				if ( rank > bestEngineerLevel )
 				{
 					bestEngineerLevel = rank;
