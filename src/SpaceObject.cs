@@ -21,9 +21,9 @@ public class SpaceObject
 		galaxyPosition = new Vector2(galPosX, galPosY);
 		removeObject = false;
 
-		int rangeFrom = 3;
+		int numCategories = 3;
 		// Index 0-2, each giving a block of five research values.
-		int structIndex = UnityEngine.Random.Range(0,rangeFrom);
+		int structIndex = UnityEngine.Random.Range(0,numCategories);
 
 		int resIndex = 0;
 		float randomVal = UnityEngine.Random.value; //0f to 1f
