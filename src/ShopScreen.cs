@@ -78,13 +78,13 @@ public class ShopScreen : MonoBehaviour
 		float height = (float)Screen.height;
 		// Converts device pixels to NGUI virtual units. For example, an active height of 720 on a
 		// 1440 pixel tall screen gives a ratio of 0.5.
-		float hToWRatio = activeHeight / height;
+		float unitsPerPixel = activeHeight / height;
 
 		// The backing spans 96% of the screen width, so the edges below sit at plus or minus 48%.
 		// On a 1920 pixel wide screen with a ratio of 0.5, the width is 921.6 and the edges are at
 		// plus or minus 460.8.
-		float screenWidth = 0.96f * Screen.width * hToWRatio;
-		float halfScreenW = 0.48f * Screen.width * hToWRatio;
+		float screenWidth = 0.96f * Screen.width * unitsPerPixel;
+		float halfScreenW = 0.48f * Screen.width * unitsPerPixel;
 
 		float leftEdge = -halfScreenW;
 		float rightEdge = halfScreenW;
