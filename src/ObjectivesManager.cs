@@ -939,7 +939,7 @@ public class ObjectivesManager : MonoBehaviour {
         }
     }
 
-    void ProcessTriggerCriterion(ObjectiveCriterion.CriterionType criterion)
+    void ProcessTriggerCriterion(ObjectiveCriterion.CriterionType criterionType)
     {
         for (int i = 0; i < MAX_ACTIVE_QUESTS; i++) {
             Objective objective = m_activeObjectives[i];
@@ -947,7 +947,7 @@ public class ObjectivesManager : MonoBehaviour {
 
                 foreach (ObjectiveCriterion crit in objective.completionCriteria) {
 
-                    if (crit.criterionType == criterion) {
+                    if (crit.criterionType == criterionType) {
 
                         // Every criterion of the given type in every active objective completes
                         // from a single event.
@@ -1031,10 +1031,10 @@ public class ObjectivesManager : MonoBehaviour {
                     case ObjectiveCriterion.CriterionType.HAVE_ROOMS:
 
                         ShopManager.ShopID shop = criterion.shopIDVars[0];
-                        int numRequired2 = criterion.numVal;
+                        int numRoomsRequired = criterion.numVal;
 
                         System.Collections.Generic.List<RoomBehaviour> shopRooms = m_shipManager.GetAllRoomsOfType(shop);
-                        if (shopRooms.Count < numRequired2) {
+                        if (shopRooms.Count < numRoomsRequired) {
                             bCanActivate = false;
                         }
 
@@ -1048,11 +1048,11 @@ public class ObjectivesManager : MonoBehaviour {
                     case ObjectiveCriterion.CriterionType.HAVE_RELATIONSHIPS:
 
                         PersonBehaviour.Relationship rel = criterion.relationshipVar;
-                        int numRequired3 = criterion.numVal;
+                        int numRelationshipsRequired = criterion.numVal;
 
                         // recall that each couple counts double in this criterion because the criterion refers
                         // to the number of people with that relationship status (as used on the people tab)
-                        if (m_peopleManager.GetNumPeopleWithRelationshipStatus(rel) / 2 < numRequired3) {
+                        if (m_peopleManager.GetNumPeopleWithRelationshipStatus(rel) / 2 < numRelationshipsRequired) {
                             bCanActivate = false;
                         }
                         break;
