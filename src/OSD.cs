@@ -101,10 +101,10 @@ public class OSD : MonoBehaviour
         float scale = screenHeight / Screen.height;
 
 		// Ger some positions that we need for reference
-		float rightEdgeX	= (0.48f * Screen.width) * scale;
+		float settingsX	= (0.48f * Screen.width) * scale;
 		float objectivesX	= -(0.46f * Screen.width) * scale;
 		float leftEdgeX		= -(0.50f * Screen.width) * scale;
-		float rightEdgeX2	= (0.50f * Screen.width) * scale;
+		float rightEdgeX	= (0.50f * Screen.width) * scale;
 
 		// Header children
 		float gradeWidth	= m_gradeSprite.width * 0.5f;
@@ -117,14 +117,14 @@ public class OSD : MonoBehaviour
 		m_timePanel.transform.localPosition = new Vector3(leftEdgeX, m_timePanel.transform.localPosition.y, m_timePanel.transform.localPosition.z);
 
 		// Currency Panel
-		m_currencySprite.transform.localPosition = new Vector3(rightEdgeX2, m_currencySprite.transform.localPosition.y, m_currencySprite.transform.localPosition.z);
+		m_currencySprite.transform.localPosition = new Vector3(rightEdgeX, m_currencySprite.transform.localPosition.y, m_currencySprite.transform.localPosition.z);
 
 		// Right-hand button
 		float shopWidth = m_shopButton.GetComponent<UISprite>().width * 0.5f;
-		m_shopButton.transform.localPosition	= new Vector3(rightEdgeX2 - shopWidth, m_shopButton.transform.localPosition.y, m_shopButton.transform.localPosition.z);
+		m_shopButton.transform.localPosition	= new Vector3(rightEdgeX - shopWidth, m_shopButton.transform.localPosition.y, m_shopButton.transform.localPosition.z);
 
 		float settingsWidth = m_settingsButton.GetComponent<UISprite>().width * 0.5f;
-		m_settingsButton.transform.localPosition	= new Vector3(rightEdgeX - settingsWidth, m_settingsButton.transform.localPosition.y, m_settingsButton.transform.localPosition.z);
+		m_settingsButton.transform.localPosition	= new Vector3(settingsX - settingsWidth, m_settingsButton.transform.localPosition.y, m_settingsButton.transform.localPosition.z);
 
 		// Sideways button tweens
 		m_shopBtnTween.to			= m_shopButton.transform.localPosition;
