@@ -347,7 +347,7 @@ public class OSD : MonoBehaviour
 	public void RefreshObjectiveButtons()
 	{
 		// At most three active objective slots are checked.
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < ObjectivesManager.MAX_ACTIVE_QUESTS; i++)
 		{
 			Objective objective					= m_objectivesManager.GetActiveObjectiveInSlot(i);
 			if (objective != null)
