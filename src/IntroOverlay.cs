@@ -130,7 +130,7 @@ public class IntroOverlay : MonoBehaviour
 		gameObject.SetActive(false);
 		
 		// Show overlay tutorial for moving the whole ship
-		if(!SaveManager.ProfileData.tutorialsSeen[0])
+		if(!SaveManager.ProfileData.tutorialsSeen[(int)TutorialOverlay.TutorialType.OBJECTIVES_BUTTONS])
 		{
 			// Only the first tutorial's flag is checked, so the intro's end offers it once to
 			// players who have not seen it.

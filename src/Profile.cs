@@ -79,9 +79,9 @@ public class Profile {
 
 		// Fixed sizes; saved data indexing beyond 15 researched items or 12 tutorials would be out
 		// of range.
-		researchedItems = new bool[15];
+		researchedItems = new bool[(int)SpaceObjectsManager.ResearchObject.NUM_RESEARCH_OBJECTS];
 
-		tutorialsSeen = new bool[12];
+		tutorialsSeen = new bool[(int)TutorialOverlay.TutorialType.NUM_TUTORIALTYPES];
 
 		introEnabled = true;
 

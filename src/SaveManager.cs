@@ -333,9 +333,9 @@ public class SaveManager : MonoBehaviour
         }
 
         // Older profiles with fewer than 12 tutorial flags are reset to 12, all unseen.
-        if (s_profileData.tutorialsSeen.Length < 12)
+        if (s_profileData.tutorialsSeen.Length < (int)TutorialOverlay.TutorialType.NUM_TUTORIALTYPES)
         {
-            s_profileData.tutorialsSeen = new bool[12];
+            s_profileData.tutorialsSeen = new bool[(int)TutorialOverlay.TutorialType.NUM_TUTORIALTYPES];
         }
 
         s_profileData.lastSaveTime = TimeManager.GetCurrentTimeWithOffset();
