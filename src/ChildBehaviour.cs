@@ -498,7 +498,7 @@ public class ChildBehaviour : MonoBehaviour
             bool shouldSleep = m_inRoom && m_inRoom.shopID == ShopManager.ShopID.ROOM_SLEEPING;
             // This is true while the child is heading somewhere other than sleeping quarters, and
             // in that case the trip is not redirected.
-            bool shouldBeSleeping = (m_destinationRoom != null) && (m_destinationRoom.shopID != ShopManager.ShopID.ROOM_SLEEPING);
+            bool headingElsewhere = (m_destinationRoom != null) && (m_destinationRoom.shopID != ShopManager.ShopID.ROOM_SLEEPING);
             if (shouldSleep)
             {
                 if (m_currentActivity != ChildActivity.SLEEPING)
@@ -517,7 +517,7 @@ public class ChildBehaviour : MonoBehaviour
                     Debug.Log(m_charData.forename + " now sleeping at (" + m_sleepTile.gridCol + ", " + m_sleepTile.gridRow + ")");
                 }
             }
-            else if(!shouldBeSleeping)
+            else if(!headingElsewhere)
             {
                 MoveToRoom(m_shipManager.GetNearestRoomToPos(this.transform.position, ShopManager.ShopID.ROOM_SLEEPING));
 
@@ -1030,14 +1030,14 @@ public class ChildBehaviour : MonoBehaviour
         {
             Debug.Log(m_charData.forename + ": resume studying");
             float decayDuringPath = m_pathDuration * IDLE_CONDITION_DECAY;
-            float secondsSpentWalking = secondsIntoDayRoutine - m_pathDuration;
+            float secondsSinceArrival = secondsIntoDayRoutine - m_pathDuration;
 
             RoomBehaviour studyRoom = m_shipManager.GetNearestRoomToPos(this.transform.position, ShopManager.ShopID.ROOM_CLASS);
             if (studyRoom != null && studyRoom.GetIsRoomStaffed())
             {
                 // The path decay is taken off first, then study decay at 0.5 per second, the same
                 // value as STUDY_CONDITION_DECAY, for the time spent since arriving.
-                m_condition = 100.0f - decayDuringPath - (secondsSpentWalking * 0.5f);
+                m_condition = 100.0f - decayDuringPath - (secondsSinceArrival * 0.5f);
                 Debug.Log("Condition at " + m_condition + "%");
                 if (m_currentTile && m_currentTile.OccupiedByChild == this)
                 {
@@ -1072,7 +1072,7 @@ public class ChildBehaviour : MonoBehaviour
             }
             else
             {
-                m_condition = 100.0f - decayDuringPath - (secondsSpentWalking * IDLE_CONDITION_DECAY);
+                m_condition = 100.0f - decayDuringPath - (secondsSinceArrival * IDLE_CONDITION_DECAY);
                 Debug.Log("Condition at " + m_condition + "%");
                 TileBehaviour estimatedLastTile = m_shipManager.GetTileAtGridLocation(ShopManager.ShopID.NO_ITEM, m_charData.lastTile.gridCol, m_charData.lastTile.gridRow, true);
                 // If no path exists from the last saved tile to the current tile, the child is
@@ -1135,15 +1135,15 @@ public class ChildBehaviour : MonoBehaviour
         else
         {
             Debug.Log(m_charData.forename + ": resume sleeping");
-            // The names say decay but both values are durations in seconds: the two walks plus the
+            // Both values are durations in seconds: the two walks plus the
             // waking span, so the result is the seconds already spent asleep.
-            float decayDuringPath = m_pathDuration * 2.0f;
-            float decayDuringWaking = m_wakingDuration;
-            float secondsSpentAwake = secondsIntoDayRoutine - (decayDuringPath + decayDuringWaking);
+            float walkingSeconds = m_pathDuration * 2.0f;
+            float wakingSeconds = m_wakingDuration;
+            float secondsSpentAsleep = secondsIntoDayRoutine - (walkingSeconds + wakingSeconds);
             // Sleep starts at condition 0 and regenerates at SLEEP_CONDITION_REGEN per second, so
             // seconds asleep times the rate gives the current condition; 40 seconds asleep gives
             // 40.
-            m_condition = secondsSpentAwake * SLEEP_CONDITION_REGEN;
+            m_condition = secondsSpentAsleep * SLEEP_CONDITION_REGEN;
             TileBehaviour estimatedLastTile = m_shipManager.GetTileAtGridLocation(ShopManager.ShopID.NO_ITEM, m_charData.lastTile.gridCol, m_charData.lastTile.gridRow, true);
             if (m_shipManager.GetPathFromTileToTile(estimatedLastTile, m_currentTile).Count == 0)
             {
@@ -1327,8 +1327,8 @@ public class ChildBehaviour : MonoBehaviour
     {
         // Offline study is credited at 0.75 * 0.5 = 0.375 of the time away. For example, 1000
         // seconds away gives 375 seconds of study, which adds 3.75 experience.
-        float allowableOfflineLimit = seconds * 0.75f * 0.5f;
-        m_charData.jobExperience[STUDY_EXPERIENCE_INDEX] += STUDY_EXPERIENCE_RATE * allowableOfflineLimit;
+        float studySeconds = seconds * 0.75f * 0.5f;
+        m_charData.jobExperience[STUDY_EXPERIENCE_INDEX] += STUDY_EXPERIENCE_RATE * studySeconds;
         if (m_charData.jobExperience[STUDY_EXPERIENCE_INDEX] > 290.0f)
         {
             m_charData.jobExperience[STUDY_EXPERIENCE_INDEX] = 290.0f;
