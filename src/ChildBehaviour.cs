@@ -1260,7 +1260,7 @@ public class ChildBehaviour : MonoBehaviour
 
     /// <summary>
     /// The score is a weighted sum of aptitudes, where the weights depend on the job.
-    /// IDLE_CONDITION_DECAY is used here only as a 0.4 weight. Diplomacy always has a weight of 0.
+    /// Diplomacy always has a weight of 0.
     /// </summary>
     public float GetJobCompatibility(PersonBehaviour.CrewJob job)
     {
@@ -1273,7 +1273,7 @@ public class ChildBehaviour : MonoBehaviour
         }
         else if (job == PersonBehaviour.CrewJob.NAVIGATOR)
         {
-            engineerFactor = IDLE_CONDITION_DECAY;
+            engineerFactor = 0.4f;
         }
         else if (job == PersonBehaviour.CrewJob.MINER)
         {
@@ -1284,7 +1284,7 @@ public class ChildBehaviour : MonoBehaviour
         float navigatorFactor = 0.0f;
         if (job == PersonBehaviour.CrewJob.NAVIGATOR || job == PersonBehaviour.CrewJob.MINER)
         {
-            navigatorFactor = IDLE_CONDITION_DECAY;
+            navigatorFactor = 0.4f;
         }
         jobCompatibility += navigatorFactor * (float)m_charData.aptitudes[(int)PersonBehaviour.CrewAptitude.NAVIGATION];
 
@@ -1298,7 +1298,7 @@ public class ChildBehaviour : MonoBehaviour
         float researcherFactor = 0.0f;
         if (job == PersonBehaviour.CrewJob.ENGINEER)
         {
-            researcherFactor = IDLE_CONDITION_DECAY;
+            researcherFactor = 0.4f;
         }
         else if (job == PersonBehaviour.CrewJob.NAVIGATOR || job == PersonBehaviour.CrewJob.MINER)
         {
