@@ -988,7 +988,7 @@ public class ChildBehaviour : MonoBehaviour
         // One tile at WALK_SPEED 1 takes 1 second, and the 1.6 factor allows for paths that
         // stagger across tiles, giving 1.6 seconds per tile.
         float estimatedSecondsPerTile = 1 / WALK_SPEED * 1.6f;//not exact, becuase staggered tiles travel
-        m_pathDuration = ((float)pathToStudyRoom.Count * estimatedSecondsPerTile);
+        m_pathDuration = (pathToStudyRoom.Count * estimatedSecondsPerTile);
         float decayDuringPath = m_pathDuration * IDLE_CONDITION_DECAY;
         // Waking time is how long the condition that is left after the walk lasts at the idle
         // decay rate. With a 10-tile path, the walk is 16 seconds and costs 6.4, so waking is (100
@@ -1279,21 +1279,21 @@ public class ChildBehaviour : MonoBehaviour
         {
             engineerFactor = 0.2f;
         }        
-        jobCompatibility += engineerFactor * (float)m_charData.aptitudes[(int)PersonBehaviour.CrewAptitude.ENGINEERING];
+        jobCompatibility += engineerFactor * m_charData.aptitudes[(int)PersonBehaviour.CrewAptitude.ENGINEERING];
 
         float navigatorFactor = 0.0f;
         if (job == PersonBehaviour.CrewJob.NAVIGATOR || job == PersonBehaviour.CrewJob.MINER)
         {
             navigatorFactor = 0.4f;
         }
-        jobCompatibility += navigatorFactor * (float)m_charData.aptitudes[(int)PersonBehaviour.CrewAptitude.NAVIGATION];
+        jobCompatibility += navigatorFactor * m_charData.aptitudes[(int)PersonBehaviour.CrewAptitude.NAVIGATION];
 
         float minerFactor = 0.0f;
         if (job == PersonBehaviour.CrewJob.MINER)
         {
             minerFactor = 0.2f;
         }
-        jobCompatibility += minerFactor * (float)m_charData.aptitudes[(int)PersonBehaviour.CrewAptitude.MINING];
+        jobCompatibility += minerFactor * m_charData.aptitudes[(int)PersonBehaviour.CrewAptitude.MINING];
 
         float researcherFactor = 0.0f;
         if (job == PersonBehaviour.CrewJob.ENGINEER)
@@ -1304,10 +1304,10 @@ public class ChildBehaviour : MonoBehaviour
         {
             researcherFactor = 0.2f;
         }
-        jobCompatibility += researcherFactor * (float)m_charData.aptitudes[(int)PersonBehaviour.CrewAptitude.RESEARCH];
+        jobCompatibility += researcherFactor * m_charData.aptitudes[(int)PersonBehaviour.CrewAptitude.RESEARCH];
 
         float diplomacyFactor = 0.0f;
-        jobCompatibility += diplomacyFactor * (float)m_charData.aptitudes[(int)PersonBehaviour.CrewAptitude.DIPLOMACY];
+        jobCompatibility += diplomacyFactor * m_charData.aptitudes[(int)PersonBehaviour.CrewAptitude.DIPLOMACY];
 
         return jobCompatibility;
     }
