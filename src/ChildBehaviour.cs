@@ -1037,7 +1037,7 @@ public class ChildBehaviour : MonoBehaviour
             {
                 // The path decay is taken off first, then study decay at 0.5 per second, the same
                 // value as STUDY_CONDITION_DECAY, for the time spent since arriving.
-                m_condition = 100.0f - decayDuringPath - (secondsSinceArrival * 0.5f);
+                m_condition = 100.0f - decayDuringPath - (secondsSinceArrival * STUDY_CONDITION_DECAY);
                 Debug.Log("Condition at " + m_condition + "%");
                 if (m_currentTile && m_currentTile.OccupiedByChild == this)
                 {
