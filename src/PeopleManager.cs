@@ -245,15 +245,15 @@ public class PeopleManager : MonoBehaviour
 						// Rebuilds the routine length as hours, minutes and seconds, e.g. 5430
 						// secs becomes 1h 30m 30s; any fraction of a second is dropped, so a
 						// duration under one second gives a zero span here.
-						System.TimeSpan durCasted = new System.TimeSpan((int)totalPossibleRoutineDuration / 3600, (int)(totalPossibleRoutineDuration / 60f) % 60, (int)totalPossibleRoutineDuration % 60);
+						System.TimeSpan routineSpan = new System.TimeSpan((int)totalPossibleRoutineDuration / 3600, (int)(totalPossibleRoutineDuration / 60f) % 60, (int)totalPossibleRoutineDuration % 60);
 						System.TimeSpan spanOffset = System.TimeSpan.Zero;
 
 						// Steps whole routine lengths until the wake time is no longer in the
 						// future; a zero-length routine would never end this loop.
 						while(deltaTimeSinceWoke.Ticks < 0)
 						{
-							deltaTimeSinceWoke = deltaTimeSinceWoke.Add(durCasted);
-							spanOffset = spanOffset.Add(durCasted);
+							deltaTimeSinceWoke = deltaTimeSinceWoke.Add(routineSpan);
+							spanOffset = spanOffset.Add(routineSpan);
 						}
 
 						UnityEngine.Debug.LogWarning("time last woke was pushed back by " + spanOffset.TotalSeconds + " secs");
@@ -314,8 +314,8 @@ public class PeopleManager : MonoBehaviour
 					}
 					// Below one full routine day counts as still in the day they woke; at one or
 					// more the routine restarts from the fractional point.
-					bool wokeInPast = continuousFractionalDaysWoke < 1f;
-					person.SetToPointInRoutine(normalisedFractionalDaySinceWoke, wokeInPast, prevRoom);
+					bool resumingSameDay = continuousFractionalDaysWoke < 1f;
+					person.SetToPointInRoutine(normalisedFractionalDaySinceWoke, resumingSameDay, prevRoom);
 					person.InitialisePartner(m_people);
 
 					// Passes the whole number of routine days since waking, e.g. 2.5 becomes 2.
@@ -325,13 +325,13 @@ public class PeopleManager : MonoBehaviour
 					}
 
 					// set their last woke time from the loaded date (e.g. in the past)
-					if (!wokeInPast)
+					if (!resumingSameDay)
 					{
 						// Sets the wake time so that the normalised point in the routine is kept,
 						// e.g. 0.5 of a 3600 sec day puts waking 1800 secs before now.
-						System.TimeSpan gahTimeSpan = System.TimeSpan.FromSeconds((double)(totalPossibleRoutineDuration * normalisedFractionalDaySinceWoke));
+						System.TimeSpan timeIntoRoutine = System.TimeSpan.FromSeconds((double)(totalPossibleRoutineDuration * normalisedFractionalDaySinceWoke));
 						System.DateTime nowDate = TimeManager.GetCurrentTimeWithOffset();
-						person.CharData.lastWokeTime = nowDate.Subtract(gahTimeSpan);
+						person.CharData.lastWokeTime = nowDate.Subtract(timeIntoRoutine);
 						
 						SaveManager.RequestSaveCharacters(false);
 					}
@@ -393,8 +393,8 @@ public class PeopleManager : MonoBehaviour
 						}
 					}
 					
-					bool wokeInPast = continuousFractionalDaysWoke < 1f;
-					child.SetToPointInRoutine(normalisedFractionalDaySinceWoke, wokeInPast, prevRoom);
+					bool resumingSameDay = continuousFractionalDaysWoke < 1f;
+					child.SetToPointInRoutine(normalisedFractionalDaySinceWoke, resumingSameDay, prevRoom);
 				}
 
 				// Occupation was used only to pick distinct beds during loading, so it is cleared
