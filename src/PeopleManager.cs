@@ -38,13 +38,11 @@ public class PeopleManager : MonoBehaviour
 		m_people = new List<PersonBehaviour>();
 		m_children = new List<ChildBehaviour>();
 
-		int i = 0;
 		foreach (CharacterData data in SaveManager.CharactersData.characterList)
 		{
 			Vector3 tilePos = new Vector3();
 			PersonBehaviour newPerson = null;
 			ChildBehaviour newChild = null;
-			i++;
 
 			// figure out if they're an adult
 			float yearsAlive = TimeManager.GetGameFractionalYearsSinceTimestamp(data.birthDate);
@@ -329,7 +327,7 @@ public class PeopleManager : MonoBehaviour
 					{
 						// Sets the wake time so that the normalised point in the routine is kept,
 						// e.g. 0.5 of a 3600 sec day puts waking 1800 secs before now.
-						System.TimeSpan timeIntoRoutine = System.TimeSpan.FromSeconds((double)(totalPossibleRoutineDuration * normalisedFractionalDaySinceWoke));
+						System.TimeSpan timeIntoRoutine = System.TimeSpan.FromSeconds(totalPossibleRoutineDuration * normalisedFractionalDaySinceWoke);
 						System.DateTime nowDate = TimeManager.GetCurrentTimeWithOffset();
 						person.CharData.lastWokeTime = nowDate.Subtract(timeIntoRoutine);
 						
