@@ -154,7 +154,7 @@ public class RoomBehaviour : MonoBehaviour {
 				m_objectivesManager.ProcessObjectiveEvent(ObjectivesManager.ObjectiveEvent.ADD_ROOM);
 				
 				// mining tutorial
-				if(!SaveManager.ProfileData.tutorialsSeen[6]) {
+				if(!SaveManager.ProfileData.tutorialsSeen[(int)TutorialOverlay.TutorialType.MINING]) {
 					m_uiManager.tutorialOverlay.Show(TutorialOverlay.TutorialType.MINING);
 				}
 			}
