@@ -651,9 +651,9 @@ public class RoomBehaviour : MonoBehaviour {
 		
 		// Index of the anchor in row-major order, e.g. 3x3 gives 4; adding offsets from the anchor
 		// gives the same index as ActivatePropAtTile.
-		int middleRowIndex = (roomHeight / 2) * roomWidth + roomWidth / 2;
+		int anchorIndex = (roomHeight / 2) * roomWidth + roomWidth / 2;
 		
-		int index = middleRowIndex + colIndex + rowIndex * roomWidth;
+		int index = anchorIndex + colIndex + rowIndex * roomWidth;
 		
 		return index;
 	}
