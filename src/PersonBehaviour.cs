@@ -363,7 +363,7 @@ public class PersonBehaviour : MonoBehaviour
 						{
 							case CrewJob.NAVIGATOR:
 								// Go to Bridge
-								MoveToRoom( m_shipManager.GetNearestRoomToPos( transform.position, ShopManager.ShopID.NUM_TILE_TYPES, null ), true, true );
+								MoveToRoom( m_shipManager.GetNearestRoomToPos( transform.position, ShopManager.ShopID.ROOM_BRIDGE, null ), true, true );
 								break;
 							case CrewJob.ENGINEER:
 								// Go to Engine
@@ -399,7 +399,7 @@ public class PersonBehaviour : MonoBehaviour
 					{
 						case CrewJob.NAVIGATOR:
 							// Go to Bridge
-							MoveToRoom( m_shipManager.GetNearestRoomToPos( transform.position, ShopManager.ShopID.NUM_TILE_TYPES, null ), true, true );
+							MoveToRoom( m_shipManager.GetNearestRoomToPos( transform.position, ShopManager.ShopID.ROOM_BRIDGE, null ), true, true );
 							break;
 						case CrewJob.ENGINEER:
 							// Go to Engine
@@ -2009,7 +2009,7 @@ public class PersonBehaviour : MonoBehaviour
 		switch ( m_charData.job )
 		{
 			case CrewJob.NAVIGATOR:
-				destinationRoom = m_shipManager.GetNearestRoomToPos( transform.position, ShopManager.ShopID.NUM_TILE_TYPES );
+				destinationRoom = m_shipManager.GetNearestRoomToPos( transform.position, ShopManager.ShopID.ROOM_BRIDGE );
 				break;
 			case CrewJob.ENGINEER:
 				destinationRoom = m_shipManager.GetNearestRoomToPos( transform.position, ShopManager.ShopID.ROOM_ENGINE );
