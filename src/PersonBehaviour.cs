@@ -960,14 +960,12 @@ public class PersonBehaviour : MonoBehaviour
 
 			bool sleepInPlace = m_inRoom && m_inRoom.shopID == ShopManager.ShopID.ROOM_SLEEPING;
 			bool privateInPlace = m_inRoom && m_inRoom.shopID == ShopManager.ShopID.ROOM_PRIVATE;
-			// Despite the names, sleepBound and privateBound are true when the destination is NOT
-			// that room type.
-			bool sleepBound = m_destinationRoom != null && m_destinationRoom.shopID != ShopManager.ShopID.ROOM_SLEEPING;
-			bool privateBound = m_destinationRoom != null && m_destinationRoom.shopID != ShopManager.ShopID.ROOM_PRIVATE;
+			bool boundForNonSleeping = m_destinationRoom != null && m_destinationRoom.shopID != ShopManager.ShopID.ROOM_SLEEPING;
+			bool boundForNonPrivate = m_destinationRoom != null && m_destinationRoom.shopID != ShopManager.ShopID.ROOM_PRIVATE;
 			
 			// Already heading to a room other than a private one while not in a private room: the
 			// current trip goes on untouched and sleep waits until arrival.
-			if ( privateBound && !privateInPlace )
+			if ( boundForNonPrivate && !privateInPlace )
 			{
 			}
 			else if ( sleepInPlace || privateInPlace )
@@ -996,7 +994,7 @@ public class PersonBehaviour : MonoBehaviour
 					}
 				}
 			}
-			else if ( !sleepBound )
+			else if ( !boundForNonSleeping )
 			{
 				// Go to the nearest bedroom
 				RoomBehaviour origSleepingQuarters = null;
@@ -1024,13 +1022,13 @@ public class PersonBehaviour : MonoBehaviour
 		{
 			// Stand around
 			bool alreadyInSleeping = m_inRoom && m_inRoom.shopID == ShopManager.ShopID.ROOM_SLEEPING;
-			bool sleepNovel = m_destinationRoom != null && m_destinationRoom.shopID != ShopManager.ShopID.ROOM_SLEEPING;
+			bool boundForNonSleeping = m_destinationRoom != null && m_destinationRoom.shopID != ShopManager.ShopID.ROOM_SLEEPING;
 			
 			if ( alreadyInSleeping )
 			{
 				SetActivity( CrewActivity.IDLE, true );
 			}
-			else if ( !sleepNovel )
+			else if ( !boundForNonSleeping )
 			{
 				MoveToRoom( m_shipManager.GetNearestRoomToPos( transform.position, ShopManager.ShopID.ROOM_SLEEPING ) );
 			}
@@ -1077,11 +1075,11 @@ public class PersonBehaviour : MonoBehaviour
 		// If new age is > old age, age the attributes
 		int oldAge = (int)m_ageYears;
 		m_ageYears = (float)TimeManager.GetGameFractionalYearsSinceTimestamp( m_charData.birthDate );
-		int newAge = (int)m_ageYears - oldAge;
+		int yearsOlder = (int)m_ageYears - oldAge;
 		
-		if ( newAge > 0 )
+		if ( yearsOlder > 0 )
 		{
-			m_charData.AgeAttributes( newAge );
+			m_charData.AgeAttributes( yearsOlder );
 		}
 	}
 
@@ -2143,9 +2141,9 @@ public class PersonBehaviour : MonoBehaviour
 				{
 					// The index is capped at path.Count, which is past the end; a fraction near 1
 					// that reaches Count would throw.
-					int destTile = System.Math.Min( path.Count, (int)( travelFraction * path.Count ) );
+					int destTileIndex = System.Math.Min( path.Count, (int)( travelFraction * path.Count ) );
 					
-					SetCurrentTileAndMove( path[ destTile ] );
+					SetCurrentTileAndMove( path[ destTileIndex ] );
 				}
 				
 				Vector3 currentPosition = m_currentTile.transform.position;
@@ -2283,9 +2281,9 @@ public class PersonBehaviour : MonoBehaviour
 				}
 				if ( nearestRec != null )
 				{
-					bool noRoomTilesFree = false;
+					bool freeTileFound = false;
 					
-					while ( nearestRec != null && !noRoomTilesFree )
+					while ( nearestRec != null && !freeTileFound )
 					{
 						for( int i = 0; i < nearestRec.BaseTiles.Count; i++ )
 						{
@@ -2306,22 +2304,20 @@ public class PersonBehaviour : MonoBehaviour
 										}
 									}
 									
-									// Despite its name, this flag is set when a free tile WAS
-									// found.
-									noRoomTilesFree = true;
+									freeTileFound = true;
 									break;
 								}
 							}
 						}
 						
-						if ( !noRoomTilesFree )
+						if ( !freeTileFound )
 						{
 							recRooms.Remove( nearestRec );
 							nearestRec = m_shipManager.GetNearestRoomToPosFromList( transform.position, ShopManager.ShopID.NO_ITEM, recRooms );
 						}
 					}
 					
-					if ( noRoomTilesFree )
+					if ( freeTileFound )
 					{
 						MoveToRoom( nearestRec, false );
 					}
@@ -2348,13 +2344,13 @@ public class PersonBehaviour : MonoBehaviour
 			float sleepTime = newTime - ( m_pathDuration * 2.0f ) - m_workDuration - m_recDuration;
 			m_condition = sleepTime * SLEEP_CONDITION_REGEN;
 
-			// Uses the last occupied tile, not favouredSleepTile, despite the variable name. Crew saved
+			// Uses the last occupied tile, not favouredSleepTile. Crew saved
 			// before first entering a room have none, but then they were in no room either.
-			TileBehaviour favouredSleepTile = wasInRoom != null ? m_shipManager.GetTileAtGridLocation( ShopManager.ShopID.NO_ITEM, m_charData.lastTile.gridCol, m_charData.lastTile.gridRow, true ) : null;
+			TileBehaviour lastOccupiedTile = wasInRoom != null ? m_shipManager.GetTileAtGridLocation( ShopManager.ShopID.NO_ITEM, m_charData.lastTile.gridCol, m_charData.lastTile.gridRow, true ) : null;
 			
 			// Could not path from the last tile to here: condition drops to 0 and the person stays
 			// in their previous room so they sleep there.
-			if ( wasInRoom != null && m_shipManager.GetPathFromTileToTile( favouredSleepTile, m_currentTile ).Count == 0 )
+			if ( wasInRoom != null && m_shipManager.GetPathFromTileToTile( lastOccupiedTile, m_currentTile ).Count == 0 )
 			{
 				Debug.LogWarning( "Cannot path to sleeping quarters" );
 				m_condition = 0;
@@ -2789,9 +2785,9 @@ public class PersonBehaviour : MonoBehaviour
 			// is waiting to be collected.
 			float modSeconds = seconds * 0.375f;
 			
-			int rankIndex = (int)m_charData.job;
+			int jobIndex = (int)m_charData.job;
 			
-			m_charData.jobExperience[ rankIndex ] += WORK_EXPERIENCE_RATE * modSeconds * GetJobCompatibility( m_charData.job );
+			m_charData.jobExperience[ jobIndex ] += WORK_EXPERIENCE_RATE * modSeconds * GetJobCompatibility( m_charData.job );
 			
 			CheckPromotion();
 		}
