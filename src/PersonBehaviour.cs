@@ -1074,7 +1074,7 @@ public class PersonBehaviour : MonoBehaviour
 	{
 		// If new age is > old age, age the attributes
 		int oldAge = (int)m_ageYears;
-		m_ageYears = (float)TimeManager.GetGameFractionalYearsSinceTimestamp( m_charData.birthDate );
+		m_ageYears = TimeManager.GetGameFractionalYearsSinceTimestamp( m_charData.birthDate );
 		int yearsOlder = (int)m_ageYears - oldAge;
 		
 		if ( yearsOlder > 0 )
@@ -2710,8 +2710,6 @@ public class PersonBehaviour : MonoBehaviour
 
 	public float GetDatingInterestFraction( PersonBehaviour suitor )
 	{
-		float ret = 0.0f;
-		
 		// Look at gender
 		float suitorGender = suitor.m_charData.isMale ? 1.0f : 0.0f; 
 		float desireBias =  Mathf.Min( 0.5f, m_charData.sexuality );
@@ -2771,9 +2769,7 @@ public class PersonBehaviour : MonoBehaviour
 
 		float interestFraction = proximityBonus * genderScore;
 		
-		ret = interestFraction;
-		
-		return ret;
+		return interestFraction;
 	}
 	
 	public void AddJobExperienceForTime( float seconds )
