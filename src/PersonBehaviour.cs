@@ -2673,7 +2673,7 @@ public class PersonBehaviour : MonoBehaviour
 	{
 		Debug.Log( "DEATH CHECK: " + sleeps + " sleeps" );
 		// Only a person whose aptitude at index 4 is 0 can die; anyone else never dies of age.
-		if ( m_charData.aptitudes[ 4 ] == 0 )
+		if ( m_charData.aptitudes[ (int)CharacterData.Aptitude.ENERGY ] == 0 )
 		{
 			float age = m_ageYears;
 			
