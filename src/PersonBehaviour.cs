@@ -866,9 +866,9 @@ public class PersonBehaviour : MonoBehaviour
 				break;
 			case CrewActivity.PRIVATE_TIME:
 				DecayEnergy( WORK_CONDITION_DECAY );
-				// Private time raises mood by WALK_SPEED, 1.5 per second, while using work-rate
+				// Private time raises mood by 1.5 per second, while using work-rate
 				// energy.
-				m_charData.mood += Time.deltaTime * WALK_SPEED;
+				m_charData.mood += Time.deltaTime * 1.5f;
 				break;
 			case CrewActivity.WATCHING:
 				DecayEnergy( IDLE_CONDITION_DECAY );
