@@ -56,8 +56,8 @@ public class CharacterData {
 		// default, so 5 in 7 get the default.
 		int orientation = UnityEngine.Random.Range(0, 7);
 		if (isMale) {
-			int charIndex = UnityEngine.Random.Range(0, maleForenames.Count);
-			forename = maleForenames[charIndex];
+			int forenameIndex = UnityEngine.Random.Range(0, maleForenames.Count);
+			forename = maleForenames[forenameIndex];
 			if (orientation == 6) {
 				sexuality = 1.0f;
 			} else if (orientation == 5) {
@@ -66,8 +66,8 @@ public class CharacterData {
 				sexuality = 0.0f;
 			}
 		} else {
-			int charIndex = UnityEngine.Random.Range(0, femaleForenames.Count);
-			forename = femaleForenames[charIndex];
+			int forenameIndex = UnityEngine.Random.Range(0, femaleForenames.Count);
+			forename = femaleForenames[forenameIndex];
 			if (orientation == 6) {
 				sexuality = 0.0f;
 			} else if (orientation == 5) {
@@ -125,10 +125,10 @@ public class CharacterData {
 			}
 
 			//calculate how many years considered as aged
-			int yearsYounger = (int)TimeManager.GetGameFractionalYearsSinceTimestamp(birthDate) - 16;
+			int yearsPast16 = (int)TimeManager.GetGameFractionalYearsSinceTimestamp(birthDate) - 16;
 			// The points above stand for the years to 16, so aging counts on from 16 to the full age.
 			ageAttributesLastUpdated = 16;
-			AgeAttributes(yearsYounger);
+			AgeAttributes(yearsPast16);
 		}
 	}
 
@@ -205,19 +205,19 @@ public class CharacterData {
 	/// index for that sex.
 	/// </summary>
 	public int GetPrevHairStyleFromIndex(int currentStyle) {
-		int nextStyle = currentStyle - 1;
+		int prevStyle = currentStyle - 1;
 
 		if (isMale) {
-			if (nextStyle < 0) {
-				nextStyle = NUM_UNISEX_HAIRSTYLES + NUM_MALE_HAIRSTYLES;
+			if (prevStyle < 0) {
+				prevStyle = NUM_UNISEX_HAIRSTYLES + NUM_MALE_HAIRSTYLES;
 			}
 		} else {
-			if (nextStyle < 1) {
-				nextStyle = NUM_UNISEX_HAIRSTYLES + NUM_FEMALE_HAIRSTYLES;
+			if (prevStyle < 1) {
+				prevStyle = NUM_UNISEX_HAIRSTYLES + NUM_FEMALE_HAIRSTYLES;
 			}
 		}
 
-		return nextStyle;
+		return prevStyle;
 	}
 
 	public bool GetIsHairUnisex() {
