@@ -97,8 +97,8 @@ public class CharacterData {
 			UnityEngine.Random.Range(1, numStyles + 1);			   //1 is first valid for women
 		skinLightness = UnityEngine.Random.Range(0.5f, 1.0f);
 		job = PersonBehaviour.CrewJob.UNEMPLOYED;
-		jobExperience = new float[7];
-		jobRank = new int[7];
+		jobExperience = new float[(int)PersonBehaviour.CrewJob.NUM_JOBS];
+		jobRank = new int[(int)PersonBehaviour.CrewJob.NUM_JOBS];
 		wasOnDate = false;
 		partnerID = -1;
 		relationship = PersonBehaviour.Relationship.SINGLE;
