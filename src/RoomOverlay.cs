@@ -99,31 +99,31 @@ public class RoomOverlay : MonoBehaviour {
         int activeButtonCount = 0;
 
         //OK button = 2
-        RoomButton button0 = m_buttons[2];
-        if (button0 == null)
+        RoomButton okButton = m_buttons[2];
+        if (okButton == null)
         {
             m_buttons[2] = NGUITools.AddChild(gameObject, m_roomButtonPrefab.gameObject).GetComponent<RoomButton>();
-            button0 = m_buttons[2];
+            okButton = m_buttons[2];
         }
-        button0.gameObject.SetActive(true);
+        okButton.gameObject.SetActive(true);
         // Each button is reset to the template position before the final shift, because the shift
         // adds to the current position.
-        button0.transform.localPosition = m_roomButtonPrefab.transform.localPosition;
-        button0.GetComponent<RoomButton>().SetButtonType(RoomButton.ButtonType.OK, "OK");
+        okButton.transform.localPosition = m_roomButtonPrefab.transform.localPosition;
+        okButton.GetComponent<RoomButton>().SetButtonType(RoomButton.ButtonType.OK, "OK");
         activeButtonCount++;
 
         //Cancel button = 0
         if (isNew)
         {
-            RoomButton button3 = m_buttons[0];
-            if (button3 == null)
+            RoomButton cancelButton = m_buttons[0];
+            if (cancelButton == null)
             {
                 m_buttons[0] = NGUITools.AddChild(gameObject, m_roomButtonPrefab.gameObject).GetComponent<RoomButton>();
-                button3 = m_buttons[0];
+                cancelButton = m_buttons[0];
             }
-            button3.gameObject.SetActive(true);
-            button3.transform.localPosition = m_roomButtonPrefab.transform.localPosition;
-            button3.GetComponent<RoomButton>().SetButtonType(RoomButton.ButtonType.CANCEL, string.Empty);
+            cancelButton.gameObject.SetActive(true);
+            cancelButton.transform.localPosition = m_roomButtonPrefab.transform.localPosition;
+            cancelButton.GetComponent<RoomButton>().SetButtonType(RoomButton.ButtonType.CANCEL, string.Empty);
             activeButtonCount++;
         }
 
@@ -133,15 +133,15 @@ public class RoomOverlay : MonoBehaviour {
             // A null room skips the CanSalvage check and always gets Salvage.
             if (room == null || room.CanSalvage())
             {
-                RoomButton button2 = m_buttons[3];
-                if (button2 == null)
+                RoomButton salvageButton = m_buttons[3];
+                if (salvageButton == null)
                 {
                     m_buttons[3] = NGUITools.AddChild(gameObject, m_roomButtonPrefab.gameObject).GetComponent<RoomButton>();
-                    button2 = m_buttons[3];
+                    salvageButton = m_buttons[3];
                 }
-                button2.gameObject.SetActive(true);
-                button2.transform.localPosition = m_roomButtonPrefab.transform.localPosition;
-                button2.GetComponent<RoomButton>().SetButtonType(RoomButton.ButtonType.SELL_ROOM, "Salvage");
+                salvageButton.gameObject.SetActive(true);
+                salvageButton.transform.localPosition = m_roomButtonPrefab.transform.localPosition;
+                salvageButton.GetComponent<RoomButton>().SetButtonType(RoomButton.ButtonType.SELL_ROOM, "Salvage");
                 activeButtonCount++;
             }
         }
@@ -162,14 +162,14 @@ public class RoomOverlay : MonoBehaviour {
 
         if (showActionButton)
         {
-            RoomButton button1 = m_buttons[1];
-            if (button1 == null)
+            RoomButton actionButton = m_buttons[1];
+            if (actionButton == null)
             {
                 m_buttons[1] = NGUITools.AddChild(gameObject, m_roomButtonPrefab.gameObject).GetComponent<RoomButton>();
-                button1 = m_buttons[1];
+                actionButton = m_buttons[1];
             }
-            button1.gameObject.SetActive(true);
-            button1.transform.localPosition = m_roomButtonPrefab.transform.localPosition;
+            actionButton.gameObject.SetActive(true);
+            actionButton.transform.localPosition = m_roomButtonPrefab.transform.localPosition;
 
             string actionString = "Action";
 
@@ -198,7 +198,7 @@ public class RoomOverlay : MonoBehaviour {
                 actionString = "Research";
             }
 
-            button1.GetComponent<RoomButton>().SetButtonType(RoomButton.ButtonType.ROOM_ACTION, actionString);
+            actionButton.GetComponent<RoomButton>().SetButtonType(RoomButton.ButtonType.ROOM_ACTION, actionString);
             activeButtonCount++;
         }
 
