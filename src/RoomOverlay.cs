@@ -27,7 +27,7 @@ public class RoomOverlay : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-        m_buttons = new RoomButton[4];
+        m_buttons = new RoomButton[(int)RoomButton.ButtonType.NUM_BUTTONTYPES];
         // Starts hidden; the slots array exists before the first ShowPositionOSD call.
         gameObject.SetActive(false);
     }
@@ -56,7 +56,7 @@ public class RoomOverlay : MonoBehaviour {
         m_shipManager.ClearArrows();
         m_shipManager.MakeRoomsTransparent( false );
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < (int)RoomButton.ButtonType.NUM_BUTTONTYPES; i++)
         {
             if (m_buttons[i] != null)
             {
@@ -211,7 +211,7 @@ public class RoomOverlay : MonoBehaviour {
 
         // Any non-null slot is counted, even one left over from an earlier call, so callers clear
         // slots first with DeactivateRoomOverlay.
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < (int)RoomButton.ButtonType.NUM_BUTTONTYPES; i++)
         {
             if (m_buttons[i] != null)
             {
@@ -226,7 +226,7 @@ public class RoomOverlay : MonoBehaviour {
     /// </summary>
     public void HideButtons()
     {
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < (int)RoomButton.ButtonType.NUM_BUTTONTYPES; i++)
         {
             if (m_buttons[i] != null)
             {
