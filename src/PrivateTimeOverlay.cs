@@ -143,22 +143,22 @@ public class PrivateTimeOverlay : MonoBehaviour
                     else
                         m_charList2.Clear();
 
-                    foreach (PersonBehaviour peep in m_peopleManager.PeopleList)
+                    foreach (PersonBehaviour person in m_peopleManager.PeopleList)
                     {
                         bool add = true;
                         // Skips anyone already added as a partner, so a couple where each lists
                         // the other appears once and not twice.
-                        foreach (PersonBehaviour peepInCharList2 in m_charList2)
+                        foreach (PersonBehaviour addedPartner in m_charList2)
                         {
-                            if (peep == peepInCharList2)
+                            if (person == addedPartner)
                                 add = false;
                         }
 
                         // A person flagged PARTNER whose Partner is null is left out.
-                        if (add && peep.RelationshipStatus == PersonBehaviour.Relationship.PARTNER && peep.Partner != null)
+                        if (add && person.RelationshipStatus == PersonBehaviour.Relationship.PARTNER && person.Partner != null)
                         {
-                            m_charList1.Add(peep);
-                            m_charList2.Add(peep.Partner);
+                            m_charList1.Add(person);
+                            m_charList2.Add(person.Partner);
                         }
                     }
 
