@@ -90,8 +90,8 @@ public class PrivateTimeOverlay : MonoBehaviour
         int index = m_selectedButton.ButtonID;
 
         // index is valid only while the lists match the buttons built by the last Show(true).
-        PersonBehaviour char1 = m_charList1[index] as PersonBehaviour;
-        PersonBehaviour char2 = m_charList2[index] as PersonBehaviour;
+        PersonBehaviour char1 = m_charList1[index];
+        PersonBehaviour char2 = m_charList2[index];
 
         // Both partners move to the room captured when the screen opened, not the ship's current
         // active room.

@@ -96,7 +96,7 @@ public class SettingsScreen : MonoBehaviour {
 
         // The live music player's volume wins over the saved value when the music object exists.
         if (m_musicManager != null)
-            m_musicVolSlider.value = (float)m_musicManager.GetVolume();
+            m_musicVolSlider.value = m_musicManager.GetVolume();
         else m_musicVolSlider.value = SaveManager.SettingsDataVal.musicVolume;
 
         m_sfxVolSlider.value = SaveManager.SettingsDataVal.sfxVolume;
