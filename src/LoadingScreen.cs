@@ -48,19 +48,19 @@ public class LoadingScreen : MonoBehaviour
 		m_iconRotate		= loadingPanel.Find("ConnectingIcon").GetComponent<TweenRotation>();
 		
 		// Make sure the text stays in the correct place
-		float maxY = m_uiManager.uiRoot.activeHeight;
-		float scale = maxY / Screen.height;
+		float uiHeight = m_uiManager.uiRoot.activeHeight;
+		float scale = uiHeight / Screen.height;
 		float minX = -0.5f * Screen.width * scale;
 		// 0.48 of the width keeps the settings button slightly inside the right edge rather than
 		// flush against it.
-		float maxX_48 = 0.48f * Screen.width * scale;
+		float maxX = 0.48f * Screen.width * scale;
 
 		
 		UILabel subLabel = transform.Find("SubLabel").GetComponent<UILabel>();
 		subLabel.transform.localPosition = new Vector3(minX + subLabel.width * 0.5f, subLabel.transform.localPosition.y, subLabel.transform.localPosition.z);
 		
 		float iconHalfWidth = m_settingsButton.GetComponent<UISprite>().width * 0.5f;
-		m_settingsButton.transform.localPosition = new Vector3(maxX_48 - iconHalfWidth, m_settingsButton.transform.localPosition.y, m_settingsButton.transform.localPosition.z);
+		m_settingsButton.transform.localPosition = new Vector3(maxX - iconHalfWidth, m_settingsButton.transform.localPosition.y, m_settingsButton.transform.localPosition.z);
 		
 		m_connectionTimer	= 0;
 		
