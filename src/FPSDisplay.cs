@@ -49,8 +49,7 @@ public class FPSDisplay : MonoBehaviour
             if (m_timeleft <= 0.0)
             {
                 float fps = m_accum / m_frames;
-                string format = System.String.Format("{0:F2} FPS", fps);
-                m_label.text = format;
+                m_label.text = System.String.Format("{0:F2} FPS", fps);
 
                 // Below 10 is red, 10 up to 30 is yellow, and 30 or more is green.
                 if (fps < 10)
