@@ -206,7 +206,7 @@ public class DateOverlay : MonoBehaviour {
 			m_shipManager.ConfirmRoomPosition();
 
 			if(m_peopleManager.PeopleList != null) {
-				float floatHeight = m_list1Button.transform.localPosition.y;
+				float yPos = m_list1Button.transform.localPosition.y;
 				
 				foreach(PersonBehaviour person in m_peopleManager.PeopleList) {
 					string name = person.Forename + " " + person.Surname;
@@ -215,7 +215,7 @@ public class DateOverlay : MonoBehaviour {
 					// stay lined up by index.
 					GameObject ddButtonClone1 = NGUITools.AddChild(m_scrollView1.gameObject, m_list1Button.gameObject);
 					ddButtonClone1.SetActive(true);
-					ddButtonClone1.transform.localPosition = new Vector3(0, floatHeight, 0);
+					ddButtonClone1.transform.localPosition = new Vector3(0, yPos, 0);
 					ddButtonClone1.transform.Find("ItemLabel").GetComponent<UILabel>().text = name;
 					DateListButton dateButton = ddButtonClone1.GetComponent<DateListButton>();
 					dateButton.CharacterID = person.ID;
@@ -233,7 +233,7 @@ public class DateOverlay : MonoBehaviour {
 					
 					GameObject ddButtonClone2 = NGUITools.AddChild(m_scrollView2.gameObject, m_list2Button.gameObject);
 					ddButtonClone2.SetActive(true);
-					ddButtonClone2.transform.localPosition = new Vector3(0, floatHeight, 0);
+					ddButtonClone2.transform.localPosition = new Vector3(0, yPos, 0);
 					ddButtonClone2.transform.Find("ItemLabel").GetComponent<UILabel>().text = name;
 					dateButton = ddButtonClone2.GetComponent<DateListButton>();
 					dateButton.CharacterID = person.ID;	
@@ -248,7 +248,7 @@ public class DateOverlay : MonoBehaviour {
 					m_list2.Add(dateButton);
 					
 					// Rows stack downward by the height of each button sprite.
-					floatHeight -= ddButtonClone2.GetComponent<UISprite>().height;
+					yPos -= ddButtonClone2.GetComponent<UISprite>().height;
 				}
 			}
 			
@@ -342,8 +342,8 @@ public class DateOverlay : MonoBehaviour {
 	/// enabled again before the new one is disabled.
 	/// </summary>
 	public void SelectCharacter(int listIndex, DateListButton buttonClicked) {
-		PersonBehaviour parsedPerson1 = null;
-		PersonBehaviour parsedPerson2 = null;
+		PersonBehaviour person1 = null;
+		PersonBehaviour person2 = null;
 		
 		if(listIndex == 1) {
 			m_selectedButton1.GetComponent<UIButton>().isEnabled = true;
@@ -351,10 +351,10 @@ public class DateOverlay : MonoBehaviour {
 			m_char1Label.text = m_selectedButton1.transform.Find("ItemLabel").GetComponent<UILabel>().text;
 			m_selectedButton1.GetComponent<UIButton>().isEnabled = false;			
 
-			parsedPerson1 = m_peopleManager.GetPersonFromID(m_selectedButton1.CharacterID);
-			m_info1Label.text = "Age: " + (int)parsedPerson1.AgeYears;
+			person1 = m_peopleManager.GetPersonFromID(m_selectedButton1.CharacterID);
+			m_info1Label.text = "Age: " + (int)person1.AgeYears;
 
-			parsedPerson2	= m_peopleManager.GetPersonFromID(m_selectedButton2.CharacterID);
+			person2	= m_peopleManager.GetPersonFromID(m_selectedButton2.CharacterID);
 		}
 		else if(listIndex == 2) {
 			m_selectedButton2.GetComponent<UIButton>().isEnabled = true;
@@ -362,10 +362,10 @@ public class DateOverlay : MonoBehaviour {
 			m_char2Label.text = m_selectedButton2.transform.Find("ItemLabel").GetComponent<UILabel>().text;
 			m_selectedButton2.GetComponent<UIButton>().isEnabled = false;
 			
-			parsedPerson2 = m_peopleManager.GetPersonFromID(m_selectedButton2.CharacterID);
-			m_info2Label.text = "Age: " + (int)parsedPerson2.AgeYears;
+			person2 = m_peopleManager.GetPersonFromID(m_selectedButton2.CharacterID);
+			m_info2Label.text = "Age: " + (int)person2.AgeYears;
 			
-			parsedPerson1 	= m_peopleManager.GetPersonFromID(m_selectedButton1.CharacterID);
+			person1 	= m_peopleManager.GetPersonFromID(m_selectedButton1.CharacterID);
 		}
 		
 		// Choosing the same colonist on both sides hides the heart instead of scoring a person
@@ -374,7 +374,7 @@ public class DateOverlay : MonoBehaviour {
 			HideCompatibility();
 		}
 		else {
-			ShowCompatibility(parsedPerson1, parsedPerson2);
+			ShowCompatibility(person1, person2);
 		}
 	}
 }
