@@ -46,7 +46,7 @@ public class OSD : MonoBehaviour
 	private UIButton		m_objectiveRewardButton;
 	private UILabel			m_objectiveConfirmButtonText;
 
-	private Vector3			m_objectivePanelSlotOPos;
+	private Vector3			m_objectivePanelSlot0Pos;
 	private int				m_showingObjectiveSlot;
 
 	/// <summary>
@@ -91,7 +91,7 @@ public class OSD : MonoBehaviour
 		m_objectiveRewardButton	= m_objectivesPanel.transform.Find("ObjectiveRewardButton").GetComponent<UIButton>();
 		m_objectiveConfirmButtonText = m_objectiveRewardButton.transform.Find("Label").GetComponent<UILabel>();
 
-		// Grade начало скрытыми
+		// The grade starts hidden
 		m_gradeSprite.gameObject.SetActive(false);
 	}
 
@@ -154,7 +154,7 @@ public class OSD : MonoBehaviour
 
 		m_objectiveButtons				= new List<ObjectiveButton>();
 
-		m_objectivePanelSlotOPos		= m_objectivesPanel.transform.localPosition;
+		m_objectivePanelSlot0Pos		= m_objectivesPanel.transform.localPosition;
 		// -1 means no objective panel is open.
 		m_showingObjectiveSlot			= -1;
 
@@ -293,7 +293,7 @@ public class OSD : MonoBehaviour
 			m_objectivesPanel.gameObject.SetActive(true);
 			// The panel sits beside its button, 1.25 button heights lower per slot. For example,
 			// with a 40-unit button, slot 2 is 100 units below slot 0.
-			m_objectivesPanel.transform.localPosition	= m_objectivePanelSlotOPos - new Vector3(0, slot * m_objectiveButtonBase.GetComponent<UISprite>().height * 1.25f, 0);
+			m_objectivesPanel.transform.localPosition	= m_objectivePanelSlot0Pos - new Vector3(0, slot * m_objectiveButtonBase.GetComponent<UISprite>().height * 1.25f, 0);
 			m_objectiveHeader.text						= objective.subjectText;
 			m_objectiveText.text						= objective.descText;
 			m_objectiveText.color						= (objective.completed == true) ? new Color(1, 0.75f, 0) : Color.white;
@@ -311,7 +311,7 @@ public class OSD : MonoBehaviour
 			}
 			else
 			{
-				m_objectivesPanel.transform.localPosition	= m_objectivePanelSlotOPos - new Vector3(0, slot * m_objectiveButtonBase.GetComponent<UISprite>().height * 1.25f, 0);
+				m_objectivesPanel.transform.localPosition	= m_objectivePanelSlot0Pos - new Vector3(0, slot * m_objectiveButtonBase.GetComponent<UISprite>().height * 1.25f, 0);
 				Objective showingObjective					= m_objectivesManager.GetActiveObjectiveInSlot(slot);
 				m_objectiveHeader.text						= showingObjective.subjectText;
 				m_objectiveText.text						= showingObjective.descText;
@@ -392,7 +392,7 @@ public class OSD : MonoBehaviour
 		{
 			// Every refresh lays out all buttons again by list index, at 1.25 heights apart, then
 			// offsets them by the template's local position.
-			m_objectiveButtons[i].transform.localPosition	= m_objectivePanelSlotOPos - new Vector3(0, i * m_objectiveButtons[i].GetComponent<UISprite>().height * 1.25f, 0);
+			m_objectiveButtons[i].transform.localPosition	= m_objectivePanelSlot0Pos - new Vector3(0, i * m_objectiveButtons[i].GetComponent<UISprite>().height * 1.25f, 0);
 			m_objectiveButtons[i].transform.localPosition	+= new Vector3(m_objectiveButtonBase.transform.localPosition.x, m_objectiveButtonBase.transform.localPosition.y, 0);
 		}
 	}
