@@ -1049,20 +1049,18 @@ public class ShipManager : MonoBehaviour
 					{
 						for(int col = -m_activeRoom.roomWidth/2; col <= m_activeRoom.roomWidth/2; col++)
 						{
-							// rowIndex holds a column and colIndex holds a row; they are passed in
-							// (col, row) order, so the lookup is correct.
-							int rowIndex = m_activeRoom.AnchorTile.gridCol + col;
-							int colIndex = m_activeRoom.AnchorTile.gridRow + row;
-							TileBehaviour tileToDebug = GetTileAtGridLocation(ShopManager.ShopID.NO_ITEM, rowIndex, colIndex, true);
-							if(tileToDebug != null)
+							int tileCol = m_activeRoom.AnchorTile.gridCol + col;
+							int tileRow = m_activeRoom.AnchorTile.gridRow + row;
+							TileBehaviour footprintTile = GetTileAtGridLocation(ShopManager.ShopID.NO_ITEM, tileCol, tileRow, true);
+							if(footprintTile != null)
 							{
 								//do not set ship deck tiles to pathable
-								TileBehaviour shipDeckTile = GetTileAtGridLocation(ShopManager.ShopID.TILE_DECK, rowIndex, colIndex);
+								TileBehaviour shipDeckTile = GetTileAtGridLocation(ShopManager.ShopID.TILE_DECK, tileCol, tileRow);
 								// Lifting a room makes its floor unwalkable, except where a deck
 								// tile covers it, since the deck keeps that cell walkable.
 								if(shipDeckTile == null)
 								{
-									tileToDebug.Pathable = false;
+									footprintTile.Pathable = false;
 								}
 								else
 								{
@@ -1149,11 +1147,11 @@ public class ShipManager : MonoBehaviour
 				{
 					int otherLeftSide = roomEngine.AnchorTile.gridCol - roomEngine.roomWidth/2;
 					int otherRightSide = otherLeftSide + roomEngine.roomWidth - 1;
-					int lowerSide2 = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
+					int engineLowerSide = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
 					//Other rooms need to come before the active engine room which we're positioning
 					if((roomEngine != m_activeRoom) 
 					   && //must be given the vertical positioning
-					   (lowerSide2 > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
+					   (engineLowerSide > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
 					{
 						//the other room may not overlap the columns from two left to two right of the engine's anchor, as for an engine already placed
 						if((otherRightSide >= (tileLocation.gridCol - 2)) && (otherLeftSide <= tileLocation.gridCol)
@@ -1274,15 +1272,15 @@ public class ShipManager : MonoBehaviour
 				for(int col = -m_activeRoom.roomWidth/2; col <= m_activeRoom.roomWidth/2; col++)
 				{
 					//1. Get existing tiles at specified 2D grid coordinates
-					int rowIndex = m_activeRoom.AnchorTile.gridCol + col;
-					int colIndex = m_activeRoom.AnchorTile.gridRow + row;
-					TileBehaviour existingTile = GetTileAtGridLocation(ShopManager.ShopID.NO_ITEM, rowIndex, colIndex, true);
+					int tileCol = m_activeRoom.AnchorTile.gridCol + col;
+					int tileRow = m_activeRoom.AnchorTile.gridRow + row;
+					TileBehaviour existingTile = GetTileAtGridLocation(ShopManager.ShopID.NO_ITEM, tileCol, tileRow, true);
 					
 					//2. If none exist, create new fringe tiles to be pathable
 					if(existingTile == null)
 					{
-						int newTileCol = rowIndex;
-						int newTileRow = colIndex;
+						int newTileCol = tileCol;
+						int newTileRow = tileRow;
 						//1. Calculate worldspace position of tile
 						Vector3 newTilePos = new Vector3(0.0f, 0.0f, 2.0f);
 						newTilePos.x = m_tileWidth / 2 * (newTileCol + newTileRow);
@@ -1502,14 +1500,14 @@ public class ShipManager : MonoBehaviour
 				{
 					if(nf != null)
 					{
-						TileBehaviour fringeCol1 = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol+1, nf.gridRow);
-						TileBehaviour fringeCol2 = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol, nf.gridRow-1);
-						TileBehaviour fringeCol3 = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol-1, nf.gridRow);
-						TileBehaviour fringeCol4 = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol, nf.gridRow+1);
+						TileBehaviour rightStructure = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol+1, nf.gridRow);
+						TileBehaviour upperStructure = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol, nf.gridRow-1);
+						TileBehaviour leftStructure = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol-1, nf.gridRow);
+						TileBehaviour lowerStructure = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol, nf.gridRow+1);
 						// A neighbouring fringe tile is kept if any structure tile other than the
 						// one being lifted still touches it.
-						if(!((fringeCol1 != null && fringeCol1 != m_activeTile) || (fringeCol2 != null && fringeCol2 != m_activeTile) 
-						    || (fringeCol3 != null && fringeCol3 != m_activeTile) || (fringeCol4 != null && fringeCol4 != m_activeTile)))
+						if(!((rightStructure != null && rightStructure != m_activeTile) || (upperStructure != null && upperStructure != m_activeTile) 
+						    || (leftStructure != null && leftStructure != m_activeTile) || (lowerStructure != null && lowerStructure != m_activeTile)))
 						{
 							m_fringeTiles.Remove(nf);
 							Destroy(nf.gameObject);
@@ -1662,11 +1660,11 @@ public class ShipManager : MonoBehaviour
 					{
 						int otherLeftSide = roomEngine.AnchorTile.gridCol - roomEngine.roomWidth/2;
 						int otherRightSide = otherLeftSide + roomEngine.roomWidth - 1;
-						int lowerSide2 = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
+						int engineLowerSide = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
 						//Other rooms need to come before the active engine room which we're positioning
 						if((roomEngine != m_activeRoom) 
 							&& //must be given the vertical positioning
-							   (lowerSide2 > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
+							   (engineLowerSide > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
 						{
 							//the other room may not overlap the columns from two left to two right of the engine's anchor, as for an engine already placed
 							if((otherRightSide >= (tileLocation.gridCol - 2)) && (otherLeftSide <= tileLocation.gridCol)
@@ -2480,15 +2478,15 @@ public class ShipManager : MonoBehaviour
 		ResetPathfindingDistanceValues(tiles);
 		startTile.activeDistanceFromOrigin = 0;
 
-		List<TileBehaviour> myList = new List<TileBehaviour>();
-		myList.Add(startTile);
+		List<TileBehaviour> currentList = new List<TileBehaviour>();
+		currentList.Add(startTile);
 		int pathDistance = 0;
 		bool pathFound = false;
 		int howFarToLook = 0;
-		while(myList.Count > 0)
+		while(currentList.Count > 0)
 		{
 			List<TileBehaviour> nextList = new List<TileBehaviour>();
-			foreach(TileBehaviour t in myList)
+			foreach(TileBehaviour t in currentList)
 			{
 				// A tile can be queued more than once in the same wave; setting its distance again
 				// to the same value is harmless.
@@ -2497,7 +2495,7 @@ public class ShipManager : MonoBehaviour
 				if(t == destTile)
 				{
 					pathFound = true;
-					myList.Clear();
+					currentList.Clear();
 					break;
 				}
 				else
@@ -2517,7 +2515,7 @@ public class ShipManager : MonoBehaviour
 					}
 				}
 			}
-			myList = nextList;
+			currentList = nextList;
 			++pathDistance;
 			++howFarToLook;
 			// Gives up after 10000 waves, roughly a path of 10000 steps. Debug builds show a
