@@ -1142,16 +1142,15 @@ public class ShipManager : MonoBehaviour
 			if(!overlapFound && m_activeRoom.shopID == ShopManager.ShopID.ROOM_ENGINE)
 			{
 				//This is a new engine, so check to see it's not being placed above any other rooms, similar logic to the above
-				List<RoomBehaviour> roomEngines = m_rooms;
-				foreach(RoomBehaviour roomEngine in roomEngines)
+				foreach(RoomBehaviour otherRoom in m_rooms)
 				{
-					int otherLeftSide = roomEngine.AnchorTile.gridCol - roomEngine.roomWidth/2;
-					int otherRightSide = otherLeftSide + roomEngine.roomWidth - 1;
+					int otherLeftSide = otherRoom.AnchorTile.gridCol - otherRoom.roomWidth/2;
+					int otherRightSide = otherLeftSide + otherRoom.roomWidth - 1;
 					int engineLowerSide = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
 					//Other rooms need to come before the active engine room which we're positioning
-					if((roomEngine != m_activeRoom) 
+					if((otherRoom != m_activeRoom) 
 					   && //must be given the vertical positioning
-					   (engineLowerSide > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
+					   (engineLowerSide > (otherRoom.AnchorTile.gridRow - (otherRoom.roomHeight/2)))) //active room must reach below the top of the other room
 					{
 						//the other room may not overlap the columns from two left to two right of the engine's anchor, as for an engine already placed
 						if((otherRightSide >= (tileLocation.gridCol - 2)) && (otherLeftSide <= tileLocation.gridCol)
@@ -1185,14 +1184,13 @@ public class ShipManager : MonoBehaviour
 			if(!overlapFound && m_activeRoom.shopID == ShopManager.ShopID.NUM_TILE_TYPES)
 			{
 				//most engine rooms span a single tile, but there are some that span more, so _theoretically_ could unlock this using research items
-				List<RoomBehaviour> roomEngines = m_rooms; 
-				foreach(RoomBehaviour roomEngine in roomEngines)
+				foreach(RoomBehaviour otherRoom in m_rooms)
 				{
 					//Engine rooms need to come before the active room which we're positioning
-					if(roomEngine != m_activeRoom 
+					if(otherRoom != m_activeRoom 
 					   && //must be given the vertical positioning
-					   upperSide < (roomEngine.AnchorTile.gridRow + (roomEngine.roomHeight/2)) //active room must be above and below (a larger row number is below) but has to have upper be above engine lower
-					   && leftSide >= (roomEngine.AnchorTile.gridCol - 1) && rightSide <= (roomEngine.AnchorTile.gridCol + 1)) //within 1 tiles across (constrained to anchor tile)
+					   upperSide < (otherRoom.AnchorTile.gridRow + (otherRoom.roomHeight/2)) //active room must be above and below (a larger row number is below) but has to have upper be above engine lower
+					   && leftSide >= (otherRoom.AnchorTile.gridCol - 1) && rightSide <= (otherRoom.AnchorTile.gridCol + 1)) //within 1 tiles across (constrained to anchor tile)
 					{
 						overlapFound = true;
 						break;
@@ -1655,16 +1653,15 @@ public class ShipManager : MonoBehaviour
 				//checks for rooms below this room but only if this is an engine room
 				if(m_activeRoom.shopID == ShopManager.ShopID.ROOM_ENGINE)
 				{
-					List<RoomBehaviour> roomEngines = m_rooms;
-					foreach(RoomBehaviour roomEngine in roomEngines)
+					foreach(RoomBehaviour otherRoom in m_rooms)
 					{
-						int otherLeftSide = roomEngine.AnchorTile.gridCol - roomEngine.roomWidth/2;
-						int otherRightSide = otherLeftSide + roomEngine.roomWidth - 1;
+						int otherLeftSide = otherRoom.AnchorTile.gridCol - otherRoom.roomWidth/2;
+						int otherRightSide = otherLeftSide + otherRoom.roomWidth - 1;
 						int engineLowerSide = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
 						//Other rooms need to come before the active engine room which we're positioning
-						if((roomEngine != m_activeRoom) 
+						if((otherRoom != m_activeRoom) 
 							&& //must be given the vertical positioning
-							   (engineLowerSide > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
+							   (engineLowerSide > (otherRoom.AnchorTile.gridRow - (otherRoom.roomHeight/2)))) //active room must reach below the top of the other room
 						{
 							//the other room may not overlap the columns from two left to two right of the engine's anchor, as for an engine already placed
 							if((otherRightSide >= (tileLocation.gridCol - 2)) && (otherLeftSide <= tileLocation.gridCol)
@@ -1693,14 +1690,13 @@ public class ShipManager : MonoBehaviour
 				//check for rooms above this room, but only if this is a Nav room
 				if(m_activeRoom.shopID == ShopManager.ShopID.NUM_TILE_TYPES)
 				{
-					List<RoomBehaviour> roomEngines = m_rooms;
-					foreach(RoomBehaviour roomEngine in roomEngines)
+					foreach(RoomBehaviour otherRoom in m_rooms)
 					{
 						//Engine rooms need to come before the active room which we're positioning
-						if((roomEngine != m_activeRoom) 
+						if((otherRoom != m_activeRoom) 
 						   && //must be given the vertical positioning
-						   (upperSide < (roomEngine.AnchorTile.gridRow + (roomEngine.roomHeight/2))) //active room must be above and left of or right of
-						   && leftSide >= (roomEngine.AnchorTile.gridCol - 1) && rightSide <= (roomEngine.AnchorTile.gridCol + 1))	//within 2 tiles accross (constrained to anchor tile)
+						   (upperSide < (otherRoom.AnchorTile.gridRow + (otherRoom.roomHeight/2))) //active room must be above and left of or right of
+						   && leftSide >= (otherRoom.AnchorTile.gridCol - 1) && rightSide <= (otherRoom.AnchorTile.gridCol + 1))	//within 2 tiles accross (constrained to anchor tile)
 						{
 							overlapFound = true;
 							break;
