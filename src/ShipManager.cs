@@ -917,8 +917,7 @@ public class ShipManager : MonoBehaviour
 		//Handle structure tiles
 		foreach(TileBehaviour tile in m_structureTiles)
 		{
-			Vector3 aboveMouse = tile.transform.position;
-			float dist = Vector3.Distance(location, aboveMouse);
+			float dist = Vector3.Distance(location, tile.transform.position);
 			if (dist < minDist)
 			{
 				minDist = dist;
@@ -934,8 +933,7 @@ public class ShipManager : MonoBehaviour
 		//Handle fringe tiles
 		foreach(TileBehaviour tile in m_fringeTiles)
 		{
-			Vector3 aboveMouse = tile.transform.position;
-			float dist = Vector3.Distance(location, aboveMouse);
+			float dist = Vector3.Distance(location, tile.transform.position);
 			if (dist < minDist)
 			{
 				minDist = dist;
@@ -1385,8 +1383,7 @@ public class ShipManager : MonoBehaviour
 
 		//Create new object (from prefab of current room type we're holding)
 		GameObject newTile = Instantiate(m_activeTile.gameObject, tileLocation.transform.position - new Vector3(0, 0, 0.1f), m_activeTile.transform.rotation) as GameObject;
-		TileBehaviour tileScript = newTile.GetComponent<TileBehaviour>();
-		m_activeTile = tileScript;
+		m_activeTile = newTile.GetComponent<TileBehaviour>();
 		m_activeTile.gridCol = tileLocation.gridCol;
 		m_activeTile.gridRow = tileLocation.gridRow;
 		m_activeTile.ValidPlacement = !overlapFound;
