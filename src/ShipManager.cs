@@ -2045,9 +2045,9 @@ public class ShipManager : MonoBehaviour
 			{
 				// The fee is charged only for tiles not already on the ship, so moving an existing
 				// tile is free.
-				int roomConstructionCost = m_shopManager.GetPriceOfItem(m_activeTile.shopID);
-				CurrencyManager.SpendCoins(roomConstructionCost);
-				m_uiManager.osd.DoCoinCostFromWorldPos(roomConstructionCost, m_activeTile.transform.position);
+				int tileCost = m_shopManager.GetPriceOfItem(m_activeTile.shopID);
+				CurrencyManager.SpendCoins(tileCost);
+				m_uiManager.osd.DoCoinCostFromWorldPos(tileCost, m_activeTile.transform.position);
 			}
 
 			if(m_activeTile.shopID == ShopManager.ShopID.TILE_STRUCTURE)
