@@ -78,7 +78,7 @@ public class ShipManager : MonoBehaviour
 
 		m_rooms = new List<RoomBehaviour>();
 
-		m_positionArrows = new GameObject[4];
+		m_positionArrows = new GameObject[(int)Direction.NUM_DIRECTIONS];
 		m_hoverIndicators = new List<GameObject>();
 	}
 
@@ -1486,7 +1486,7 @@ public class ShipManager : MonoBehaviour
 			if(m_activeTile.shopID == ShopManager.ShopID.TILE_STRUCTURE)
 			{
 				//Remove adjacent fringe tiles next to structure that become threatened by new fringe tile
-				TileBehaviour[] neighbourFringes = new TileBehaviour[4];
+				TileBehaviour[] neighbourFringes = new TileBehaviour[(int)Direction.NUM_DIRECTIONS];
 				neighbourFringes[0] = GetTileAtGridLocationFromList(m_fringeTiles, m_activeTile.gridCol+1, m_activeTile.gridRow);
 				neighbourFringes[1] = GetTileAtGridLocationFromList(m_fringeTiles, m_activeTile.gridCol, m_activeTile.gridRow-1);
 				neighbourFringes[2] = GetTileAtGridLocationFromList(m_fringeTiles, m_activeTile.gridCol-1, m_activeTile.gridRow);
@@ -2604,7 +2604,7 @@ public class ShipManager : MonoBehaviour
 	{
 		// Always clears all four slots, so MoveRoomToTile recreates the arrows the next time it
 		// runs.
-		for(int i = 0; i < 4; ++i)
+		for(int i = 0; i < (int)Direction.NUM_DIRECTIONS; ++i)
 		{
 			Destroy(m_positionArrows[i]);
 			m_positionArrows[i] = null;

@@ -217,7 +217,7 @@ public class TileBehaviour : MonoBehaviour {
 			neighbourTile.m_neighbours = new TileBehaviour[(int)ShipManager.Direction.NUM_DIRECTIONS];
 		}
 		// going in the opposite direction needs to set the opposite array entry
-		int neighbourDirectionArrayIndex = (myDirectionArrayIndex + 2) % 4;
+		int neighbourDirectionArrayIndex = (myDirectionArrayIndex + 2) % (int)ShipManager.Direction.NUM_DIRECTIONS;
 		neighbourTile.m_neighbours[neighbourDirectionArrayIndex] = this;	
 	}
 	
