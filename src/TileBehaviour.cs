@@ -230,9 +230,9 @@ public class TileBehaviour : MonoBehaviour {
 		}
 		// already a neighbour there
 		else {
-			int direcArrInd = (int)direction;
-			if(m_neighbours[direcArrInd] != null) {
-				m_neighbours[direcArrInd] = null;
+			int directionArrayIndex = (int)direction;
+			if(m_neighbours[directionArrayIndex] != null) {
+				m_neighbours[directionArrayIndex] = null;
 			}
 		}
 	}
