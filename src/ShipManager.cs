@@ -78,7 +78,7 @@ public class ShipManager : MonoBehaviour
 
 		m_rooms = new List<RoomBehaviour>();
 
-		m_positionArrows = new GameObject[4];
+		m_positionArrows = new GameObject[(int)Direction.NUM_DIRECTIONS];
 		m_hoverIndicators = new List<GameObject>();
 	}
 
@@ -917,8 +917,7 @@ public class ShipManager : MonoBehaviour
 		//Handle structure tiles
 		foreach(TileBehaviour tile in m_structureTiles)
 		{
-			Vector3 aboveMouse = tile.transform.position;
-			float dist = Vector3.Distance(location, aboveMouse);
+			float dist = Vector3.Distance(location, tile.transform.position);
 			if (dist < minDist)
 			{
 				minDist = dist;
@@ -934,8 +933,7 @@ public class ShipManager : MonoBehaviour
 		//Handle fringe tiles
 		foreach(TileBehaviour tile in m_fringeTiles)
 		{
-			Vector3 aboveMouse = tile.transform.position;
-			float dist = Vector3.Distance(location, aboveMouse);
+			float dist = Vector3.Distance(location, tile.transform.position);
 			if (dist < minDist)
 			{
 				minDist = dist;
@@ -1049,20 +1047,18 @@ public class ShipManager : MonoBehaviour
 					{
 						for(int col = -m_activeRoom.roomWidth/2; col <= m_activeRoom.roomWidth/2; col++)
 						{
-							// rowIndex holds a column and colIndex holds a row; they are passed in
-							// (col, row) order, so the lookup is correct.
-							int rowIndex = m_activeRoom.AnchorTile.gridCol + col;
-							int colIndex = m_activeRoom.AnchorTile.gridRow + row;
-							TileBehaviour tileToDebug = GetTileAtGridLocation(ShopManager.ShopID.NO_ITEM, rowIndex, colIndex, true);
-							if(tileToDebug != null)
+							int tileCol = m_activeRoom.AnchorTile.gridCol + col;
+							int tileRow = m_activeRoom.AnchorTile.gridRow + row;
+							TileBehaviour footprintTile = GetTileAtGridLocation(ShopManager.ShopID.NO_ITEM, tileCol, tileRow, true);
+							if(footprintTile != null)
 							{
 								//do not set ship deck tiles to pathable
-								TileBehaviour shipDeckTile = GetTileAtGridLocation(ShopManager.ShopID.TILE_DECK, rowIndex, colIndex);
+								TileBehaviour shipDeckTile = GetTileAtGridLocation(ShopManager.ShopID.TILE_DECK, tileCol, tileRow);
 								// Lifting a room makes its floor unwalkable, except where a deck
 								// tile covers it, since the deck keeps that cell walkable.
 								if(shipDeckTile == null)
 								{
-									tileToDebug.Pathable = false;
+									footprintTile.Pathable = false;
 								}
 								else
 								{
@@ -1144,16 +1140,15 @@ public class ShipManager : MonoBehaviour
 			if(!overlapFound && m_activeRoom.shopID == ShopManager.ShopID.ROOM_ENGINE)
 			{
 				//This is a new engine, so check to see it's not being placed above any other rooms, similar logic to the above
-				List<RoomBehaviour> roomEngines = m_rooms;
-				foreach(RoomBehaviour roomEngine in roomEngines)
+				foreach(RoomBehaviour otherRoom in m_rooms)
 				{
-					int otherLeftSide = roomEngine.AnchorTile.gridCol - roomEngine.roomWidth/2;
-					int otherRightSide = otherLeftSide + roomEngine.roomWidth - 1;
-					int lowerSide2 = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
+					int otherLeftSide = otherRoom.AnchorTile.gridCol - otherRoom.roomWidth/2;
+					int otherRightSide = otherLeftSide + otherRoom.roomWidth - 1;
+					int engineLowerSide = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
 					//Other rooms need to come before the active engine room which we're positioning
-					if((roomEngine != m_activeRoom) 
+					if((otherRoom != m_activeRoom) 
 					   && //must be given the vertical positioning
-					   (lowerSide2 > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
+					   (engineLowerSide > (otherRoom.AnchorTile.gridRow - (otherRoom.roomHeight/2)))) //active room must reach below the top of the other room
 					{
 						//the other room may not overlap the columns from two left to two right of the engine's anchor, as for an engine already placed
 						if((otherRightSide >= (tileLocation.gridCol - 2)) && (otherLeftSide <= tileLocation.gridCol)
@@ -1187,14 +1182,13 @@ public class ShipManager : MonoBehaviour
 			if(!overlapFound && m_activeRoom.shopID == ShopManager.ShopID.NUM_TILE_TYPES)
 			{
 				//most engine rooms span a single tile, but there are some that span more, so _theoretically_ could unlock this using research items
-				List<RoomBehaviour> roomEngines = m_rooms; 
-				foreach(RoomBehaviour roomEngine in roomEngines)
+				foreach(RoomBehaviour otherRoom in m_rooms)
 				{
 					//Engine rooms need to come before the active room which we're positioning
-					if(roomEngine != m_activeRoom 
+					if(otherRoom != m_activeRoom 
 					   && //must be given the vertical positioning
-					   upperSide < (roomEngine.AnchorTile.gridRow + (roomEngine.roomHeight/2)) //active room must be above and below (a larger row number is below) but has to have upper be above engine lower
-					   && leftSide >= (roomEngine.AnchorTile.gridCol - 1) && rightSide <= (roomEngine.AnchorTile.gridCol + 1)) //within 1 tiles across (constrained to anchor tile)
+					   upperSide < (otherRoom.AnchorTile.gridRow + (otherRoom.roomHeight/2)) //active room must be above and below (a larger row number is below) but has to have upper be above engine lower
+					   && leftSide >= (otherRoom.AnchorTile.gridCol - 1) && rightSide <= (otherRoom.AnchorTile.gridCol + 1)) //within 1 tiles across (constrained to anchor tile)
 					{
 						overlapFound = true;
 						break;
@@ -1274,15 +1268,15 @@ public class ShipManager : MonoBehaviour
 				for(int col = -m_activeRoom.roomWidth/2; col <= m_activeRoom.roomWidth/2; col++)
 				{
 					//1. Get existing tiles at specified 2D grid coordinates
-					int rowIndex = m_activeRoom.AnchorTile.gridCol + col;
-					int colIndex = m_activeRoom.AnchorTile.gridRow + row;
-					TileBehaviour existingTile = GetTileAtGridLocation(ShopManager.ShopID.NO_ITEM, rowIndex, colIndex, true);
+					int tileCol = m_activeRoom.AnchorTile.gridCol + col;
+					int tileRow = m_activeRoom.AnchorTile.gridRow + row;
+					TileBehaviour existingTile = GetTileAtGridLocation(ShopManager.ShopID.NO_ITEM, tileCol, tileRow, true);
 					
 					//2. If none exist, create new fringe tiles to be pathable
 					if(existingTile == null)
 					{
-						int newTileCol = rowIndex;
-						int newTileRow = colIndex;
+						int newTileCol = tileCol;
+						int newTileRow = tileRow;
 						//1. Calculate worldspace position of tile
 						Vector3 newTilePos = new Vector3(0.0f, 0.0f, 2.0f);
 						newTilePos.x = m_tileWidth / 2 * (newTileCol + newTileRow);
@@ -1389,8 +1383,7 @@ public class ShipManager : MonoBehaviour
 
 		//Create new object (from prefab of current room type we're holding)
 		GameObject newTile = Instantiate(m_activeTile.gameObject, tileLocation.transform.position - new Vector3(0, 0, 0.1f), m_activeTile.transform.rotation) as GameObject;
-		TileBehaviour tileScript = newTile.GetComponent<TileBehaviour>();
-		m_activeTile = tileScript;
+		m_activeTile = newTile.GetComponent<TileBehaviour>();
 		m_activeTile.gridCol = tileLocation.gridCol;
 		m_activeTile.gridRow = tileLocation.gridRow;
 		m_activeTile.ValidPlacement = !overlapFound;
@@ -1493,7 +1486,7 @@ public class ShipManager : MonoBehaviour
 			if(m_activeTile.shopID == ShopManager.ShopID.TILE_STRUCTURE)
 			{
 				//Remove adjacent fringe tiles next to structure that become threatened by new fringe tile
-				TileBehaviour[] neighbourFringes = new TileBehaviour[4];
+				TileBehaviour[] neighbourFringes = new TileBehaviour[(int)Direction.NUM_DIRECTIONS];
 				neighbourFringes[0] = GetTileAtGridLocationFromList(m_fringeTiles, m_activeTile.gridCol+1, m_activeTile.gridRow);
 				neighbourFringes[1] = GetTileAtGridLocationFromList(m_fringeTiles, m_activeTile.gridCol, m_activeTile.gridRow-1);
 				neighbourFringes[2] = GetTileAtGridLocationFromList(m_fringeTiles, m_activeTile.gridCol-1, m_activeTile.gridRow);
@@ -1502,14 +1495,14 @@ public class ShipManager : MonoBehaviour
 				{
 					if(nf != null)
 					{
-						TileBehaviour fringeCol1 = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol+1, nf.gridRow);
-						TileBehaviour fringeCol2 = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol, nf.gridRow-1);
-						TileBehaviour fringeCol3 = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol-1, nf.gridRow);
-						TileBehaviour fringeCol4 = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol, nf.gridRow+1);
+						TileBehaviour rightStructure = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol+1, nf.gridRow);
+						TileBehaviour upperStructure = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol, nf.gridRow-1);
+						TileBehaviour leftStructure = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol-1, nf.gridRow);
+						TileBehaviour lowerStructure = GetTileAtGridLocationFromList(m_structureTiles, nf.gridCol, nf.gridRow+1);
 						// A neighbouring fringe tile is kept if any structure tile other than the
 						// one being lifted still touches it.
-						if(!((fringeCol1 != null && fringeCol1 != m_activeTile) || (fringeCol2 != null && fringeCol2 != m_activeTile) 
-						    || (fringeCol3 != null && fringeCol3 != m_activeTile) || (fringeCol4 != null && fringeCol4 != m_activeTile)))
+						if(!((rightStructure != null && rightStructure != m_activeTile) || (upperStructure != null && upperStructure != m_activeTile) 
+						    || (leftStructure != null && leftStructure != m_activeTile) || (lowerStructure != null && lowerStructure != m_activeTile)))
 						{
 							m_fringeTiles.Remove(nf);
 							Destroy(nf.gameObject);
@@ -1657,16 +1650,15 @@ public class ShipManager : MonoBehaviour
 				//checks for rooms below this room but only if this is an engine room
 				if(m_activeRoom.shopID == ShopManager.ShopID.ROOM_ENGINE)
 				{
-					List<RoomBehaviour> roomEngines = m_rooms;
-					foreach(RoomBehaviour roomEngine in roomEngines)
+					foreach(RoomBehaviour otherRoom in m_rooms)
 					{
-						int otherLeftSide = roomEngine.AnchorTile.gridCol - roomEngine.roomWidth/2;
-						int otherRightSide = otherLeftSide + roomEngine.roomWidth - 1;
-						int lowerSide2 = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
+						int otherLeftSide = otherRoom.AnchorTile.gridCol - otherRoom.roomWidth/2;
+						int otherRightSide = otherLeftSide + otherRoom.roomWidth - 1;
+						int engineLowerSide = tileLocation.gridRow + m_activeRoom.roomHeight/2;		//just because the rooms aren't identically sized we have to do this
 						//Other rooms need to come before the active engine room which we're positioning
-						if((roomEngine != m_activeRoom) 
+						if((otherRoom != m_activeRoom) 
 							&& //must be given the vertical positioning
-							   (lowerSide2 > (roomEngine.AnchorTile.gridRow - (roomEngine.roomHeight/2)))) //active room must reach below the top of the other room
+							   (engineLowerSide > (otherRoom.AnchorTile.gridRow - (otherRoom.roomHeight/2)))) //active room must reach below the top of the other room
 						{
 							//the other room may not overlap the columns from two left to two right of the engine's anchor, as for an engine already placed
 							if((otherRightSide >= (tileLocation.gridCol - 2)) && (otherLeftSide <= tileLocation.gridCol)
@@ -1695,14 +1687,13 @@ public class ShipManager : MonoBehaviour
 				//check for rooms above this room, but only if this is a Nav room
 				if(m_activeRoom.shopID == ShopManager.ShopID.NUM_TILE_TYPES)
 				{
-					List<RoomBehaviour> roomEngines = m_rooms;
-					foreach(RoomBehaviour roomEngine in roomEngines)
+					foreach(RoomBehaviour otherRoom in m_rooms)
 					{
 						//Engine rooms need to come before the active room which we're positioning
-						if((roomEngine != m_activeRoom) 
+						if((otherRoom != m_activeRoom) 
 						   && //must be given the vertical positioning
-						   (upperSide < (roomEngine.AnchorTile.gridRow + (roomEngine.roomHeight/2))) //active room must be above and left of or right of
-						   && leftSide >= (roomEngine.AnchorTile.gridCol - 1) && rightSide <= (roomEngine.AnchorTile.gridCol + 1))	//within 2 tiles accross (constrained to anchor tile)
+						   (upperSide < (otherRoom.AnchorTile.gridRow + (otherRoom.roomHeight/2))) //active room must be above and left of or right of
+						   && leftSide >= (otherRoom.AnchorTile.gridCol - 1) && rightSide <= (otherRoom.AnchorTile.gridCol + 1))	//within 2 tiles accross (constrained to anchor tile)
 						{
 							overlapFound = true;
 							break;
@@ -2054,9 +2045,9 @@ public class ShipManager : MonoBehaviour
 			{
 				// The fee is charged only for tiles not already on the ship, so moving an existing
 				// tile is free.
-				int roomConstructionCost = m_shopManager.GetPriceOfItem(m_activeTile.shopID);
-				CurrencyManager.SpendCoins(roomConstructionCost);
-				m_uiManager.osd.DoCoinCostFromWorldPos(roomConstructionCost, m_activeTile.transform.position);
+				int tileCost = m_shopManager.GetPriceOfItem(m_activeTile.shopID);
+				CurrencyManager.SpendCoins(tileCost);
+				m_uiManager.osd.DoCoinCostFromWorldPos(tileCost, m_activeTile.transform.position);
 			}
 
 			if(m_activeTile.shopID == ShopManager.ShopID.TILE_STRUCTURE)
@@ -2480,15 +2471,15 @@ public class ShipManager : MonoBehaviour
 		ResetPathfindingDistanceValues(tiles);
 		startTile.activeDistanceFromOrigin = 0;
 
-		List<TileBehaviour> myList = new List<TileBehaviour>();
-		myList.Add(startTile);
+		List<TileBehaviour> currentList = new List<TileBehaviour>();
+		currentList.Add(startTile);
 		int pathDistance = 0;
 		bool pathFound = false;
 		int howFarToLook = 0;
-		while(myList.Count > 0)
+		while(currentList.Count > 0)
 		{
 			List<TileBehaviour> nextList = new List<TileBehaviour>();
-			foreach(TileBehaviour t in myList)
+			foreach(TileBehaviour t in currentList)
 			{
 				// A tile can be queued more than once in the same wave; setting its distance again
 				// to the same value is harmless.
@@ -2497,7 +2488,7 @@ public class ShipManager : MonoBehaviour
 				if(t == destTile)
 				{
 					pathFound = true;
-					myList.Clear();
+					currentList.Clear();
 					break;
 				}
 				else
@@ -2517,7 +2508,7 @@ public class ShipManager : MonoBehaviour
 					}
 				}
 			}
-			myList = nextList;
+			currentList = nextList;
 			++pathDistance;
 			++howFarToLook;
 			// Gives up after 10000 waves, roughly a path of 10000 steps. Debug builds show a
@@ -2613,7 +2604,7 @@ public class ShipManager : MonoBehaviour
 	{
 		// Always clears all four slots, so MoveRoomToTile recreates the arrows the next time it
 		// runs.
-		for(int i = 0; i < 4; ++i)
+		for(int i = 0; i < (int)Direction.NUM_DIRECTIONS; ++i)
 		{
 			Destroy(m_positionArrows[i]);
 			m_positionArrows[i] = null;

@@ -217,7 +217,7 @@ public class TileBehaviour : MonoBehaviour {
 			neighbourTile.m_neighbours = new TileBehaviour[(int)ShipManager.Direction.NUM_DIRECTIONS];
 		}
 		// going in the opposite direction needs to set the opposite array entry
-		int neighbourDirectionArrayIndex = (myDirectionArrayIndex + 2) % 4;
+		int neighbourDirectionArrayIndex = (myDirectionArrayIndex + 2) % (int)ShipManager.Direction.NUM_DIRECTIONS;
 		neighbourTile.m_neighbours[neighbourDirectionArrayIndex] = this;	
 	}
 	
@@ -230,9 +230,9 @@ public class TileBehaviour : MonoBehaviour {
 		}
 		// already a neighbour there
 		else {
-			int direcArrInd = (int)direction;
-			if(m_neighbours[direcArrInd] != null) {
-				m_neighbours[direcArrInd] = null;
+			int directionArrayIndex = (int)direction;
+			if(m_neighbours[directionArrayIndex] != null) {
+				m_neighbours[directionArrayIndex] = null;
 			}
 		}
 	}
