@@ -33,7 +33,7 @@ namespace Host
 			pulse.style = UITweener.Style.PingPong;
 			pulse.duration = 0.5f;
 
-			ship.roomBridge = Room("RoomBridge", ID.NUM_TILE_TYPES, 3, 3, Act.WORK_NAVIGATION, Act.WORK_NAVIGATION);
+			ship.roomBridge = Room("RoomBridge", ID.ROOM_BRIDGE, 3, 3, Act.WORK_NAVIGATION, Act.WORK_NAVIGATION);
 			Blocked(ship.roomBridge, -1, 1, 2);		// nothing in the bridge's columns may reach below it
 			ship.roomEngine = Room("RoomEngine", ID.ROOM_ENGINE, 3, 1, Act.WORK_ENGINEER, Act.WORK_ENGINEER);
 			Blocked(ship.roomEngine, -2, 2, -1);	// nothing may sit above an engine, two columns either side

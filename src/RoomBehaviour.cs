@@ -758,7 +758,7 @@ public class RoomBehaviour : MonoBehaviour {
 			returnValue = false;
 		}
 		else if(shopID == ShopManager.ShopID.ROOM_SLEEPING ||
-			 shopID == ShopManager.ShopID.NUM_TILE_TYPES ||
+			 shopID == ShopManager.ShopID.ROOM_BRIDGE ||
 			 shopID == ShopManager.ShopID.ROOM_ENGINE ||
 			 shopID == ShopManager.ShopID.ROOM_MINE) {
 			// Listed room types can't be salvaged when this is the last one of its type.

@@ -73,14 +73,13 @@ public class RoomButton : MonoBehaviour
                 m_shipManager.CancelRoomPositioning(false);
                 break;
             case ButtonType.ROOM_ACTION:
-                    // This needs an ActiveRoom; a null room here would throw. The navigation
-                    // overlay is keyed on NUM_TILE_TYPES as it stands.
+                    // This needs an ActiveRoom; a null room here would throw.
                     switch(m_shipManager.ActiveRoom.shopID)
                     {
                         case ShopManager.ShopID.ROOM_STASIS:
                             m_uiManager.stasisOverlay.Show(true);
                             break;
-                        case ShopManager.ShopID.NUM_TILE_TYPES:
+                        case ShopManager.ShopID.ROOM_BRIDGE:
                             m_uiManager.navOverlay.Show(true, m_shipManager.ActiveRoom);
                             break;
                         case ShopManager.ShopID.ROOM_CLUB:

@@ -152,7 +152,7 @@ public class RoomOverlay : MonoBehaviour {
             && !isNew 
             && m_associatedRoom.ValidPlacement
             && ( (m_associatedRoom.shopID == ShopManager.ShopID.ROOM_STASIS && !m_associatedRoom.HasProductionBar() )
-                  || m_associatedRoom.shopID == ShopManager.ShopID.NUM_TILE_TYPES //NUM_TILE_TYPES is the star point (flight map/navigation)
+                  || m_associatedRoom.shopID == ShopManager.ShopID.ROOM_BRIDGE //the bridge is the star point (flight map/navigation)
                   || m_associatedRoom.shopID == ShopManager.ShopID.ROOM_CLUB
                   || m_associatedRoom.shopID == ShopManager.ShopID.ROOM_PRIVATE
                   || m_associatedRoom.shopID == ShopManager.ShopID.ROOM_LAB
@@ -179,7 +179,7 @@ public class RoomOverlay : MonoBehaviour {
             {
                 actionString = "Revive";
             }
-            else if (room.shopID == ShopManager.ShopID.NUM_TILE_TYPES)
+            else if (room.shopID == ShopManager.ShopID.ROOM_BRIDGE)
             {
                 actionString = "Navigate";
             }

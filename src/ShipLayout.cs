@@ -39,8 +39,7 @@ public class ShipLayout {
 		//add in initial rooms (cockpit/sleeping/stasis/engine: other rooms can't be purchased yet (except for cockpit))
 		//this should really be more used by the shopmanager
 		RoomData cockpit = new RoomData();
-		// NUM_TILE_TYPES is used as a marker value for the cockpit.
-		cockpit.roomID = ShopManager.ShopID.NUM_TILE_TYPES; //it's not a real enum (invalid val)
+		cockpit.roomID = ShopManager.ShopID.ROOM_BRIDGE;
 		cockpit.gridCol = 0;
 		cockpit.gridRow = 4;
 		rooms.Add(cockpit);

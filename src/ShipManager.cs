@@ -146,14 +146,12 @@ public class ShipManager : MonoBehaviour
 		//Build our all of the rooms
 		foreach (RoomData roomData in SaveManager.ShipLayoutData.rooms)
 		{
-			// ShopID.NUM_TILE_TYPES is used as the id for the bridge room. The same value is used
-			// for bridge and navigator lookups throughout this class.
 			switch(roomData.roomID)
 			{
 				case ShopManager.ShopID.ROOM_SLEEPING:
 					m_activeRoom = roomSleeping.GetComponent<RoomBehaviour>();
 					break;
-				case ShopManager.ShopID.NUM_TILE_TYPES:
+				case ShopManager.ShopID.ROOM_BRIDGE:
 					m_activeRoom = roomBridge.GetComponent<RoomBehaviour>();
 					break;
 				case ShopManager.ShopID.ROOM_ENGINE:
@@ -392,9 +390,9 @@ public class ShipManager : MonoBehaviour
 		//Handle special empty container blocks (engine and navigator room specifically)
 		foreach(RoomBehaviour room in m_rooms)
 		{
-			// Bridge (NUM_TILE_TYPES) and engine rooms have a "blockedTiles" child that must exist
+			// Bridge and engine rooms have a "blockedTiles" child that must exist
 			// on their prefabs, because Find returns null otherwise.
-			if(room.shopID == ShopManager.ShopID.NUM_TILE_TYPES || room.shopID == ShopManager.ShopID.ROOM_ENGINE)
+			if(room.shopID == ShopManager.ShopID.ROOM_BRIDGE || room.shopID == ShopManager.ShopID.ROOM_ENGINE)
 			{
 				room.transform.Find("blockedTiles").gameObject.SetActive(enableBuildView);
 			}
@@ -1166,7 +1164,7 @@ public class ShipManager : MonoBehaviour
 			{
 				// Rule: a room lying wholly inside columns nav-1 to nav+1 may not reach below the
 				// navigator's anchor row.
-				List<RoomBehaviour> navRooms = GetAllRoomsOfType(ShopManager.ShopID.NUM_TILE_TYPES);
+				List<RoomBehaviour> navRooms = GetAllRoomsOfType(ShopManager.ShopID.ROOM_BRIDGE);
 				foreach(RoomBehaviour navRoom in navRooms)
 				{
 					if(navRoom != m_activeRoom && lowerSide > navRoom.AnchorTile.gridRow
@@ -1179,7 +1177,7 @@ public class ShipManager : MonoBehaviour
 			}
 
 			//CHECK TO VERIFY WE'RE NOT PLACING NAV ROOM BELOW ENGINE ROOM AND THAT THERE CAN BE NO ENGINE ROOMS THAT WAY
-			if(!overlapFound && m_activeRoom.shopID == ShopManager.ShopID.NUM_TILE_TYPES)
+			if(!overlapFound && m_activeRoom.shopID == ShopManager.ShopID.ROOM_BRIDGE)
 			{
 				//most engine rooms span a single tile, but there are some that span more, so _theoretically_ could unlock this using research items
 				foreach(RoomBehaviour otherRoom in m_rooms)
@@ -1367,7 +1365,7 @@ public class ShipManager : MonoBehaviour
 			//check for nav overlap relative to position
 			if(!overlapFound)
 			{
-				List<RoomBehaviour> navRooms = GetAllRoomsOfType(ShopManager.ShopID.NUM_TILE_TYPES);
+				List<RoomBehaviour> navRooms = GetAllRoomsOfType(ShopManager.ShopID.ROOM_BRIDGE);
 				foreach(RoomBehaviour navRoom in navRooms)
 				{
 					if(navRoom != m_activeRoom && tileLocation.gridRow > navRoom.AnchorTile.gridRow
@@ -1673,7 +1671,7 @@ public class ShipManager : MonoBehaviour
 
 				//check for nav rooms below this room, done regardless of room type
 				//since our room type is Nav, this is not a concern because we're not placing Nav below Engine
-				List<RoomBehaviour> navRooms = GetAllRoomsOfType(ShopManager.ShopID.NUM_TILE_TYPES);
+				List<RoomBehaviour> navRooms = GetAllRoomsOfType(ShopManager.ShopID.ROOM_BRIDGE);
 				foreach(RoomBehaviour navRoom in navRooms)
 				{
 					if(navRoom != m_activeRoom 
@@ -1685,7 +1683,7 @@ public class ShipManager : MonoBehaviour
 					}
 				}
 				//check for rooms above this room, but only if this is a Nav room
-				if(m_activeRoom.shopID == ShopManager.ShopID.NUM_TILE_TYPES)
+				if(m_activeRoom.shopID == ShopManager.ShopID.ROOM_BRIDGE)
 				{
 					foreach(RoomBehaviour otherRoom in m_rooms)
 					{
@@ -1831,7 +1829,7 @@ public class ShipManager : MonoBehaviour
 				//check for nav overlap relative to engine
 				if(!overlapFound)
 				{
-					List<RoomBehaviour> navRooms = GetAllRoomsOfType(ShopManager.ShopID.NUM_TILE_TYPES);
+					List<RoomBehaviour> navRooms = GetAllRoomsOfType(ShopManager.ShopID.ROOM_BRIDGE);
 					foreach(RoomBehaviour navRoom in navRooms)
 					{
 						if(navRoom != m_activeRoom && tileLocation.gridRow > navRoom.AnchorTile.gridRow
@@ -2311,7 +2309,7 @@ public class ShipManager : MonoBehaviour
 		switch(job)
 		{
 			case PersonBehaviour.CrewJob.NAVIGATOR:
-				roomID = ShopManager.ShopID.NUM_TILE_TYPES;
+				roomID = ShopManager.ShopID.ROOM_BRIDGE;
 				break;
 			case PersonBehaviour.CrewJob.ENGINEER:
 				roomID = ShopManager.ShopID.ROOM_ENGINE;

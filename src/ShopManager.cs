@@ -20,8 +20,8 @@ public class ShopManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// NUM_TILE_TYPES is 3, the same value as ROOM_BRIDGE, so the tables below use it as the bridge
-	/// case. NUM_ROOM_TILES_TYPES is 12, the same as NUM_SHOP_ITEMS.
+	/// NUM_TILE_TYPES is 3, the same value as ROOM_BRIDGE. NUM_ROOM_TILES_TYPES is 12, the same as
+	/// NUM_SHOP_ITEMS.
 	/// </summary>
 	public enum ShopID
 	{
@@ -70,8 +70,7 @@ public class ShopManager : MonoBehaviour
 		// costs 30, and the first one is free.
 		case ShopID.TILE_STRUCTURE:		price = m_shipManager.GetNumStructureTiles() * 2;	break;
 		case ShopID.TILE_DECK:			price = 10;											break;
-		// This case stands for the bridge, since NUM_TILE_TYPES shares its value.
-		case ShopID.NUM_TILE_TYPES:		price = 200;										break;
+		case ShopID.ROOM_BRIDGE:		price = 200;										break;
 		case ShopID.ROOM_ENGINE:		price = 200;										break;
 		case ShopID.ROOM_SLEEPING:		price = 100;										break;
 		case ShopID.ROOM_MINE:			price = 100;										break;
@@ -92,7 +91,7 @@ public class ShopManager : MonoBehaviour
 		{
 		case ShopID.TILE_STRUCTURE:		name = "Structural Tile";	break;
 		case ShopID.TILE_DECK:			name = "Deck Tile";			break;
-		case ShopID.NUM_TILE_TYPES:		name = "Bridge";			break;
+		case ShopID.ROOM_BRIDGE:		name = "Bridge";			break;
 		case ShopID.ROOM_ENGINE:		name = "Engine Room";		break;
 		case ShopID.ROOM_SLEEPING:		name = "Sleeping Quarters";	break;
 		case ShopID.ROOM_MINE:			name = "Starcoin Mine";		break;
@@ -116,7 +115,7 @@ public class ShopManager : MonoBehaviour
 		{
 		case ShopID.TILE_STRUCTURE:		gameObject = m_shipManager.tileStructure;	break;
 		case ShopID.TILE_DECK:			gameObject = m_shipManager.tileDeck;		break;
-		case ShopID.NUM_TILE_TYPES:		gameObject = m_shipManager.roomBridge;		break;
+		case ShopID.ROOM_BRIDGE:		gameObject = m_shipManager.roomBridge;		break;
 		case ShopID.ROOM_ENGINE:		gameObject = m_shipManager.roomEngine;		break;
 		case ShopID.ROOM_SLEEPING:		gameObject = m_shipManager.roomSleeping;	break;
 		case ShopID.ROOM_MINE:			gameObject = m_shipManager.roomMine;		break;
@@ -158,7 +157,7 @@ public class ShopManager : MonoBehaviour
 		{
 		case ShopID.TILE_STRUCTURE:		info = "Enables the placement of other structures"; break;
 		case ShopID.TILE_DECK:			info = "Accessible tiles for connecting rooms"; break;
-		case ShopID.NUM_TILE_TYPES:		info = "Gives access to navigation and probe deployment"; break;
+		case ShopID.ROOM_BRIDGE:		info = "Gives access to navigation and probe deployment"; break;
 		case ShopID.ROOM_ENGINE:		info = "Enables the ship to be turned when navigating"; break;
 		case ShopID.ROOM_SLEEPING:		info = "A place for everyone to get some rest"; break;
 		case ShopID.ROOM_MINE:			info = "Generate starcoins here to fund our development"; break;
@@ -179,7 +178,7 @@ public class ShopManager : MonoBehaviour
 		{
 		case ShopID.TILE_STRUCTURE:		col = Color.white;							break;
 		case ShopID.TILE_DECK:			col = Color.grey;							break;
-		case ShopID.NUM_TILE_TYPES:		col = new Color(0.5f, 0.5f, 1.0f);			break;
+		case ShopID.ROOM_BRIDGE:		col = new Color(0.5f, 0.5f, 1.0f);			break;
 		case ShopID.ROOM_ENGINE:		col = new Color(1.0f, 0.25f, 0.25f);		break;
 		case ShopID.ROOM_SLEEPING:		col = new Color(0.25f, 1.0f, 0.25f);		break;
 		case ShopID.ROOM_MINE:			col = new Color(0.75f, 0.75f, 0.0f);		break;
@@ -203,7 +202,7 @@ public class ShopManager : MonoBehaviour
 		{
 		case ShopID.TILE_STRUCTURE:		unlockLevel = 1;	break;
 		case ShopID.TILE_DECK:			unlockLevel = 1;	break;
-		case ShopID.NUM_TILE_TYPES:		unlockLevel = 1;	break;
+		case ShopID.ROOM_BRIDGE:		unlockLevel = 1;	break;
 		case ShopID.ROOM_ENGINE:		unlockLevel = 1;	break;
 		case ShopID.ROOM_SLEEPING:		unlockLevel = 1;	break;
 		case ShopID.ROOM_MINE:			unlockLevel = 2;	break;

@@ -258,7 +258,7 @@ public class ShopScreen : MonoBehaviour
 
 		if (category == ShopManager.Category.ROOMS)
 		{
-			CreateItemButton(ShopManager.ShopID.NUM_TILE_TYPES, category);
+			CreateItemButton(ShopManager.ShopID.ROOM_BRIDGE, category);
 			CreateItemButton(ShopManager.ShopID.ROOM_ENGINE, category);
 			CreateItemButton(ShopManager.ShopID.ROOM_SLEEPING, category);
 			CreateItemButton(ShopManager.ShopID.ROOM_MINE, category);
