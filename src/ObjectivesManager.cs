@@ -71,7 +71,7 @@ public class ObjectivesManager : MonoBehaviour {
             int id = -1;
             // The saved array may be shorter than three entries; missing entries count as -1 and
             // the slot gets a fresh objective.
-            if (SaveManager.ProfileData.activeObjectives != null && SaveManager.ProfileData.activeObjectives.Length > i) {
+            if (SaveManager.ProfileData.activeObjectives.Length > i) {
                 id = SaveManager.ProfileData.activeObjectives[i];
             }
 
