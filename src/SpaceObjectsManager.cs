@@ -142,14 +142,16 @@ public class SpaceObjectsManager : MonoBehaviour
 			if ( m_knownObjects.Count < 3 )
 			{
 				Vector2 spawnPos;
+				float spawnDistance;
 				
 				do
 				{
 					// create a random position 20 to 30 units from the ship (beyond 30 it would be dropped below)
 					spawnPos = new Vector2(	UnityEngine.Random.Range( m_shipGalaxyPosition.x - 25.0f, m_shipGalaxyPosition.x + 25.0f ),
 											UnityEngine.Random.Range( m_shipGalaxyPosition.y - 25.0f, m_shipGalaxyPosition.y + 25.0f ) );
+					spawnDistance = Vector2.Distance( spawnPos, m_shipGalaxyPosition );
 				}
-				while ( Vector2.Distance( spawnPos, m_shipGalaxyPosition ) < 20.0f || Vector2.Distance( spawnPos, m_shipGalaxyPosition ) > 30.0f );
+				while ( spawnDistance < 20.0f || spawnDistance > 30.0f );
 
 				m_knownObjects.Add( new SpaceObject(spawnPos.x, spawnPos.y) );
 				SaveManager.ProfileData.spaceObjects = m_knownObjects;
