@@ -246,13 +246,7 @@ namespace Tests
 		/// <summary>Plays a hand-made ship and crew, intro over and every tip seen.</summary>
 		static Play Ship(string layout, params string[] crew)
 		{
-			string data = Play.NewFolder();
-			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + "</Profile>");
-			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), layout);
-			File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters(crew));
-			Play play = new Play(data);
-			play.Board();
-			return play;
+			return Play.Aboard("<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + "</Profile>", layout, Saves.Characters(crew));
 		}
 
 		static void EditCharacter(Play play, int index, Func<string, string> edit)

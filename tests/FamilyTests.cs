@@ -202,17 +202,13 @@ namespace Tests
 		/// <summary>Writes the crew, the ship and a profile with that objective active (those before it done), then plays.</summary>
 		static Play Ship(int objective, params string[] crew)
 		{
-			string data = Play.NewFolder();
 			string done = "";
 			for (int i = 1; i < objective; i++) done += "<int>" + i + "</int>";
-			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled><populationGrade>9</populationGrade>" + Saves.AllTipsSeen
-				+ "<finishedObjectives>" + done + "</finishedObjectives><activeObjectives><int>" + objective + "</int><int>-1</int><int>-1</int></activeObjectives></Profile>");
-			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -3) + Saves.Tile(3, 4) + Saves.Tile(3, -1),
-				Saves.Tile(0, -1) + Saves.Tile(3, -1), Saves.Room("ROOM_CLUB", 3, 1) + Saves.Room("ROOM_PRIVATE", 3, -3) + Saves.Room("ROOM_CLASS", 3, 4)));
-			File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters(crew));
-			Play play = new Play(data);
-			play.Board();
-			return play;
+			return Play.Aboard("<Profile><introEnabled>false</introEnabled><populationGrade>9</populationGrade>" + Saves.AllTipsSeen
+				+ "<finishedObjectives>" + done + "</finishedObjectives><activeObjectives><int>" + objective + "</int><int>-1</int><int>-1</int></activeObjectives></Profile>",
+				Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -3) + Saves.Tile(3, 4) + Saves.Tile(3, -1),
+				Saves.Tile(0, -1) + Saves.Tile(3, -1), Saves.Room("ROOM_CLUB", 3, 1) + Saves.Room("ROOM_PRIVATE", 3, -3) + Saves.Room("ROOM_CLASS", 3, 4)),
+				Saves.Characters(crew));
 		}
 
 		/// <summary>A stage begun that many real minutes ago, less a few seconds for the start to load.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Text;
 using Xunit;
 
@@ -218,16 +217,11 @@ namespace Tests
 		/// <summary>Starts on a ship of the four starting rooms (the engine linked to the quarters by a deck tile) plus the given rooms and crew.</summary>
 		static Play Ship(string profile, string profileMore = "", string rooms = "", string jobs = "ENGINEER NAVIGATOR", bool engineLinked = true)
 		{
-			string data = Play.NewFolder();
-			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -2), engineLinked ? Saves.Tile(0, -1) : "", rooms));
 			string[] job = jobs.Split(' ');
 			string[] crew = new string[job.Length];
 			for (int id = 0; id < job.Length; id++) crew[id] = Saves.Character(id, "Crew" + id, "Ship", true, 20, job[id]);
-			File.WriteAllText(Path.Combine(data, "characters.xml"), Saves.Characters(crew));
-			File.WriteAllText(Path.Combine(data, "profile.xml"), "<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + profile + profileMore + "</Profile>");
-			Play play = new Play(data);
-			play.Board();
-			return play;
+			return Play.Aboard("<Profile><introEnabled>false</introEnabled>" + Saves.AllTipsSeen + profile + profileMore + "</Profile>",
+				Saves.Layout(Saves.Tile(3, 1) + Saves.Tile(3, -2), engineLinked ? Saves.Tile(0, -1) : "", rooms), Saves.Characters(crew));
 		}
 
 		static string Research(string item) { return "<resourcesHeld>99</resourcesHeld><researchObject>" + item + "</researchObject>"; }

@@ -33,6 +33,18 @@ namespace Tests
 			return path;
 		}
 
+		/// <summary>Starts on hand-made save files (profile.xml, ship_layout.xml, characters.xml) in a new data folder and boards the ship.</summary>
+		public static Play Aboard(string profile, string layout, string characters)
+		{
+			string data = NewFolder();
+			File.WriteAllText(Path.Combine(data, "profile.xml"), profile);
+			File.WriteAllText(Path.Combine(data, "ship_layout.xml"), layout);
+			File.WriteAllText(Path.Combine(data, "characters.xml"), characters);
+			Play play = new Play(data);
+			play.Board();
+			return play;
+		}
+
 		/// <summary>Runs the commands and returns what they printed.</summary>
 		public string Do(params string[] commands)
 		{
