@@ -80,10 +80,10 @@ public class DateOverlay : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// A date needs the list shown (the venue staffed with room left), two different colonists
-		// and a compatibility above 50 percent.
-		m_okButton.isEnabled = m_listContainer.gameObject.activeSelf && m_currentCompatibility > 50 && m_selectedButton1 != null && m_selectedButton2 != null && m_selectedButton1.CharacterID != m_selectedButton2.CharacterID;
 		UpdateShowingList();
+		// A date needs the list shown this frame (the venue staffed with room left), two different
+		// colonists and a compatibility above 50 percent.
+		m_okButton.isEnabled = m_listContainer.gameObject.activeSelf && m_currentCompatibility > 50 && m_selectedButton1 != null && m_selectedButton2 != null && m_selectedButton1.CharacterID != m_selectedButton2.CharacterID;
 	}
 
 	/// <summary>
